@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class IDeviceResolutionControl : MonoBehaviour
+{
+	
+	public IDeviceResolutionControl()
+	{
+	}
+	
+	private void Awake()
+	{
+	}
+	
+}

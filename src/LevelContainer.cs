@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LevelContainer : MonoBehaviour {
+
+    public SingleplayerLevelMarker[] levelMarkers;
+
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class OpponentMarkers : MonoBehaviour {
+    public Transform[] opponentSprites;
+}
