@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
 public enum GamePhase {Invalid,Predraw,Actiondraw,End}
-public enum GameEndType {Invalid,PlayerWin,PlayerLoss,AIWin,AILoss}
-public enum MatchType {Invalid,Adventure, Arena, FriendBattle}
+public enum GameEndType {Invalid,PlayerWin,PlayerLoss,AIWin,AILoss,Win,Loss,Tie,Quit}
+public enum MatchType {Invalid,Adventure, Arena, FriendBattle, Tutorial}
 
 public class Reward
 {

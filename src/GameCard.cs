@@ -305,7 +305,7 @@ public class GameCard : MonoBehaviour
     }
 
     //Which game object to call a function on when the card button is hit, and the value of the index for in hand discard/activate
-    public void SetBtn(bool active, GameObject target, int index)
+    public void SetBtn(bool active, GameObject target, int index = 0)
     {
         cardBtn.SetActive(active);
         onHitObj = target;
@@ -328,12 +328,12 @@ public class GameCard : MonoBehaviour
                 onHitObj.SendMessage("CardSelected", cardHandIndex);
             }
         }
-        else if (TutorialPanel.Instance.currentTutorialSequence != TutorialSequenceEnum.FightStepByStep
+        else if (TutorialPanel.Instance.currentTutorialSequence != TutorialSequence.FightStepByStep
             || cardName == TutorialPanel.Instance.cardToSelect)
         {
             onHitObj.SendMessage("CardSelected", cardHandIndex);
 
-            if (TutorialPanel.Instance.currentTutorialSequence == TutorialSequenceEnum.FightStepByStep)
+            if (TutorialPanel.Instance.currentTutorialSequence == TutorialSequence.FightStepByStep)
             {
                 DialogueDisplayPanel.Instance.DoneViewingMessage();
             }

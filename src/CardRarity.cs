@@ -1,0 +1,7 @@
+public enum CardRarity
+{
+	Common,
+	Uncommon,
+	Rare,
+	Epic
+}

@@ -1,0 +1,6 @@
+public enum CardType
+{
+	Normal,
+	FinalForm,
+	Mech = Normal
+}

@@ -1,0 +1,6 @@
+public enum CurrencyAwardType
+{
+	Earned,
+	Purchased,
+	Free
+}

@@ -1,0 +1,7 @@
+public enum CurrencyType
+{
+	Nuts,
+	Bolts,
+	Chips,
+	RealMoney
+}

@@ -1,0 +1,7 @@
+public enum DefeatTarget
+{
+	Store,
+	Upgrade,
+	Research,
+	Powers
+}

@@ -1,0 +1,26 @@
+public enum EffectId
+{
+	BlueEffect,
+	CardFlippedEffect,
+	CollectComboPower,
+	ComboMade,
+	ComboPointLanded,
+	ComboPointWhiteFlash,
+	ComboResearched,
+	ComboWhiteFlash,
+	ExplodingShield,
+	GreenEffect,
+	PackOpened,
+	PlayerComboPointsLost_Bar,
+	PlayerComboPointsLost_CardIcon,
+	PlayerDamageTaken,
+	PlayerHealed,
+	PlayerLevelUpEffect,
+	PrismMerge,
+	RedEffect,
+	RoboPhobeTransformation,
+	RobotLoser,
+	ShieldBlock,
+	ShieldStrongerThanAttack,
+	UpgradeCard
+}

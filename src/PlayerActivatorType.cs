@@ -1,0 +1,7 @@
+public enum PlayerActivatorType
+{
+	Red,
+	Blue,
+	Green,
+	Count
+}

@@ -1,0 +1,8 @@
+public enum RewardType
+{
+	Bolts,
+	Nuts,
+	Coins = Nuts,
+	Energy,
+	Card
+}

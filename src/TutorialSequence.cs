@@ -1,0 +1,9 @@
+public enum TutorialSequence
+{
+	None,
+	Main,
+	Arena,
+	Match,
+	ChooseAdventure,
+	FightStepByStep
+}
