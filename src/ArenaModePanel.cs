@@ -512,11 +512,11 @@ public class ArenaModePanel : BasePanel
 		}
 		else if (HasEnergyForFight())
 		{
-			DialogueDisplayPanel.Instance.ShowEnergyMessage(isEnergyEmpty: false, showNetworkInfo: true);
+			DialogueDisplayPanel.Instance.ShowEnergyMessage(false, true);
 		}
 		else
 		{
-			DialogueDisplayPanel.Instance.ShowEnergyMessage(isEnergyEmpty: true, showNetworkInfo: true);
+			DialogueDisplayPanel.Instance.ShowEnergyMessage(true, true);
 		}
 	}
 

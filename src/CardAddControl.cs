@@ -287,7 +287,7 @@ public class CardAddControl : MonoBehaviour {
 		Alphabetical, Deck, Atk, Def, Level, Rarity
 	}
 
-	public void Sort(CardAddControl.SortType sortBy, bool lowToHigh) {
+	public void Sort(CardAddControl.SortType sortBy, bool lowToHigh = false) {
 		if(transform.childCount == 0 ) { return; }
         for (int i = 0; i < transform.childCount; i++) {
 			Transform cardContainer = transform.GetChild(i);

@@ -223,7 +223,7 @@ public class DialogueDisplayPanel : BasePanel
 		Show();
 	}
 
-	public void ShowYesNo(string title, string body, string yes, string no, OnYesClickedDel yesDelegate, OnNoClickedDel noDelegate)
+	public void ShowYesNo(string title, string body, string yes, string no, OnYesClickedDel yesDelegate, OnNoClickedDel noDelegate = null)
 	{
 		isUpdating = false;
 		otherDialogFollows = false;
