@@ -1,0 +1,100 @@
+// The start (stands in for the Unity player): registers the scenes, loads scene 0 (Splash) and runs frames in real
+// time, 30 a second, until the game quits. Commands are read from standard input, one a line, on a background
+// thread and carried out between frames (see Commands). The end of the input quits, after the commands before it.
+// Log lines go to standard error.
+using System;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+	static readonly ConcurrentQueue<string> input = new ConcurrentQueue<string>();
+
+	public static int Main(string[] args)
+	{
+		Scenes.Register();
+		Thread reader = new Thread(ReadInput) { IsBackground = true, Name = "stdin" };
+		reader.Start();
+		SceneManager.LoadScene(0);
+		Engine.Run(BetweenFrames);
+		return 0;
+	}
+
+	static void ReadInput()
+	{
+		string line;
+		while ((line = Console.In.ReadLine()) != null)
+			input.Enqueue(line);
+		input.Enqueue("quit");
+	}
+
+	static void BetweenFrames()
+	{
+		while (!Engine.Quitting && Time.realtimeSinceStartup >= Commands.ResumeAt && input.TryDequeue(out string line))
+			Commands.Run(line);
+	}
+}
+
+// The typed commands: send OBJECT METHOD [ARG], key KEY, wait SECONDS, quit.
+public static class Commands
+{
+	// Commands wait until Time.realtimeSinceStartup reaches this (set by `wait`).
+	public static float ResumeAt;
+
+	public static void Run(string line)
+	{
+		string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#"))
+			return;
+		Debug.Log("> " + line.Trim());
+		switch (words[0])
+		{
+			case "send" when words.Length >= 3:
+				Send(words[1], words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
+				break;
+			case "key" when words.Length == 2 && Enum.TryParse(words[1], true, out KeyCode key):
+				Engine.PressKey(key);
+				break;
+			case "wait" when words.Length == 2 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds):
+				ResumeAt = Time.realtimeSinceStartup + seconds;
+				break;
+			case "quit":
+				Application.Quit();
+				break;
+			default:
+				Debug.LogError("Unknown or malformed command: " + line.Trim() + " (send OBJECT METHOD [ARG], key KEY, wait SECONDS, quit)");
+				break;
+		}
+	}
+
+	// GameObject.SendMessage, as a click on a UIButtonMessage does; ARG is an int when it parses as one.
+	public static void Send(string path, string method, string arg)
+	{
+		GameObject target = Find(path);
+		if (target == null)
+		{
+			Debug.LogError("send: no object " + path);
+			return;
+		}
+		object value = arg == null ? null : int.TryParse(arg, NumberStyles.Integer, CultureInfo.InvariantCulture, out int number) ? number : arg;
+		target.SendMessage(method, value, SendMessageOptions.RequireReceiver);
+	}
+
+	// A root object by name (an active one first), or a path "Root/child/..." under it.
+	public static GameObject Find(string path)
+	{
+		string[] parts = path.Split('/', 2);
+		var roots = Engine.RootObjects.Where(r => r.name == parts[0]).OrderBy(r => r.activeSelf ? 0 : 1);
+		foreach (GameObject root in roots)
+		{
+			Transform found = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+			if (found != null)
+				return found.gameObject;
+		}
+		return null;
+	}
+}
