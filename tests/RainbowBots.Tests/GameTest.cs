@@ -1,0 +1,57 @@
+// The base of the tests: each test gets a fresh data folder (RAINBOWBOTS_DATA), a reset engine and the Player's
+// scenes; Load, Step and RunFor drive the frames. The engine and the game keep static state, so tests run one at
+// a time.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+	protected const float Frame = 1f / 30f;
+	protected readonly string DataFolder;
+
+	protected GameTest()
+	{
+		DataFolder = Path.Combine(Path.GetTempPath(), "RainbowBotsTest-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(DataFolder);
+		Environment.SetEnvironmentVariable("RAINBOWBOTS_DATA", DataFolder);
+		Engine.Reset();
+		Scenes.Register();
+	}
+
+	// Loads the scene (Awake/OnEnable run) and runs its first frame (Start, Update).
+	protected void Load(string sceneName)
+	{
+		SceneManager.LoadScene(sceneName);
+		Step();
+	}
+
+	protected void Step(float seconds = Frame)
+	{
+		Engine.Step(seconds);
+	}
+
+	// Frames of 1/30 s until that much time has passed.
+	protected void RunFor(float seconds)
+	{
+		for (float t = 0f; t < seconds; t += Frame)
+			Engine.Step(Frame);
+	}
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		Environment.SetEnvironmentVariable("RAINBOWBOTS_DATA", null);
+		try
+		{
+			Directory.Delete(DataFolder, true);
+		}
+		catch (IOException)
+		{
+		}
+	}
+}
