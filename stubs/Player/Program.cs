@@ -1,6 +1,7 @@
 // The start (stands in for the Unity player): registers the scenes, loads scene 0 (Splash) and runs frames in real
 // time, 30 a second, until the game quits. Commands are read from standard input, one a line, on a background
-// thread and carried out between frames (see Commands). The end of the input quits, after the commands before it.
+// thread and carried out between frames, at the start of the next one (see Commands). The end of the input quits,
+// after the commands before it.
 // Log lines go to standard error.
 using System;
 using System.Collections.Concurrent;

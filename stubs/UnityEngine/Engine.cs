@@ -54,6 +54,13 @@ namespace UnityEngine
 		// One frame of the given length (seconds of real time; game time advances by seconds * timeScale).
 		public static void Step(float seconds)
 		{
+			Frame(seconds, null);
+		}
+
+		// A frame; input (the Player's commands) runs at its start, where Unity handles input events, so scene
+		// loads and destroys it asks for happen at the end of this frame.
+		static void Frame(float seconds, Action input)
+		{
 			inFrame = true;
 			try
 			{
@@ -62,6 +69,17 @@ namespace UnityEngine
 				{
 					keysDown.UnionWith(keysPressed);
 					keysPressed.Clear();
+				}
+				if (input != null)
+				{
+					try
+					{
+						input();
+					}
+					catch (Exception e)
+					{
+						Report(e);
+					}
 				}
 				RunStarts();
 				foreach (MonoBehaviour mb in behaviours.ToArray())
@@ -84,7 +102,8 @@ namespace UnityEngine
 				HandleQuit();
 		}
 
-		// Frames in real time, 30 a second, until Application.Quit; betweenFrames runs before each frame.
+		// Frames in real time, 30 a second, until Application.Quit; betweenFrames runs at the start of each frame,
+		// before Start and Update.
 		public static void Run(Action betweenFrames = null)
 		{
 			const double frame = 1.0 / 30.0;
@@ -92,18 +111,8 @@ namespace UnityEngine
 			double last = 0;
 			while (!Quitting)
 			{
-				try
-				{
-					betweenFrames?.Invoke();
-				}
-				catch (Exception e)
-				{
-					Report(e);
-				}
-				if (Quitting)
-					break;
 				double now = clock.Elapsed.TotalSeconds;
-				Step((float)Math.Min(now - last, 1.0 / 3.0));
+				Frame((float)Math.Min(now - last, 1.0 / 3.0), betweenFrames);
 				last = now;
 				double rest = frame - (clock.Elapsed.TotalSeconds - now);
 				if (rest > 0)

@@ -213,7 +213,7 @@ namespace UnityEngine
 				}
 			}
 			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
+				Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + (activeInHierarchy ? ")" : ", inactive)"));
 		}
 	}
 }
