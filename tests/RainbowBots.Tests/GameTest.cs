@@ -22,6 +22,7 @@ public abstract class GameTest : IDisposable
 		Engine.Reset();
 		// KeychainPrefs.DeleteAll() belongs here once KeychainPrefs builds (it caches the saved data).
 		Scenes.Register();
+		Commands.ResumeAt = 0f;
 	}
 
 	// Loads the scene (Awake/OnEnable run) and runs its first frame (Start, Update).
