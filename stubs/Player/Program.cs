@@ -39,7 +39,7 @@ public static class Program
 	}
 }
 
-// The typed commands: send OBJECT METHOD [ARG], key KEY, wait SECONDS, quit.
+// The typed commands: send OBJECT METHOD [ARG], screen, type OBJECT TEXT, key KEY, wait SECONDS, quit.
 public static class Commands
 {
 	// Commands wait until Time.realtimeSinceStartup reaches this (set by `wait`).
@@ -56,6 +56,12 @@ public static class Commands
 			case "send" when words.Length >= 3:
 				Send(words[1], words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
 				break;
+			case "screen":
+				ScreenText.Print(Console.Out);
+				break;
+			case "type" when words.Length >= 2:
+				Type(words[1], line.Trim().Substring(line.Trim().IndexOf(words[1], words[0].Length) + words[1].Length).Trim());
+				break;
 			case "key" when words.Length == 2 && Enum.TryParse(words[1], true, out KeyCode key):
 				Engine.PressKey(key);
 				break;
@@ -66,7 +72,7 @@ public static class Commands
 				Application.Quit();
 				break;
 			default:
-				Debug.LogError("Unknown or malformed command: " + line.Trim() + " (send OBJECT METHOD [ARG], key KEY, wait SECONDS, quit)");
+				Debug.LogError("Unknown or malformed command: " + line.Trim() + " (send OBJECT METHOD [ARG], screen, type OBJECT TEXT, key KEY, wait SECONDS, quit)");
 				break;
 		}
 	}
@@ -82,6 +88,19 @@ public static class Commands
 		}
 		object value = arg == null ? null : int.TryParse(arg, NumberStyles.Integer, CultureInfo.InvariantCulture, out int number) ? number : arg;
 		target.SendMessage(method, value, SendMessageOptions.RequireReceiver);
+	}
+
+	// Typing TEXT into the UIInput on that object: one keyboard session (select, type, Done).
+	public static void Type(string path, string text)
+	{
+		GameObject target = Find(path);
+		UIInput field = target != null ? target.GetComponent<UIInput>() : null;
+		if (field == null)
+		{
+			Debug.LogError("type: no text field " + path);
+			return;
+		}
+		field.Type(text);
 	}
 
 	// A root object by name (an active one first), or a path "Root/child/..." under it.
