@@ -20,7 +20,9 @@ public abstract class GameTest : IDisposable
 		Directory.CreateDirectory(DataFolder);
 		Environment.SetEnvironmentVariable("RAINBOWBOTS_DATA", DataFolder);
 		Engine.Reset();
+		// KeychainPrefs.DeleteAll() belongs here once KeychainPrefs builds (it caches the saved data).
 		Scenes.Register();
+		Commands.ResumeAt = 0f;
 	}
 
 	// Loads the scene (Awake/OnEnable run) and runs its first frame (Start, Update).
