@@ -21,6 +21,16 @@ public static class DataKeys
 	public const string SINGLEPLAYER_OPPONENTNAME = "SinglePlayerOpponentName";
 	public const string REWARD_KEY = "RandomCardReward";
 	public const string MAXENERGY_KEY = "MaxEnergy";
+	public const string ENERGY_KEY = "Energy";
+	public const string ENERGY_FILLTIME_KEY = "EnergyLastFillTime";
+	public const string ARENA_ENERGY_KEY = "ArenaEnergy";
+	public const string ARENA_ENERGY_FILLTIME_KEY = "ArenaEnergyLastFillTime";
+
+	//inventory and level (CURRENCY_KEY + CurrencyType name)
+	public const string CURRENCY_KEY = "Currency_";
+	public const string NO_ADS_KEY = "NoAds";
+	public const string PLAYER_LEVEL_KEY = "PlayerLevel";
+	public const string PLAYER_XP_KEY = "PlayerXP";
 
 	//daily reward
 	public const string DAILYREWARD_CURRENTREWARD_KEY = "DailyRewardCurrentReward";
