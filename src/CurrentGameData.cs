@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 public enum GamePhase {Invalid,Predraw,Actiondraw,End}
 public enum GameEndType {Invalid,PlayerWin,PlayerLoss,AIWin,AILoss,Win,Loss,Tie,Quit}
@@ -20,4 +21,19 @@ public class GameData
 	public MatchType currentMatchType = MatchType.Invalid;
 	public bool IsAIGame = false, IsArenaGame = false, IsSinglePlayerGame = false;
 	public int currentTurn = 0;
+}
+
+//The match being played: filled by Main, read by the match panels and GameController
+public class CurrentGameData : MonoBehaviour
+{
+	public static CurrentGameData Instance;
+
+	public GameData gameData;
+	public PlayerData userData;
+	public PlayerData opponentData;
+
+	private void Awake()
+	{
+		Instance = this;
+	}
 }
