@@ -6,7 +6,7 @@ using System.Text;
 using UnityEngine;
 
 public abstract class VSBaseService : MonoBehaviour {
-	public const string SERVICE_HOST = "peer.gameserver.example";
+	public static string SERVICE_HOST { get { return Environment.GetEnvironmentVariable("RAINBOWBOTS_VS_HOST") ?? "peer.gameserver.example"; } }
 	public const int SERVICE_PORT = 80;
 	public const string SERVICE_SUBPATH = "";
 	private const bool LOG_REQUESTS = false;

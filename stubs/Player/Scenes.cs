@@ -3,10 +3,10 @@
 //
 // Content rule, by reflection over the RainbowBots assembly (so each class joins as soon as its file compiles):
 //   - Splash: SplashScreenControl and the classes it uses (SplashUses), plus every concrete MonoBehaviour class
-//     that calls DontDestroyOnLoad itself (the managers that live across scenes).
+//     that calls DontDestroyOnLoad itself (the managers that live across scenes), except MainGameFirst's.
 //   - MainGame: every other concrete MonoBehaviour class that is a panel (derives BasePanel) or a manager (has a
 //     static field or property of its own type, the `Instance` pattern), minus the parts that live on prefabs
-//     (OnPrefabs).
+//     (OnPrefabs); MainGameFirst's classes come first, in that order.
 // Each class sits on a root GameObject named after it. The inspector wiring (stubs/UnityEngine/Inspector.cs)
 // then fills their null serialized fields. Values a saved scene would hold (store items, levels, prefabs...) go in
 // stubs/Player/Content/<Area>.cs, one file an area, implementing that area's partial method below.
@@ -27,6 +27,10 @@ public static partial class Scenes
 
 	// Panels or managers that are parts of prefabs, not objects of a scene.
 	static readonly string[] OnPrefabs = { };
+
+	// DontDestroyOnLoad managers that sit in MainGame, made (so woken) before the rest in this order, as the
+	// project's script execution order would run them: panels and VSGamesListManager use VSManager in Awake.
+	static readonly string[] MainGameFirst = { "VSManager", "VSUserManager", "VSGameManager", "VSGamesListManager" };
 
 	public static void Register()
 	{
@@ -55,7 +59,7 @@ public static partial class Scenes
 	static partial void Online(SceneContent scene);
 	static partial void Screens(SceneContent scene);
 
-	// The game's classes placed in a scene, by the rule above, ordered by name.
+	// The game's classes placed in a scene, by the rule above, ordered by name (MainGameFirst's first).
 	public static List<Type> ClassesOf(string scene)
 	{
 		Assembly game = Assembly.Load("RainbowBots");
@@ -64,9 +68,10 @@ public static partial class Scenes
 			.OrderBy(t => t.Name, StringComparer.Ordinal)
 			.ToList();
 		if (scene == Splash)
-			return behaviours.Where(t => SplashUses.Contains(t.Name) || CallsDontDestroyOnLoad(t)).ToList();
+			return behaviours.Where(t => SplashUses.Contains(t.Name) || CallsDontDestroyOnLoad(t) && !MainGameFirst.Contains(t.Name)).ToList();
 		if (scene == MainGame)
-			return behaviours.Where(t => (IsPanel(t) || IsManager(t)) && !CallsDontDestroyOnLoad(t)).ToList();
+			return behaviours.Where(t => (IsPanel(t) || IsManager(t)) && (!CallsDontDestroyOnLoad(t) || MainGameFirst.Contains(t.Name)))
+				.OrderBy(t => (uint)Array.IndexOf(MainGameFirst, t.Name)).ToList();   // unlisted: -1, as uint last
 		return new List<Type>();
 	}
 
