@@ -1,0 +1,143 @@
+// Cards, combos and packs through the screens: the deck editor's rules, a combo researched and completed, a pack
+// bought in the store, the archive's unknown cards.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class CardsTests : GameTest
+{
+	// The game from its start (splash screen, then MainGame), for a player past the tutorial.
+	void StartGame()
+	{
+		KeychainPrefs.SetInt(DataKeys.TUTORIAL_FINISHED_KEY, 1);
+		KeychainPrefs.SetString(DataKeys.TUTORIAL_CARD, "Hipster");
+		KeychainPrefs.SetInt(DataKeys.TUTORIAL_RESEARCHING, 1);
+		Load(Scenes.Splash);
+		RunFor(7f);
+		Engine.Exceptions.Clear();
+	}
+
+	static void Send(string path, string method)
+	{
+		Commands.Send(path, method, null);
+	}
+
+	// A tap on the first card of that name in a card list
+	static void Tap(CardAddControl list, string cardName)
+	{
+		list.GetCardContainerList().First(c => c.name == cardName).SendMessage("OnClick");
+	}
+
+	static RawDeck SavedDeck(string deckName)
+	{
+		return StorageConstants.DeserializeObjectFromPersistentStore<RawDeck>(Application.persistentDataPath + "/" + deckName);
+	}
+
+	static int Count(RawDeck deck, string cardName)
+	{
+		return deck.cardsInDeck.Count(c => c.cardName == cardName);
+	}
+
+	static string MessageTitle()
+	{
+		return DialogueDisplayPanel.Instance.msgTitle.text;
+	}
+
+	[Fact]
+	public void DeckEditorSavesBothDecksAndKeepsTheDeckRules()
+	{
+		StartGame();
+		DeckEditor.AddCardToPlayerCollection("Love Bot");
+		DeckEditor.AddCardToPlayerCollection("Love Bot");
+		Send("MainMenuPanel", "ShowDeckEditor");
+		RunFor(1.2f);
+		InGameDeckEditorPanel editor = InGameDeckEditorPanel.Instance;
+
+		Tap(editor.deckAddControl, "Build Bot");
+		Assert.Equal("DECK SIZE", MessageTitle());
+		Send("DialogueDisplayPanel", "DoneViewingMessage");
+
+		Send("InGameDeckEditorPanel", "SwitchViewCollection");
+		Tap(editor.collectionAddControl, "Love Bot");
+		RunFor(1.2f);
+		Assert.Equal(26, SavedDeck("BaseUserDeck").cardsInDeck.Count);
+		Assert.Equal(3, Count(SavedDeck("BaseUserDeck"), "Love Bot"));
+		Assert.Equal(1, Count(SavedDeck("PlayerCollection"), "Love Bot"));
+		Assert.Equal("26", editor.deckCount.text);
+
+		Tap(editor.collectionAddControl, "Love Bot");
+		Assert.Equal("LIMIT REACHED!", MessageTitle());
+		Assert.Equal(3, Count(SavedDeck("BaseUserDeck"), "Love Bot"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void ComboResearchedAndCompletedBecomesKnown()
+	{
+		StartGame();
+		InventoryManager.Instance.AwardCurrency(CurrencyType.Bolts, CurrencyAwardType.Earned, 1);
+		Send("MainMenuPanel", "ShowComboResearch");
+		Send("GaragePanel", "ShowResearch");
+		Send("ComboResearchPanel/comboBtn0", "OnClick");
+		RunFor(1.2f);
+		Tap(ResearchSelectPanel.Instance.cardViewAddControl, "Love Bot");
+		Tap(ResearchSelectPanel.Instance.cardViewAddControl, "TV Bot");
+		Send("ResearchSelectPanel", "StartResearch");
+		Assert.True(ComboManager.Instance.ComboResearching("TV Bot", "Love Bot"));
+		Assert.False(ComboManager.Instance.ComboKnown("TV Bot", "Love Bot"));
+
+		Send("ComboResearchPanel/comboBtn0", "OnClick");
+		Send("DialogueDisplayPanel/comboDialogs/comboCompletePurchaseMessage/button", "OnClick");
+		Send("DialogueDisplayPanel", "YesToMessage");
+		RunFor(1f);
+		Assert.True(ComboManager.Instance.ComboKnown("TV Bot", "Love Bot"));
+		Assert.Equal(0, InventoryManager.Instance.GetCurrencyCount(CurrencyType.Bolts));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void PackBoughtWithNutsJoinsTheCollection()
+	{
+		StartGame();
+		SimpleStoreItem pack = new GameObject("pack").AddComponent<SimpleStoreItem>();
+		pack.costType = CurrencyType.Nuts;
+		pack.costAmnt = InventoryManager.Instance.GetCurrencyCount(CurrencyType.Nuts) + 50;
+		pack.awardType = StoreItemAwardType.Basic_Pack;
+		pack.itemTitle = "Card pack";
+		pack.purchaseDescription = "Four cards";
+		Send("MainMenuPanel", "ShowStore");
+
+		StorePanel.Instance.StoreButtonClicked(pack);
+		Assert.Equal("NEED MORE NUTS", MessageTitle());
+		Assert.Null(SavedDeck("PlayerCollection"));
+
+		Send("DialogueDisplayPanel", "DoneViewingMessage");
+		InventoryManager.Instance.AwardCurrency(CurrencyType.Nuts, CurrencyAwardType.Earned, 50);
+		StorePanel.Instance.StoreButtonClicked(pack);
+		Send("DialogueDisplayPanel", "YesToMessage");
+		RunFor(3f);
+		string[] shown = RewardPanel.Instance.packRewardScreen.cards.Select(c => c.GetComponent<GameCard>().cardName).OrderBy(n => n).ToArray();
+		Assert.Equal(4, shown.Length);
+		Assert.Equal(shown, SavedDeck("PlayerCollection").cardsInDeck.Select(c => c.cardName).OrderBy(n => n));
+		Assert.Equal(0, InventoryManager.Instance.GetCurrencyCount(CurrencyType.Nuts));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void ArchiveShowsUndiscoveredCardsAsUnknown()
+	{
+		StartGame();
+		DeckEditor.AddCardToPlayerCollection("Hipster");
+		Send("MainMenuPanel", "ShowArchive");
+		RunFor(1.2f);
+		CardAddControl archive = ArchivePanel.Instance.deckAddControl;
+		GameCard hipster = archive.GetCardContainerList().First(c => c.name == "Hipster").GetComponent<CardDeckEditContainer>().gameCard;
+		GameCard queen = archive.GetCardContainerList().First(c => c.name == "Prism Queen").GetComponent<CardDeckEditContainer>().gameCard;
+		Assert.True(hipster.cardObj.front.activeSelf);
+		Assert.False(queen.cardObj.front.activeSelf);
+
+		Tap(archive, "Prism Queen");
+		Assert.Equal("UNKNOWN CARD", MessageTitle());
+		Assert.Empty(Engine.Exceptions);
+	}
+}
