@@ -8,7 +8,9 @@
 //   - the research slots of ComboResearchPanel (three ComboResearchButtons; slots 2 and 3 locked below levels 4/8)
 //     and the combo dialogs of DialogueDisplayPanel (ComboRevealDialog, its button says yes to the dialog);
 //   - RewardPanel's pack view: four card anchors, its continue, rebuy and done buttons;
-//   - the references the scene leaves empty: the research screen's chosen cards, the list items' card (set when filled);
+//   - the screen edges of those lists (wide: nothing scrolls here);
+//   - the references the scene leaves empty: the research screen's chosen cards, the list items' card (set when filled),
+//     the archive's debug target;
 //   - CardContainer and ComboManager live across scenes from Splash (the cloud restore there writes to them); MainGame
 //     holds them too, as in the editor, and its copies remove themselves when Splash's came along.
 using System;
@@ -28,16 +30,21 @@ public static partial class Scenes
 		GameObject deckItem = CardItem(scene, "DeckCardItem", c => { });
 		editor.deckAddControl = CardList(scene, editor, "deckAddControl", deckItem, out editor.deckUIGrid);
 		editor.collectionAddControl = CardList(scene, editor, "collectionAddControl", deckItem, out editor.collectionUIGrid);
+		ScreenEdges(scene, editor, out editor.screenLeft, out editor.screenRight);
 
 		ArchivePanel archive = scene.Get<ArchivePanel>();
 		archive.deckAddControl = CardList(scene, archive, "deckAddControl", CardItem(scene, "ArchiveCardItem", c => c.inArchive = true), out archive.deckUIGrid);
+		ScreenEdges(scene, archive, out archive.screenLeft, out archive.screenRight);
+		archive.targetTrans = None<Transform>();
 
 		ResearchSelectPanel research = scene.Get<ResearchSelectPanel>();
 		research.cardViewAddControl = CardList(scene, research, "cardViewAddControl", CardItem(scene, "ResearchCardItem", c => c.inResearch = true), out research.cardViewGrid);
+		ScreenEdges(scene, research, out research.cardLeftMax, out research.cardRightMax);
 		research.leftCard = research.rightCard = research.primaryGameCard = None<GameCard>();
 
 		UpgradePanel upgrade = scene.Get<UpgradePanel>();
 		upgrade.deckAddControl = CardList(scene, upgrade, "deckAddControl", CardItem(scene, "UpgradeCardItem", c => c.inUpgrade = true), out upgrade.deckUIGrid);
+		ScreenEdges(scene, upgrade, out upgrade.screenLeft, out upgrade.screenRight);
 
 		DeckOptimizerPanel optimizer = scene.Get<DeckOptimizerPanel>();
 		optimizer.deckAddControl = CardList(scene, optimizer, "deckAddControl", CardItem(scene, "OptimizerCardItem", c => c.inOptimize = true), out optimizer.deckUIGrid);
@@ -150,6 +157,15 @@ public static partial class Scenes
 		return control;
 	}
 
+	// The edges past which a list hides its cards: nothing scrolls here, so the screen is as wide as the longest list.
+	static void ScreenEdges(SceneContent scene, Component panel, out Transform left, out Transform right)
+	{
+		left = scene.Child(panel.gameObject, "screenLeft").transform;
+		left.localPosition = new Vector3(-100f, 0f, 0f);
+		right = scene.Child(panel.gameObject, "screenRight").transform;
+		right.localPosition = new Vector3(100000f, 0f, 0f);
+	}
+
 	// Under a holder, so the panel's Show (which shows its children) leaves it hidden until asked for.
 	static Transform ComboDialog(SceneContent scene, GameObject holder, string name, GameObject dialogue)
 	{
@@ -188,7 +204,7 @@ public static partial class Scenes
 	{
 		GameObject gone = new GameObject("None");
 		gone.SetActive(false);
-		T component = gone.AddComponent<T>();
+		T component = typeof(T) == typeof(Transform) ? gone.transform as T : gone.AddComponent<T>();
 		UnityEngine.Object.Destroy(gone);
 		return component;
 	}
