@@ -71,15 +71,21 @@ public class CardsTests : GameTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// The research screen for the first slot
+	void OpenResearch()
+	{
+		Send("MainMenuPanel", "ShowComboResearch");
+		Send("GaragePanel", "ShowResearch");
+		Send("ComboResearchPanel/comboBtn0", "OnClick");
+		RunFor(1.2f);
+	}
+
 	[Fact]
 	public void ComboResearchedAndCompletedBecomesKnown()
 	{
 		StartGame();
 		InventoryManager.Instance.AwardCurrency(CurrencyType.Bolts, CurrencyAwardType.Earned, 1);
-		Send("MainMenuPanel", "ShowComboResearch");
-		Send("GaragePanel", "ShowResearch");
-		Send("ComboResearchPanel/comboBtn0", "OnClick");
-		RunFor(1.2f);
+		OpenResearch();
 		Tap(ResearchSelectPanel.Instance.cardViewAddControl, "Love Bot");
 		Tap(ResearchSelectPanel.Instance.cardViewAddControl, "TV Bot");
 		Send("ResearchSelectPanel", "StartResearch");
@@ -92,6 +98,22 @@ public class CardsTests : GameTest
 		RunFor(1f);
 		Assert.True(ComboManager.Instance.ComboKnown("TV Bot", "Love Bot"));
 		Assert.Equal(0, InventoryManager.Instance.GetCurrencyCount(CurrencyType.Bolts));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void PairWithoutComboIsMarkedNoCombo()
+	{
+		StartGame();
+		OpenResearch();
+		CardAddControl cards = ResearchSelectPanel.Instance.cardViewAddControl;
+		Tap(cards, "Love Bot");
+		Tap(cards, "Build Bot");
+		Assert.Equal("NO COMBO", MessageTitle());
+		Assert.True(ComboManager.Instance.ComboResearching("Build Bot", "Love Bot"));
+		Assert.False(ComboManager.Instance.ComboKnown("Build Bot", "Love Bot"));
+		GameCard buildBot = cards.GetCardContainerList().First(c => c.name == "Build Bot").GetComponent<CardDeckEditContainer>().gameCard;
+		Assert.True(buildBot.cardObj.noComboBanner.activeSelf);
 		Assert.Empty(Engine.Exceptions);
 	}
 
