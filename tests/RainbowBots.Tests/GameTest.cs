@@ -20,7 +20,7 @@ public abstract class GameTest : IDisposable
 		Directory.CreateDirectory(DataFolder);
 		Environment.SetEnvironmentVariable("RAINBOWBOTS_DATA", DataFolder);
 		Engine.Reset();
-		// KeychainPrefs.DeleteAll() belongs here once KeychainPrefs builds (it caches the saved data).
+		KeychainPrefs.DeleteAll();
 		Scenes.Register();
 		Commands.ResumeAt = 0f;
 	}
