@@ -1,0 +1,188 @@
+// The start's scene content for a match (issue 7): what the saved MainGame scene holds for it, in its plainest working
+// form. The adventure map's worlds and their levels (opponents, difficulty levels, decks Adventure_0<world+1>), the
+// avatar textures the opponents take theirs from, and the match panels' arrays and parts the code indexes or needs
+// a component on. The inspector wiring fills every other field.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	// The avatars: three a player starts with, then one for each adventure opponent (world * 3 + level + 3).
+	static readonly string[] MatchStartingAvatars = { GameConstants.defaultPlayerAvatar, "KnowledgeBot", "ReligionBot" };
+
+	static partial void Match(SceneContent scene)
+	{
+		if (scene.Name != MainGame)
+			return;
+
+		MapPanel map = scene.Get<MapPanel>();
+		LevelSelectPanel levels = scene.Get<LevelSelectPanel>();
+		map.worlds = new SingleplayerWorldMarker[GameConstants.numberOfSinglePlayerWorlds];
+		levels.levelContainers = new LevelContainer[GameConstants.numberOfSinglePlayerWorlds];
+		for (int w = 0; w < GameConstants.numberOfSinglePlayerWorlds; w++)
+		{
+			SingleplayerWorldMarker world = scene.Child(map.gameObject, "World" + (w + 1)).AddComponent<SingleplayerWorldMarker>();
+			world.worldName = "DISTRICT " + (w + 1);
+			world.worldIndex = w;
+			world.sectorColor = new Color(0.2f * (w + 1), 0.9f - 0.15f * w, 0.6f);
+			map.worlds[w] = world;
+
+			LevelContainer container = scene.Child(levels.gameObject, "LevelContainer" + (w + 1)).AddComponent<LevelContainer>();
+			container.levelMarkers = new SingleplayerLevelMarker[3];
+			for (int l = 0; l < 3; l++)
+			{
+				SingleplayerLevelMarker marker = scene.Child(container.gameObject, "Level" + (l + 1)).AddComponent<SingleplayerLevelMarker>();
+				marker.opponentName = GameConstants.singlePlayerOpponentNames[3 + w * 3 + l];
+				marker.difficultyLevels = new OpponentDifficultyLevel[3];
+				for (int d = 0; d < 3; d++)
+				{
+					marker.difficultyLevels[d] = new OpponentDifficultyLevel
+					{
+						opponentDeck = "Adventure_0" + (w + 1),
+						startingHealth = 15 + 5 * w + 5 * d + l,
+						coinReward = 10 + 5 * w + 5 * d + l,
+						expReward = 10 + 5 * w + 5 * d
+					};
+				}
+				container.levelMarkers[l] = marker;
+			}
+			levels.levelContainers[w] = container;
+		}
+
+		levels.levelInspector = new SinglePlayerLevelInspector[3];
+		for (int l = 0; l < 3; l++)
+		{
+			SinglePlayerLevelInspector inspector = scene.Child(levels.gameObject, "LevelInspector" + (l + 1)).AddComponent<SinglePlayerLevelInspector>();
+			inspector.stars = MatchChildren(scene, inspector.gameObject, "star", 6);
+			inspector.lockedStars = MatchChildren(scene, inspector.gameObject, "lockedStar", 6);
+			inspector.Cards = MatchChildren(scene, inspector.gameObject, "card", 3);
+			inspector.lockedCards = MatchChildren(scene, inspector.gameObject, "lockedCard", 3);
+			levels.levelInspector[l] = inspector;
+		}
+		levels.lockedObj = new[] { scene.Child(levels.gameObject, "leftLocked"), scene.Child(levels.gameObject, "rightLocked") };
+		levels.unlockedObj = new[] { scene.Child(levels.gameObject, "leftUnlocked"), scene.Child(levels.gameObject, "rightUnlocked") };
+
+		UserAvatarSelectionPanel avatars = scene.Get<UserAvatarSelectionPanel>();
+		avatars.selectableTextures = new Texture2D[MatchStartingAvatars.Length + GameConstants.singlePlayerOpponentAvatars.Length];
+		for (int i = 0; i < avatars.selectableTextures.Length; i++)
+		{
+			avatars.selectableTextures[i] = new Texture2D(2, 2);
+			avatars.selectableTextures[i].name = i < MatchStartingAvatars.Length ? MatchStartingAvatars[i] : GameConstants.singlePlayerOpponentAvatars[i - MatchStartingAvatars.Length];
+		}
+
+		// the hand: its five places (the cards sit beside them, in handContainer) and the parts it switches on itself
+		PlayerHandPanel hand = scene.Get<PlayerHandPanel>();
+		hand.handContainer = scene.Child(hand.gameObject, "handContainer").transform;
+		hand.cardHandPositionAnchors = MatchChildren(scene, hand.handContainer.gameObject, "cardHandPosition", GameConstants.maxCardsInHand);
+		for (int i = 0; i < GameConstants.maxCardsInHand; i++)
+			hand.cardHandPositionAnchors[i].localPosition = new Vector3(i * 2f - 4f, -3f, 0f);
+		GameObject drawPhase = scene.Child(hand.gameObject, "drawPhase");
+		hand.keepHandChoice = MatchHidden(scene, drawPhase, "keepHandChoice");
+		MatchButton(scene, hand.keepHandChoice, "keepButton", "KEEP", hand.gameObject, "HandKept");
+		MatchButton(scene, hand.keepHandChoice, "redrawButton", "REDRAW", hand.gameObject, "RedrawHand");
+		hand.drawPhaseClickBlocker = MatchHidden(scene, drawPhase, "drawPhaseClickBlocker");
+		hand.blocker = MatchHidden(scene, drawPhase, "blocker");
+
+		// the combo inspector: one view at a time (combo pieces with the hand, or a final form alone)
+		ComboInspectionPanel inspection = scene.Get<ComboInspectionPanel>();
+		GameObject views = scene.Child(inspection.gameObject, "views");
+		inspection.comboInspection = MatchHidden(scene, views, "comboInspection");
+		inspection.leftComboPieceAnchor = scene.Child(inspection.comboInspection, "leftComboPieceAnchor").transform;
+		inspection.rightComboPieceAnchor = scene.Child(inspection.comboInspection, "rightComboPieceAnchor").transform;
+		inspection.finalComboResultAnchor = scene.Child(inspection.comboInspection, "finalComboResultAnchor").transform;
+		inspection.rightSelectLabel = MatchLabel(scene, inspection.comboInspection, "rightSelectLabel", "SELECT\nA\nCARD");
+		inspection.finalFormInspection = MatchHidden(scene, views, "finalFormInspection");
+		inspection.finalFormComboResultAnchor = scene.Child(inspection.finalFormInspection, "finalFormComboResultAnchor").transform;
+		inspection.inspectedHandAnchor = MatchHidden(scene, views, "inspectedHandAnchor");
+		inspection.handCardPlaces = MatchChildren(scene, inspection.inspectedHandAnchor, "handCardPlace", GameConstants.maxCardsInHand);
+		inspection.autoButton = MatchHidden(scene, views, "autoButton");
+		inspection.blocker = MatchHidden(scene, views, "blocker");
+		inspection.playBtn = MatchButton(scene, inspection.gameObject, "playBtn", "PLAY", inspection.gameObject, "PlayPressed");
+		MatchButton(scene, inspection.gameObject, "cancelBtn", "CANCEL", inspection.gameObject, "CancelPressed");
+
+		ComboPowerActivationPanel powers = scene.Get<ComboPowerActivationPanel>();
+		powers.powerActivationObj = MatchHidden(scene, scene.Child(powers.gameObject, "banner"), "powerActivationObj");
+		powers.powerActivationText = MatchLabel(scene, powers.powerActivationObj, "powerActivationText", "");
+
+		// the in-match menu (its speed buttons show their state on their sprite) and the way out of the end screen
+		MainGameMenuPanel menu = scene.Get<MainGameMenuPanel>();
+		menu.normalSpeedButton = MatchButton(scene, menu.gameObject, "normalSpeedButton", "1X", menu.gameObject, "SetNormalSpeed");
+		menu.fastSpeedButton = MatchButton(scene, menu.gameObject, "fastSpeedButton", "2.5X", menu.gameObject, "SetFastSpeed");
+		menu.superSpeedButton = MatchButton(scene, menu.gameObject, "superSpeedButton", "4X", menu.gameObject, "SetSuperSpeed");
+		foreach (UIButton speed in new[] { menu.normalSpeedButton, menu.fastSpeedButton, menu.superSpeedButton })
+			speed.gameObject.AddComponent<UISprite>();
+		MatchButton(scene, menu.gameObject, "quitButton", "QUIT", menu.gameObject, "QuitGame");
+		MatchButton(scene, menu.gameObject, "returnButton", "RETURN", menu.gameObject, "ReturnToGame");
+		MainGameGUIPanel gui = scene.Get<MainGameGUIPanel>();
+		gui.menuButton = MatchButton(scene, gui.gameObject, "menuButton", "MENU", gui.gameObject, "OpenGameMenu");
+		EndGamePanel end = scene.Get<EndGamePanel>();
+		end.continueBtn = MatchButton(scene, end.gameObject, "continueBtn", "CONTINUE", end.gameObject, "DoneViewingEndGame").gameObject;
+
+		gui.userInfoDisplay = MatchHud(scene, gui.gameObject, "userInfoDisplay");
+		gui.opponentInfoDisplay = MatchHud(scene, gui.gameObject, "opponentInfoDisplay");
+
+		// effects the panels copy: the attack icon is turned through its first child
+		GameObject attack = scene.Prefab("attackParticle");
+		scene.Child(attack, "icon");
+		scene.Get<MainGameCombatPanel>().attackParticle = attack;
+		scene.Get<ComboPowerActivationPanel>().fireBallObj = scene.Prefab("fireBall");
+	}
+
+	// A player's HUD: five combo point holders (each with its empty slot), HP bars with their fill, a shield that tweens.
+	static PlayerInformationDisplay MatchHud(SceneContent scene, GameObject parent, string name)
+	{
+		PlayerInformationDisplay display = scene.Child(parent, name).AddComponent<PlayerInformationDisplay>();
+		display.comboPointHolders = new GameObject[GameConstants.maxComboPoints];
+		for (int i = 0; i < display.comboPointHolders.Length; i++)
+		{
+			display.comboPointHolders[i] = scene.Child(display.gameObject, "comboPointHolder" + (i + 1));
+			scene.Child(display.comboPointHolders[i], "slot").AddComponent<UISprite>();
+		}
+		display.mainHPSlider = MatchSlider(scene, display.gameObject, "mainHPSlider");
+		display.secondaryHPSlider = MatchSlider(scene, display.gameObject, "secondaryHPSlider");
+		display.shieldObject = scene.Child(display.gameObject, "shieldObject");
+		display.shieldObject.AddComponent<TweenScale>();
+		display.shieldObject.AddComponent<TweenColor>();
+		return display;
+	}
+
+	static UISlider MatchSlider(SceneContent scene, GameObject parent, string name)
+	{
+		UISlider slider = scene.Child(parent, name).AddComponent<UISlider>();
+		GameObject fill = scene.Child(slider.gameObject, "foreground");
+		fill.AddComponent<UISprite>();
+		slider.foreground = fill.transform;
+		return slider;
+	}
+
+	static GameObject MatchHidden(SceneContent scene, GameObject parent, string name)
+	{
+		GameObject child = scene.Child(parent, name);
+		child.SetActive(false);
+		return child;
+	}
+
+	static UILabel MatchLabel(SceneContent scene, GameObject parent, string name, string text)
+	{
+		UILabel label = scene.Child(parent, name).AddComponent<UILabel>();
+		label.text = text;
+		return label;
+	}
+
+	// A button as NGUI makes it: its label, and a UIButtonMessage that sends the function to the target on a click.
+	static UIButton MatchButton(SceneContent scene, GameObject parent, string name, string text, GameObject target, string function)
+	{
+		UILabel label = MatchLabel(scene, parent, name, text);
+		UIButtonMessage message = label.gameObject.AddComponent<UIButtonMessage>();
+		message.target = target;
+		message.functionName = function;
+		return label.gameObject.AddComponent<UIButton>();
+	}
+
+	static Transform[] MatchChildren(SceneContent scene, GameObject parent, string name, int count)
+	{
+		Transform[] children = new Transform[count];
+		for (int i = 0; i < count; i++)
+			children[i] = scene.Child(parent, name + (i + 1)).transform;
+		return children;
+	}
+}
