@@ -27,11 +27,8 @@ public class GameController : MonoBehaviour
 
 	public void StartGame()
 	{
-		CurrentGameData data = CurrentGameData.Instance;
-		data.gameData.currentTurn = 0;
 		MainGamePanel.Instance.Show();
 		MainGamePanel.Instance.SetupMainGameUI();
-		data.opponentData.deck.ResetAndReshuffleCards();
 		SoundManager.GetInstance.PlayInGameMusic();
 		Time.timeScale = GameSpeedController.Instance.GetInGameSpeed();
 		NextTurn();

@@ -124,7 +124,7 @@ public static partial class Scenes
 		GameObject attack = scene.Prefab("attackParticle");
 		scene.Child(attack, "icon");
 		scene.Get<MainGameCombatPanel>().attackParticle = attack;
-		scene.Get<ComboPowerActivationPanel>().fireBallObj = scene.Prefab("fireBall");
+		powers.fireBallObj = scene.Prefab("fireBall");
 	}
 
 	// A player's HUD: five combo point holders (each with its empty slot), HP bars with their fill, a shield that tweens.
