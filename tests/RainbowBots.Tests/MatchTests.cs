@@ -1,0 +1,162 @@
+// Matches (issue 7) as a player plays them: into a match from the level select (or the practice match offer), turns
+// played by tapping cards and PLAY, to the end screen and out of it.
+using System;
+using UnityEngine;
+using Xunit;
+
+public class MatchTests : GameTest
+{
+	// The start, from the splash screen to the main game.
+	void Launch()
+	{
+		Load(Scenes.Splash);
+		RunUntil(() => MainMenuPanel.Instance != null);
+		Step();
+	}
+
+	// A player past the tutorial, on the first district's level select.
+	void OpenFirstDistrict()
+	{
+		KeychainPrefs.SetInt(DataKeys.TUTORIAL_FINISHED_KEY, 1);
+		Launch();
+		MapPanel.Instance.WorldButtonHit(0);
+		Step();
+	}
+
+	// A deck of three Build Bots and three Dance Bots, a combo the player knows: every hand holds it.
+	void UseComboDeck()
+	{
+		ComboManager.Instance.SetComboKnown(4, 6);
+		DeckEditor.LoadDeck(GameConstants.MainUserDeckName);
+		DeckEditor.EmptyDeck();
+		foreach (string card in new[] { "Build Bot", "Build Bot", "Build Bot", "Dance Bot", "Dance Bot", "Dance Bot" })
+			DeckEditor.AddCardToDeck(card);
+		DeckEditor.SaveDeckChanges();
+	}
+
+	void RunUntil(Func<bool> done)
+	{
+		for (float t = 0f; !done(); t += Frame)
+		{
+			Assert.True(t < 300f, "timed out");
+			Step();
+		}
+	}
+
+	bool HandReady()
+	{
+		return PlayerHandPanel.Instance.IsShowing() && PlayerHandPanel.Instance.readyToPlay;
+	}
+
+	// Cards to tap in the combo inspector: a partner it makes glow, the left-hand piece.
+	GameCard Glowing()
+	{
+		return Array.Find(ComboInspectionPanel.Instance.inspectedHandAnchor.GetComponentsInChildren<GameCard>(), c => c.glowParticle.activeSelf);
+	}
+
+	GameCard LeftPiece()
+	{
+		return ComboInspectionPanel.Instance.leftComboPieceAnchor.GetComponentInChildren<GameCard>();
+	}
+
+	// One turn as taps make it: KEEP if asked, the hand's first card, the given cards in the combo inspector, PLAY;
+	// back when the next hand is ready or the match is over.
+	void PlayTurn(params Func<GameCard>[] inspectorTaps)
+	{
+		RunUntil(HandReady);
+		int turn = CurrentGameData.Instance.gameData.currentTurn;
+		if (PlayerHandPanel.Instance.keepHandChoice.activeSelf)
+			PlayerHandPanel.Instance.keepHandChoice.transform.Find("keepButton").SendMessage("OnClick");
+		Array.Find(PlayerHandPanel.Instance.cards, c => c != null).SendMessage("CardHit");
+		foreach (Func<GameCard> card in inspectorTaps)
+			card().SendMessage("CardHit");
+		ComboInspectionPanel.Instance.playBtn.SendMessage("OnClick");
+		RunUntil(() => EndGamePanel.Instance.IsShowing() || (HandReady() && CurrentGameData.Instance.gameData.currentTurn > turn));
+	}
+
+	[Fact]
+	public void AdventureLevelIsPlayedToVictory()
+	{
+		OpenFirstDistrict();
+		OpponentDifficultyLevel opponent = LevelSelectPanel.Instance.levelContainers[0].levelMarkers[0].difficultyLevels[0];
+		opponent.startingHealth = 1;
+		int energy = SinglePlayerEnergyManager.Instance.GetCurrentEnergy();
+		int nuts = InventoryManager.Instance.GetCurrencyCount(CurrencyType.Nuts);
+
+		LevelSelectPanel.Instance.SendMessage("LevelButtonHit", 0);
+		while (!EndGamePanel.Instance.IsShowing())
+			PlayTurn();
+
+		Assert.Equal("VICTORY!", EndGamePanel.Instance.title.text);
+		Assert.Equal(energy - 1, SinglePlayerEnergyManager.Instance.GetCurrentEnergy());
+		Assert.Equal(nuts + opponent.coinReward, InventoryManager.Instance.GetCurrencyCount(CurrencyType.Nuts));
+		Assert.Equal(1, KeychainPrefs.GetInt(DataKeys.SINGLEPLAYER_STARS_APPEND_WORLD + 0 + DataKeys.LEVELINFIX + 0));
+		Assert.Equal(1, KeychainPrefs.GetInt(DataKeys.SINGLEPLAYER_MAXLEVEL_WORLD + 0));
+		Assert.Equal(1, KeychainPrefs.GetInt(DataKeys.USER_WINSSINGLEPLAYER_KEY));
+
+		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
+		EndGamePanel.Instance.continueBtn.SendMessage("OnClick");
+		Assert.True(LevelSelectPanel.Instance.IsShowing());
+		Assert.False(EndGamePanel.Instance.IsShowing());
+	}
+
+	[Fact]
+	public void ForfeitEndsTheMatchWithoutReward()
+	{
+		OpenFirstDistrict();
+		int nuts = InventoryManager.Instance.GetCurrencyCount(CurrencyType.Nuts);
+		LevelSelectPanel.Instance.SendMessage("LevelButtonHit", 0);
+		RunUntil(HandReady);
+
+		MainGameGUIPanel.Instance.menuButton.SendMessage("OnClick");
+		MainGameMenuPanel.Instance.transform.Find("quitButton").SendMessage("OnClick");
+		DialogueDisplayPanel.Instance.YesToMessage();
+
+		Assert.Equal("FORFEIT!", EndGamePanel.Instance.title.text);
+		Assert.False(PlayerHandPanel.Instance.IsShowing());
+		RunFor(10f);
+		Assert.Equal(nuts, InventoryManager.Instance.GetCurrencyCount(CurrencyType.Nuts));
+		Assert.Equal(0, KeychainPrefs.GetInt(DataKeys.SINGLEPLAYER_STARS_APPEND_WORLD + 0 + DataKeys.LEVELINFIX + 0));
+	}
+
+	[Fact]
+	public void ComboPlayedGainsAComboPoint()
+	{
+		OpenFirstDistrict();
+		UseComboDeck();
+		LevelSelectPanel.Instance.SendMessage("LevelButtonHit", 0);
+		PlayTurn(Glowing);
+
+		Assert.Equal(1, CurrentGameData.Instance.userData.currentComboPoints);
+	}
+
+	// The left-hand piece taken back, the right-hand one is played alone: the turn goes on.
+	[Fact]
+	public void RightHandCardPlayedAlone()
+	{
+		OpenFirstDistrict();
+		UseComboDeck();
+		LevelSelectPanel.Instance.SendMessage("LevelButtonHit", 0);
+		PlayTurn(Glowing, LeftPiece);
+
+		Assert.Equal(2, CurrentGameData.Instance.gameData.currentTurn);
+		Assert.Equal(0, CurrentGameData.Instance.userData.currentComboPoints);
+	}
+
+	[Fact]
+	public void PracticeMatchEndsTheTutorial()
+	{
+		Launch();
+		WorldSelectPanel.Instance.SendMessage("ZoomInToPlanet");
+		DialogueDisplayPanel.Instance.YesToMessage();
+		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());
+		MainGameGUIPanel.Instance.DebugVictory();
+		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
+		EndGamePanel.Instance.continueBtn.SendMessage("OnClick");
+
+		Assert.Equal(1, KeychainPrefs.GetInt(DataKeys.TUTORIAL_MATCH_FINISHED));
+		Assert.Equal("PRACTICE COMPLETED", DialogueDisplayPanel.Instance.msgTitle.text);
+		Assert.True(MainMenuPanel.Instance.IsShowing());
+		Assert.False(TutorialPanel.Instance.isTutorialMatch);
+	}
+}
