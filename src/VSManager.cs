@@ -4,6 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The game's side of the VS server: logs in and out through VSUserManager and asks for arena opponents,
 /// reporting to the callbacks the screens set. Errors are passed on as (code, message); code 0 is no connection.
+/// Lives across scenes, as the services it adds to its object do.
 /// </summary>
 public class VSManager : MonoBehaviour
 {
@@ -28,14 +29,6 @@ public class VSManager : MonoBehaviour
 		}
 		Instance = this;
 		DontDestroyOnLoad(gameObject);
-		VSUserManager.OnCurrentUserUpdated += CurrentUserUpdated;
-		VSUserManager.OnLoginFailure += LoginFailure;
-	}
-
-	private void OnDestroy()
-	{
-		VSUserManager.OnCurrentUserUpdated -= CurrentUserUpdated;
-		VSUserManager.OnLoginFailure -= LoginFailure;
 	}
 
 	public void SetCurrentUserUpdatedCB(Action<bool, string, bool> cb)
@@ -90,9 +83,9 @@ public class VSManager : MonoBehaviour
 		service.UpdateArenaData(info);
 	}
 
-	// A failed login while logged out changes nothing (its error goes to the login error callback), so a
-	// screen that logs in again when told "logged out" does not loop.
-	private void CurrentUserUpdated(bool loggedIn, VSUser user, bool isRefresh)
+	// From VSUserManager after every login and logout. A failed login while logged out changes nothing (its
+	// error goes to the login error callback), so a screen that logs in again when told "logged out" does not loop.
+	public void CurrentUserUpdated(bool loggedIn, VSUser user, bool isRefresh)
 	{
 		if (loggedIn || wasLoggedIn)
 		{
@@ -101,7 +94,7 @@ public class VSManager : MonoBehaviour
 		wasLoggedIn = loggedIn;
 	}
 
-	private void LoginFailure(VSError error)
+	public void LoginFailed(VSError error)
 	{
 		loginErrorCB(error.ErrorCode, error.Message);
 	}

@@ -1,22 +1,20 @@
-using System;
 using UnityEngine;
 
 /// <summary>
 /// Holds the user logged in to the VS server and its session secret. Logs in with the given details and
 /// credentials, or as the guest whose uuid and hashed password are kept in KeychainPrefs (a new guest user is
-/// created on the server when none is kept). Every login ends by raising OnCurrentUserUpdated.
+/// created on the server when none is kept). Every login and logout ends by raising OnCurrentUserUpdated and
+/// telling VSManager. Lives across scenes, as the services it adds to its object do.
 /// </summary>
 public class VSUserManager : MonoBehaviour
 {
-	public const string GUEST_UUID_KEY = "VSService_Guest_UUID";
-	public const string GUEST_PASSWORD_KEY = "VSService_Guest_HashedPassword";
+	private const string GUEST_UUID_KEY = "VSService_Guest_UUID";
+	private const string GUEST_PASSWORD_KEY = "VSService_Guest_HashedPassword";
 
 	public static VSUserManager Instance;
 
 	public delegate void CurrentUserUpdated(bool loggedIn, VSUser user, bool isRefresh);
 	public static CurrentUserUpdated OnCurrentUserUpdated = delegate(bool loggedIn, VSUser user, bool isRefresh) {};
-
-	public static Action<VSError> OnLoginFailure = delegate(VSError error) {};
 
 	private VSUserDetails loginDetails;
 	private VSCredentials loginCredentials;
@@ -95,7 +93,7 @@ public class VSUserManager : MonoBehaviour
 
 	private void LoginFailed(VSError error, bool isRefresh)
 	{
-		OnLoginFailure(error);
+		VSManager.Instance.LoginFailed(error);
 		SetUser(null, null, isRefresh);
 	}
 
@@ -104,5 +102,6 @@ public class VSUserManager : MonoBehaviour
 		CurrentUser = user;
 		CurrentUserSecret = secret;
 		OnCurrentUserUpdated(user != null, user, isRefresh);
+		VSManager.Instance.CurrentUserUpdated(user != null, user, isRefresh);
 	}
 }
