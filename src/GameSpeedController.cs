@@ -1,26 +1,17 @@
 using UnityEngine;
 
-// The match speed the player picked (MainGameMenuPanel). Time.timeScale takes it only while a match is on
-// screen (MainGameGUIPanel showing), so menus keep normal speed, and goes back to 1 when the match ends.
+// The match speed the player picked (MainGameMenuPanel). Time.timeScale takes it only while a match is on screen
+// (MainGameGUIPanel showing), so menus keep normal speed; GameController applies it when a match starts and
+// puts 1 back when it ends.
 public class GameSpeedController : MonoBehaviour
 {
 	public static GameSpeedController Instance;
 
 	private float inGameSpeed = GameConstants.baseSpeedTimeScale;
-	private bool inMatch;
 
 	private void Awake()
 	{
 		Instance = this;
-	}
-
-	private void Update()
-	{
-		if (InMatch() != inMatch)
-		{
-			inMatch = !inMatch;
-			Time.timeScale = inMatch ? inGameSpeed : GameConstants.baseSpeedTimeScale;
-		}
 	}
 
 	public float GetInGameSpeed()
@@ -32,14 +23,9 @@ public class GameSpeedController : MonoBehaviour
 	public void UpdateInGameSpeed(float speed, bool flag)
 	{
 		inGameSpeed = speed;
-		if (InMatch())
+		if (MainGameGUIPanel.Instance != null && MainGameGUIPanel.Instance.IsShowing())
 		{
 			Time.timeScale = speed;
 		}
-	}
-
-	private bool InMatch()
-	{
-		return MainGameGUIPanel.Instance != null && MainGameGUIPanel.Instance.IsShowing();
 	}
 }

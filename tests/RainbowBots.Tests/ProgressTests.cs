@@ -1,0 +1,130 @@
+// Issue 5: balances, energy, levels and the back key, through the panels that show and use them.
+using UnityEngine;
+using Xunit;
+
+public class ProgressTests : GameTest
+{
+	static DialogueDisplayPanel Dialogue => DialogueDisplayPanel.Instance;
+	static int Bolts => InventoryManager.Instance.GetCurrencyCount(CurrencyType.Bolts);
+	static int Energy => SinglePlayerEnergyManager.Instance.GetCurrentEnergy();
+
+	// The start as the Player makes it: Splash, which goes on to MainGame.
+	void StartGame()
+	{
+		Load(Scenes.Splash);
+		RunFor(6f);
+		Assert.NotNull(Dialogue);
+	}
+
+	// Spends energy as LevelSelectPanel does when a level starts on full energy.
+	static void SpendEnergy(int amount)
+	{
+		SinglePlayerEnergyManager.Instance.SetLastFillTimeToNow();
+		SinglePlayerEnergyManager.Instance.ConsumeEnergy(amount);
+	}
+
+	// The energy dialog from the level map, its refill button, then yes.
+	void BuyRefill(int bolts)
+	{
+		InventoryManager.Instance.AwardCurrency(CurrencyType.Bolts, CurrencyAwardType.Purchased, bolts);
+		SpendEnergy(6);
+		LevelSelectPanel.Instance.ShowEnergyExplanation();
+		Dialogue.SendMessage("BuyBolts");
+		Step();
+		Dialogue.SendMessage("YesToMessage");
+		Step();
+	}
+
+	[Fact]
+	public void EnergyRefillIsBoughtWithBolts()
+	{
+		StartGame();
+		BuyRefill(10);
+		Assert.Equal("PURCHASE COMPLETED!", Dialogue.msgTitle.text);
+		Assert.Equal(10 - GameConstants.energyRefillCost, Bolts);
+		Assert.Equal(GameConstants.energyStartingValue, Energy);
+	}
+
+	[Fact]
+	public void EnergyRefillIsRefusedWithTooFewBolts()
+	{
+		StartGame();
+		BuyRefill(GameConstants.energyRefillCost - 1);
+		Assert.Equal("NOT ENOUGH BOLTS", Dialogue.msgTitle.text);
+		Assert.Equal(GameConstants.energyRefillCost - 1, Bolts);
+		Assert.Equal(GameConstants.energyStartingValue - 6, Energy);
+	}
+
+	[Fact]
+	public void SpentEnergyComesBackOneUnitPerInterval()
+	{
+		StartGame();
+		WorldSelectPanel worlds = WorldSelectPanel.Instance;
+		SpendEnergy(3);
+		worlds.Show();
+		Step();
+		Assert.Equal("7", worlds.energyLabel.text);
+		Step(GameConstants.energyRefillRate - 10f);
+		Assert.Equal("7", worlds.energyLabel.text);
+		Step(20f);
+		Assert.Equal("8", worlds.energyLabel.text);
+		Step(5 * GameConstants.energyRefillRate);
+		Assert.Equal("10", worlds.energyLabel.text);
+	}
+
+	[Fact]
+	public void LevelUpGrantsItsRewardOnce()
+	{
+		StartGame();
+		PlayerLevelManager levels = PlayerLevelManager.Instance;
+		int reward = levels.GetLevelupRewardData(1).rewardAmount;
+		levels.GainExperience(12);
+		Assert.Equal(2, levels.GetCurrentLevel());
+		Assert.Equal(2, levels.GetCurrentXP());
+		Assert.Equal(reward, Bolts);
+		levels.GainExperience(5);
+		Assert.Equal(2, levels.GetCurrentLevel());
+		Assert.Equal(reward, Bolts);
+	}
+
+	[Fact]
+	public void EnergyRewardRaisesTheMaximum()
+	{
+		StartGame();
+		PlayerLevelManager.Instance.GainExperience(10 + 20 + 30);
+		Assert.Equal(4, PlayerLevelManager.Instance.GetCurrentLevel());
+		Dialogue.ShowEnergyMessage(false);
+		Assert.Equal("BUY FULL ENERGY (11) RECHARGE FOR 8 BOLTS?", Dialogue.energyCostLabel.text);
+	}
+
+	[Fact]
+	public void ProfileShowsBalancesLevelAndXP()
+	{
+		StartGame();
+		InventoryManager.Instance.AwardCurrency(CurrencyType.Bolts, CurrencyAwardType.Purchased, 7);
+		PlayerLevelManager.Instance.GainExperience(15);
+		ProfileEditPanel profile = ProfileEditPanel.Instance;
+		profile.Show();
+		Step();
+		Assert.Equal("LEVEL 2", profile.level.text);
+		Assert.Equal("5/20", profile.exp.text);
+		Assert.Equal("100", profile.nuts.text);
+		Assert.Equal("12", profile.bolts.text);
+	}
+
+	[Fact]
+	public void BackKeyClosesThePopupFirstThenTheScreen()
+	{
+		StartGame();
+		ProfileEditPanel.Instance.Show();
+		Dialogue.ShowMessage("HELLO", "THERE");
+		Engine.PressKey(KeyCode.Escape);
+		Step();
+		Assert.False(Dialogue.IsShowingMessage());
+		Assert.True(ProfileEditPanel.Instance.IsShowing());
+		Engine.PressKey(KeyCode.Escape);
+		Step();
+		Assert.False(ProfileEditPanel.Instance.IsShowing());
+		Assert.True(MainMenuPanel.Instance.IsShowing());
+	}
+}
