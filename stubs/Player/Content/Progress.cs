@@ -1,6 +1,5 @@
 // Scene content for progress and economy (stands in for what the MainGame scene file holds for them): the store
-// button prefab (a SimpleStoreItemButton, with its labels and frame), the two power icons of the profile, and the
-// dialog parts every DialogueDisplayPanel message closes (the combo reveal dialogs, each a ComboRevealDialog).
+// button prefab (a SimpleStoreItemButton, with its labels and frame) and the two power icons of the profile.
 using UnityEngine;
 
 public static partial class Scenes
@@ -17,9 +16,5 @@ public static partial class Scenes
 		profile.powerIcon = new UISprite[2];
 		for (int i = 0; i < profile.powerIcon.Length; i++)
 			profile.powerIcon[i] = scene.Child(profile.gameObject, "powerIcon" + i).AddComponent<UISprite>();
-
-		DialogueDisplayPanel dialogue = scene.Get<DialogueDisplayPanel>();
-		dialogue.comboRevealMessage = scene.Child(dialogue.gameObject, "comboRevealMessage").AddComponent<ComboRevealDialog>().transform;
-		dialogue.comboCompletePurchaseMessage = scene.Child(dialogue.gameObject, "comboCompletePurchaseMessage").AddComponent<ComboRevealDialog>().transform;
 	}
 }
