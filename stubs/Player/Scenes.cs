@@ -156,6 +156,12 @@ public sealed class SceneContent
 		return child;
 	}
 
+	// Fields of a component that the scene leaves None (see Engine.LeaveEmpty).
+	public void None(Component component, params string[] fields)
+	{
+		Engine.LeaveEmpty(component, fields);
+	}
+
 	// A prefab asset (see Engine.CreatePrefab).
 	public GameObject Prefab(string name)
 	{

@@ -27,6 +27,7 @@ namespace UnityEngine
 
 		// Exceptions thrown by the game's callbacks (logged, as Unity does, and kept here since the last Reset).
 		public static readonly List<Exception> Exceptions = new List<Exception>();
+		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>> leftEmpty = new System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>>();
 
 		// True once Application.Quit was called.
 		public static bool Quitting { get; private set; }
@@ -49,6 +50,19 @@ namespace UnityEngine
 			go.isPrefab = true;
 			prefabs.Add(go);
 			return go;
+		}
+
+		// The scene leaves these serialized fields of target empty (None in the inspector): the wiring passes them by.
+		public static void LeaveEmpty(object target, params string[] fields)
+		{
+			if (!leftEmpty.TryGetValue(target, out HashSet<string> names))
+				leftEmpty.Add(target, names = new HashSet<string>());
+			names.UnionWith(fields);
+		}
+
+		internal static bool IsLeftEmpty(object target, string field)
+		{
+			return leftEmpty.TryGetValue(target, out HashSet<string> names) && names.Contains(field);
 		}
 
 		// One frame of the given length (seconds of real time; game time advances by seconds * timeScale).

@@ -5,6 +5,7 @@
 //   named after the field carrying that component (itself wired, to a capped depth); GameObject/Transform -> a new
 //   child named after the field; Texture/Texture2D/Material/AudioClip -> a blank placeholder named after the field;
 //   string -> ""; arrays and List<T> -> empty; a [Serializable] plain class -> a new instance, its fields wired alike.
+// Fields the scene leaves None (Engine.LeaveEmpty) stay null.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -55,7 +56,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!IsSerialized(f) || f.GetValue(target) != null)
+					if (!IsSerialized(f) || f.GetValue(target) != null || Engine.IsLeftEmpty(target, f.Name))
 						continue;
 					object value = Make(f.FieldType, f.Name, owner, depth);
 					if (value != null)

@@ -35,12 +35,12 @@ public static partial class Scenes
 		ArchivePanel archive = scene.Get<ArchivePanel>();
 		archive.deckAddControl = CardList(scene, archive, "deckAddControl", CardItem(scene, "ArchiveCardItem", c => c.inArchive = true), out archive.deckUIGrid);
 		ScreenEdges(scene, archive, out archive.screenLeft, out archive.screenRight);
-		archive.targetTrans = None<Transform>();
+		scene.None(archive, "targetTrans");
 
 		ResearchSelectPanel research = scene.Get<ResearchSelectPanel>();
 		research.cardViewAddControl = CardList(scene, research, "cardViewAddControl", CardItem(scene, "ResearchCardItem", c => c.inResearch = true), out research.cardViewGrid);
 		ScreenEdges(scene, research, out research.cardLeftMax, out research.cardRightMax);
-		research.leftCard = research.rightCard = research.primaryGameCard = None<GameCard>();
+		scene.None(research, "leftCard", "rightCard", "primaryGameCard");
 
 		UpgradePanel upgrade = scene.Get<UpgradePanel>();
 		upgrade.deckAddControl = CardList(scene, upgrade, "deckAddControl", CardItem(scene, "UpgradeCardItem", c => c.inUpgrade = true), out upgrade.deckUIGrid);
@@ -140,7 +140,7 @@ public static partial class Scenes
 		GameObject item = scene.Prefab(name);
 		item.AddComponent<UIButtonMessage>().functionName = "CardHit";
 		CardDeckEditContainer container = item.AddComponent<CardDeckEditContainer>();
-		container.gameCard = None<GameCard>();
+		scene.None(container, "gameCard");
 		flag(container);
 		item.AddComponent<UIDragPanelContents>();
 		item.AddComponent<CardEdgeColliderControl>();
@@ -196,17 +196,6 @@ public static partial class Scenes
 		UILabel label = scene.Child(parent, name).AddComponent<UILabel>();
 		label.text = text;
 		return label;
-	}
-
-	// A reference the scene file leaves empty (None in the inspector): a component whose object is gone, which Unity's
-	// == takes for null, so the inspector wiring (it fills the fields that hold no object) passes it by.
-	static T None<T>() where T : Component
-	{
-		GameObject gone = new GameObject("None");
-		gone.SetActive(false);
-		T component = typeof(T) == typeof(Transform) ? gone.transform as T : gone.AddComponent<T>();
-		UnityEngine.Object.Destroy(gone);
-		return component;
 	}
 
 	static GameObject Hidden(GameObject go)
