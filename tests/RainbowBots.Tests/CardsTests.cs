@@ -7,13 +7,12 @@ using Xunit;
 public class CardsTests : GameTest
 {
 	// The game from its start (splash screen, then MainGame), for a player past the tutorial.
-	void StartGame()
+	new void StartGame()
 	{
 		KeychainPrefs.SetInt(DataKeys.TUTORIAL_FINISHED_KEY, 1);
 		KeychainPrefs.SetString(DataKeys.TUTORIAL_CARD, "Hipster");
 		KeychainPrefs.SetInt(DataKeys.TUTORIAL_RESEARCHING, 1);
-		Load(Scenes.Splash);
-		RunFor(7f);
+		base.StartGame();
 		Engine.Exceptions.Clear();
 	}
 

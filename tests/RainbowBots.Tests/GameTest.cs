@@ -37,6 +37,24 @@ public abstract class GameTest : IDisposable
 		Engine.Step(seconds);
 	}
 
+	// The start as the Player makes it: the splash screen, which goes on to MainGame.
+	protected void StartGame()
+	{
+		Load(Scenes.Splash);
+		RunUntil(() => MainMenuPanel.Instance != null);
+		Step();
+	}
+
+	// Frames of 1/30 s until done (at most timeout seconds of them).
+	protected void RunUntil(Func<bool> done, float timeout = 300f)
+	{
+		for (float t = 0f; !done(); t += Frame)
+		{
+			Assert.True(t < timeout, "timed out");
+			Step();
+		}
+	}
+
 	// Frames of 1/30 s until that much time has passed.
 	protected void RunFor(float seconds)
 	{

@@ -6,19 +6,11 @@ using Xunit;
 
 public class MatchTests : GameTest
 {
-	// The start, from the splash screen to the main game.
-	void Launch()
-	{
-		Load(Scenes.Splash);
-		RunUntil(() => MainMenuPanel.Instance != null);
-		Step();
-	}
-
 	// A player past the tutorial, on the first district's level select.
 	void OpenFirstDistrict()
 	{
 		KeychainPrefs.SetInt(DataKeys.TUTORIAL_FINISHED_KEY, 1);
-		Launch();
+		StartGame();
 		MapPanel.Instance.WorldButtonHit(0);
 		Step();
 	}
@@ -32,15 +24,6 @@ public class MatchTests : GameTest
 		foreach (string card in new[] { "Build Bot", "Build Bot", "Build Bot", "Dance Bot", "Dance Bot", "Dance Bot" })
 			DeckEditor.AddCardToDeck(card);
 		DeckEditor.SaveDeckChanges();
-	}
-
-	void RunUntil(Func<bool> done)
-	{
-		for (float t = 0f; !done(); t += Frame)
-		{
-			Assert.True(t < 300f, "timed out");
-			Step();
-		}
 	}
 
 	bool HandReady()
@@ -146,7 +129,7 @@ public class MatchTests : GameTest
 	[Fact]
 	public void PracticeMatchEndsTheTutorial()
 	{
-		Launch();
+		StartGame();
 		WorldSelectPanel.Instance.SendMessage("ZoomInToPlanet");
 		DialogueDisplayPanel.Instance.YesToMessage();
 		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());

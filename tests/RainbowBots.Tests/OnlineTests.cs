@@ -21,13 +21,6 @@ public class OnlineTests : GameTest, IDisposable
 		server.Dispose();
 	}
 
-	// The start: the splash screen, then MainGame.
-	void StartGame()
-	{
-		Load(Scenes.Splash);
-		RunFor(6f);
-	}
-
 	// Frames until the server has answered (the requests run on other threads).
 	void Until(Func<bool> done)
 	{

@@ -8,14 +8,6 @@ public class ProgressTests : GameTest
 	static int Bolts => InventoryManager.Instance.GetCurrencyCount(CurrencyType.Bolts);
 	static int Energy => SinglePlayerEnergyManager.Instance.GetCurrentEnergy();
 
-	// The start as the Player makes it: Splash, which goes on to MainGame.
-	void StartGame()
-	{
-		Load(Scenes.Splash);
-		RunFor(6f);
-		Assert.NotNull(Dialogue);
-	}
-
 	// Spends energy as LevelSelectPanel does when a level starts on full energy.
 	static void SpendEnergy(int amount)
 	{
