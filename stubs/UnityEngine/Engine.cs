@@ -28,6 +28,7 @@ namespace UnityEngine
 		// Exceptions thrown by the game's callbacks (logged, as Unity does, and kept here since the last Reset).
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>> leftEmpty = new System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>>();
+		static readonly List<Action> afterWiring = new List<Action>();
 
 		// True once Application.Quit was called.
 		public static bool Quitting { get; private set; }
@@ -58,6 +59,13 @@ namespace UnityEngine
 			if (!leftEmpty.TryGetValue(target, out HashSet<string> names))
 				leftEmpty.Add(target, names = new HashSet<string>());
 			names.UnionWith(fields);
+		}
+
+		// For a scene builder: runs the action once the scene being built is wired, before its Awake calls (values a
+		// saved scene holds for what the wiring makes, e.g. the children it keeps inactive).
+		public static void AfterWiring(Action action)
+		{
+			afterWiring.Add(action);
 		}
 
 		internal static bool IsLeftEmpty(object target, string field)
@@ -145,6 +153,7 @@ namespace UnityEngine
 			prefabs.Clear();
 			behaviours.Clear();
 			destroyQueue.Clear();
+			afterWiring.Clear();
 			keysDown.Clear();
 			lock (keysPressed)
 				keysPressed.Clear();
@@ -385,7 +394,8 @@ namespace UnityEngine
 		}
 
 		// Runs a scene builder: no life cycle while it runs; then the inspector wiring fills the new objects' null
-		// serialized fields, then Awake/OnEnable run for the new active root objects.
+		// serialized fields and the builder's AfterWiring actions run, then Awake/OnEnable run for the new active root
+		// objects.
 		internal static void Build(Action builder)
 		{
 			int firstId = Object.LastId;
@@ -403,6 +413,9 @@ namespace UnityEngine
 			{
 				newRoots = roots.Where(r => r.id > firstId && !r.destroyed).OrderBy(r => r.id).ToList();
 				Inspector.Wire(newRoots.Concat(prefabs.Where(p => p.id > firstId && !p.destroyed)).ToList());
+				foreach (Action action in afterWiring.ToArray())
+					action();
+				afterWiring.Clear();
 				building--;
 			}
 			foreach (GameObject root in newRoots)
