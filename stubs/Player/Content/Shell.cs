@@ -2,7 +2,10 @@
 //   - which panels show at load: a saved MainGame has every panel's children inactive but those of the screen the
 //     game opens on, the main menu with its planet (WorldSelectPanel) and profile header (ProfileHUDPanel); the
 //     tutorial shows itself (TutorialPanel.Start), the rest when opened (BasePanel.Show activates the children);
-//   - DialogueDisplayPanel's dialogs under one holder, each hidden until asked for, with their labels and buttons.
+//   - DialogueDisplayPanel's dialogs under one holder, each hidden until asked for, with their labels and buttons;
+//   - the splash screens: SplashScreenControl's splash picture under a black cover that fades (Splash), and the
+//     InGameSplashScreenFadeout that takes the picture away over MainGame once it is loaded;
+//   - SoundManager's volumes (music at 0.3, the rest full) and ring sources, in Splash, where it lives across scenes.
 using UnityEngine;
 
 public static partial class Scenes
@@ -11,8 +14,26 @@ public static partial class Scenes
 
 	static partial void Shell(SceneContent scene)
 	{
+		if (scene.Name == Splash)
+		{
+			SplashScreenControl splash = scene.Get<SplashScreenControl>();
+			ShellSplash(scene, splash.gameObject, out splash.splashTex, out splash.fadeTex);
+			splash.rainbowBotsSplash = (Texture2D)splash.splashTex.mainTexture;
+			splash.blackTexture = (Texture2D)splash.fadeTex.mainTexture;
+			SoundManager sound = scene.Get<SoundManager>();
+			sound.voVolume = sound.environmentVolume = sound.gameVolume = sound.guiVolume = sound.volumeScalingFactor = 1f;
+			sound.musicSoundVolume = 0.3f;
+			scene.None(sound, "currentMusicSource");
+			sound.ringAudioSources = new AudioSource[3];
+			for (int i = 0; i < sound.ringAudioSources.Length; i++)
+				sound.ringAudioSources[i] = scene.Child(sound.gameObject, "ringAudioSource" + i).AddComponent<AudioSource>();
+			return;
+		}
 		if (scene.Name != MainGame)
 			return;
+		InGameSplashScreenFadeout fadeout = (InGameSplashScreenFadeout)scene.Add(typeof(InGameSplashScreenFadeout));
+		ShellSplash(scene, fadeout.gameObject, out fadeout.splashTex, out fadeout.fadeTex);
+		fadeout.blackTexture = (Texture2D)fadeout.fadeTex.mainTexture;
 		ShellDialogs(scene, scene.Get<DialogueDisplayPanel>());
 		Engine.AfterWiring(ShellHideAtLoad);
 	}
@@ -27,6 +48,20 @@ public static partial class Scenes
 			for (int i = 0; i < root.transform.childCount; i++)
 				root.transform.GetChild(i).gameObject.SetActive(false);
 		}
+	}
+
+	// The splash picture, and over it a black cover.
+	static void ShellSplash(SceneContent scene, GameObject parent, out UITexture splashTex, out UITexture fadeTex)
+	{
+		splashTex = scene.Child(parent, "splashTex").AddComponent<UITexture>();
+		splashTex.mainTexture = new Texture2D(4, 4) { name = "RainbowBotsSplash" };
+		fadeTex = scene.Child(parent, "fadeTex").AddComponent<UITexture>();
+		Texture2D black = new Texture2D(4, 4) { name = "Black" };
+		Color[] pixels = black.GetPixels();
+		for (int i = 0; i < pixels.Length; i++)
+			pixels[i] = Color.black;
+		black.SetPixels(pixels);
+		fadeTex.mainTexture = black;
 	}
 
 	// The panel's Show activates the holder; the dialog asked for is shown by the panel, the rest stay hidden.
