@@ -73,6 +73,8 @@ public class MainMenuPanel : BasePanel
         RemoveAppBadge();
 
         CheckTutorial();
+
+        Show();
     }
 
     void ResetKeychain()

@@ -1,5 +1,6 @@
 // The start's `screen` command (stands in for looking at the device): prints, one a line, every active UILabel as
-// "PATH: TEXT", then every active UISprite as "[sprite] PATH: SPRITENAME" and UITexture as "[texture] PATH: TEXTURE".
+// "PATH: TEXT", then every active UISprite as "[sprite] PATH: SPRITENAME" and UITexture as "[texture] PATH: TEXTURE";
+// an object scaled to nothing (a popup before its tween) shows nothing.
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -18,7 +19,7 @@ public static class ScreenText
 
 	static void Visit(Transform t, string path, TextWriter output, List<string> pictures)
 	{
-		if (!t.gameObject.activeSelf)
+		if (!t.gameObject.activeSelf || t.localScale == Vector3.zero)
 			return;
 		UILabel label = t.GetComponent<UILabel>();
 		if (label != null && label.enabled)

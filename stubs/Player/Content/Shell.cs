@@ -1,16 +1,35 @@
-// Stand-in for what the scene files hold for the game's shell (the start, the main menu and the tutorial):
+// Stand-in for what the scene files hold for the game's shell (the start, the main menu, the map and the tutorial):
 //   - which panels show at load: a saved MainGame has every panel's children inactive but those of the screen the
 //     game opens on, the main menu with its planet (WorldSelectPanel) and profile header (ProfileHUDPanel); the
 //     tutorial shows itself (TutorialPanel.Start), the rest when opened (BasePanel.Show activates the children);
 //   - DialogueDisplayPanel's dialogs under one holder, each hidden until asked for, with their labels and buttons;
 //   - the splash screens: SplashScreenControl's splash picture under a black cover that fades (Splash), and the
 //     InGameSplashScreenFadeout that takes the picture away over MainGame once it is loaded;
-//   - SoundManager's volumes (music at 0.3, the rest full) and ring sources, in Splash, where it lives across scenes.
+//   - SoundManager's volumes (music at 0.3, the rest full) and ring sources, in Splash, where it lives across scenes;
+//   - the main menu's buttons (and its debug ones: clear data, test game), the planet's PLAY and energy buttons,
+//     the map's district markers (name button, lock/new/progress states), BACK and debug UNLOCK ALL, the level screen's BACK and
+//     arrows, the load, fade, message and waiting screens, the highlight effect the tutorial copies;
+//   - the tutorial: its message box (text, OK, the name field whose submit goes to OnNameSubmit), the invalid-name
+//     popup (a tween from scale 0 that, once grown, calls DisablePopup: gone 2 s later), the arrow, and its TutorialButtons: key k points at the button the tutorial
+//     pulls in front of its messages (found, once the whole scene is wired, by the handler its click sends, or a
+//     field of its panel; else a placeholder of that name).
+using System;
 using UnityEngine;
 
 public static partial class Scenes
 {
 	static readonly string[] ShellShownAtLoad = { "MainMenuPanel", "WorldSelectPanel", "ProfileHUDPanel" };
+
+	// The button each tutorial arrow (TutorialMessage.buttonKey) points at: panel and the handler its click sends.
+	static readonly string[,] ShellTutorialTargets =
+	{
+		{ "WorldSelectPanel", "ZoomInToPlanet" }, { "StorePanel", "CardsHit" }, { "StorePanel", "storeItemAnchors" },
+		{ "", "" }, { "", "" }, { "CardEnchantPanel", "SellCard" }, { "CardEnchantPanel", "BuyCard" },
+		{ "GaragePanel", "ShowResearch" }, { "ComboResearchPanel", "comboBtns" }, { "ResearchSelectPanel", "startResearchBtn" },
+		{ "", "" }, { "InGameDeckEditorPanel", "SwitchViewCollection" }, { "WorldSelectPanel", "ZoomInToPlanet" },
+		{ "MapPanel", "worlds" }, { "ArenaModePanel", "FindOpponents" }, { "ArenaModePanel", "opponentDisplays" },
+		{ "LevelSelectPanel", "levelInspector" }
+	};
 
 	static partial void Shell(SceneContent scene)
 	{
@@ -34,8 +53,26 @@ public static partial class Scenes
 		InGameSplashScreenFadeout fadeout = (InGameSplashScreenFadeout)scene.Add(typeof(InGameSplashScreenFadeout));
 		ShellSplash(scene, fadeout.gameObject, out fadeout.splashTex, out fadeout.fadeTex);
 		fadeout.blackTexture = (Texture2D)fadeout.fadeTex.mainTexture;
+
 		ShellDialogs(scene, scene.Get<DialogueDisplayPanel>());
-		Engine.AfterWiring(ShellHideAtLoad);
+		ShellMainMenu(scene, scene.Get<MainMenuPanel>());
+		ShellMap(scene);
+		ShellTutorial(scene, scene.Get<TutorialPanel>());
+
+		MatchLabel(scene, scene.Get<LoadScreenPanel>().gameObject, "loadingLabel", "LOADING...");
+		MatchLabel(scene, scene.Get<WaitingPanel>().gameObject, "waitingLabel", "PLEASE WAIT...");
+		MatchLabel(scene, scene.Get<MessagePanel>().gameObject, "messageLabel", "");
+		FadePanel fade = scene.Get<FadePanel>();
+		fade.fadeTexture = scene.Child(fade.gameObject, "fadeTexture").AddComponent<UITexture>();
+		fade.fadeTexture.mainTexture = ShellBlack();
+		GameObject highlight = scene.Prefab("cardHighlightEffect");
+		scene.Get<HighlightController>().cardHighlightEffect = highlight.AddComponent<ParticleSystem>();
+
+		Engine.AfterWiring(() =>
+		{
+			ShellTutorialButtons(scene.Get<TutorialPanel>());
+			ShellHideAtLoad();
+		});
 	}
 
 	// The children of every panel but those shown at load, as the wiring left them, inactive.
@@ -43,7 +80,7 @@ public static partial class Scenes
 	{
 		foreach (GameObject root in Engine.RootObjects)
 		{
-			if (root.GetComponent<BasePanel>() == null || System.Array.IndexOf(ShellShownAtLoad, root.name) >= 0)
+			if (root.GetComponent<BasePanel>() == null || Array.IndexOf(ShellShownAtLoad, root.name) >= 0)
 				continue;
 			for (int i = 0; i < root.transform.childCount; i++)
 				root.transform.GetChild(i).gameObject.SetActive(false);
@@ -56,12 +93,146 @@ public static partial class Scenes
 		splashTex = scene.Child(parent, "splashTex").AddComponent<UITexture>();
 		splashTex.mainTexture = new Texture2D(4, 4) { name = "RainbowBotsSplash" };
 		fadeTex = scene.Child(parent, "fadeTex").AddComponent<UITexture>();
+		fadeTex.mainTexture = ShellBlack();
+	}
+
+	static Texture2D ShellBlack()
+	{
 		Texture2D black = new Texture2D(4, 4) { name = "Black" };
 		Color[] pixels = black.GetPixels();
 		for (int i = 0; i < pixels.Length; i++)
 			pixels[i] = Color.black;
 		black.SetPixels(pixels);
-		fadeTex.mainTexture = black;
+		return black;
+	}
+
+	// The dashboard: a button a screen, the Funderdome's (locked until level 5), ads and the debug buttons.
+	static void ShellMainMenu(SceneContent scene, MainMenuPanel menu)
+	{
+		GameObject m = menu.gameObject;
+		GameObject store = MatchButton(scene, m, "storeButton", "STORE", m, "ShowStore").gameObject;
+		menu.storeBadge = Sprite(scene, store, "storeBadge", "Badge_new").gameObject;
+		GameObject deck = MatchButton(scene, m, "deckButton", "DECK", m, "ShowDeckEditor").gameObject;
+		menu.deckEditorBadge = Label(scene, deck, "deckEditorBadge", "").gameObject.AddComponent<DeckEditorBadge>();
+		menu.deckEditorBadge.label = menu.deckEditorBadge.GetComponent<UILabel>();
+		MatchButton(scene, m, "workshopButton", "WORKSHOP", m, "ShowUpgrade");
+		GameObject research = MatchButton(scene, m, "researchButton", "RESEARCH", m, "ShowComboResearch").gameObject;
+		menu.badge = Label(scene, research, "badge", "").gameObject.AddComponent<ResearchBadge>();
+		menu.badge.label = menu.badge.GetComponent<UILabel>();
+		MatchButton(scene, m, "archiveButton", "ARCHIVE", m, "ShowArchive");
+		GameObject arena = MatchButton(scene, m, "arenaButton", "FUNDERDOME", m, "ShowArenaMode").gameObject;
+		menu.arenaIcon = Hidden(Sprite(scene, arena, "arenaIcon", "Icon_arena").gameObject);
+		menu.lockIcon = Sprite(scene, arena, "lockIcon", "Icon_lock").gameObject;
+		MatchButton(scene, m, "profileButton", "PROFILE", m, "ShowProfileEdit");
+		MatchButton(scene, m, "settingsButton", "SETTINGS", m, "Settings");
+		menu.achievementsButton = MatchButton(scene, m, "achievementsButton", "ACHIEVEMENTS", m, "ShowAchievements").gameObject;
+		menu.videoAdButton = Hidden(MatchButton(scene, m, "videoAdButton", "FREE BOLT", m, "FreeBoltButton").gameObject);
+		menu.interstitialAdButton = Hidden(MatchButton(scene, m, "interstitialAdButton", "AD", m, "InterstitialButton").gameObject);
+		menu.clearDataBtn = MatchButton(scene, m, "clearDataBtn", "CLEAR DATA", m, "ResetKeychain").gameObject;
+		MatchButton(scene, m, "testGameButton", "TEST GAME", m, "StartGame");
+
+		WorldSelectPanel planet = scene.Get<WorldSelectPanel>();
+		planet.playButton = MatchButton(scene, planet.gameObject, "playButton", "PLAY", planet.gameObject, "ZoomInToPlanet").gameObject;
+		planet.energyButton = MatchButton(scene, planet.gameObject, "energyButton", "ENERGY", planet.gameObject, "ShowEnergyExplanation").transform;
+		planet.energyLabel = Label(scene, planet.energyButton.gameObject, "energyLabel", "");
+		foreach (UITweener tween in new UITweener[] { planet.startButtonTweenScale = scene.Child(planet.playButton, "startButtonTweenScale").AddComponent<TweenScale>(),
+			planet.planetTweenScale = scene.Child(planet.gameObject, "planetTweenScale").AddComponent<TweenScale>(),
+			planet.planetTweenPosition = scene.Child(planet.gameObject, "planetTweenPosition").AddComponent<TweenPosition>(),
+			planet.energyTween = scene.Child(planet.energyButton.gameObject, "energyTween").AddComponent<TweenPosition>() })
+			tween.enabled = false;
+	}
+
+	// The districts as the map shows them (Content/Match.cs made the markers), its BACK; the level screen's BACK and arrows.
+	static void ShellMap(SceneContent scene)
+	{
+		MapPanel map = scene.Get<MapPanel>();
+		foreach (SingleplayerWorldMarker world in map.worlds)
+		{
+			MatchButton(scene, world.gameObject, "nameButton", world.worldName, world.gameObject, "WorldButtonHit");
+			world.lockState = Sprite(scene, world.gameObject, "lockState", "Icon_lock").gameObject;
+			world.openState = Label(scene, world.gameObject, "openState", "NEW!").gameObject;
+			world.beatenState = Label(scene, world.gameObject, "beatenState", "FREED!").gameObject;
+			world.progressState = scene.Child(world.gameObject, "progressState");
+			world.progressLabel = Label(scene, world.progressState, "progressLabel", "");
+			world.bobTween = scene.Child(world.gameObject, "bobTween").AddComponent<TweenPosition>();
+			world.bobTween.enabled = false;
+		}
+		MatchButton(scene, map.gameObject, "backButton", "BACK", map.gameObject, "BackHit");
+		MatchButton(scene, map.gameObject, "unlockButton", "UNLOCK ALL", map.gameObject, "DebugUnlockWorlds");
+
+		LevelSelectPanel levels = scene.Get<LevelSelectPanel>();
+		MatchButton(scene, levels.gameObject, "backButton", "BACK", levels.gameObject, "BackHit");
+		levels.energyTween = scene.Child(levels.gameObject, "energyTween").AddComponent<TweenPosition>();
+		levels.energyTween.enabled = false;
+	}
+
+	// The message box (text, OK, the name field), the invalid-name popup and the arrow.
+	static void ShellTutorial(SceneContent scene, TutorialPanel tutorial)
+	{
+		GameObject t = tutorial.gameObject;
+		tutorial.popupObject = scene.Child(t, "popupObject");
+		tutorial.largeMessage = MatchLabel(scene, tutorial.popupObject, "largeMessage", "");
+		tutorial.okButton = MatchButton(scene, tutorial.popupObject, "okButton", "OK", t, "CloseMessage").gameObject;
+		tutorial.nameInputObject = MatchHidden(scene, tutorial.popupObject, "nameInputObject").transform;
+		tutorial.nameInput = MatchLabel(scene, tutorial.nameInputObject.gameObject, "nameInput", "ENTER NAME").gameObject.AddComponent<UIInput>();
+		tutorial.nameInput.label = tutorial.nameInput.GetComponent<UILabel>();
+		tutorial.nameInput.eventReceiver = t;
+		tutorial.nameInput.functionName = "OnNameSubmit";
+		tutorial.nameInput.maxChars = 16;
+		tutorial.smallPopupTween = MatchLabel(scene, t, "smallPopup", "NAMES NEED AT LEAST 3 LETTERS!").gameObject.AddComponent<TweenScale>();
+		tutorial.smallPopupTween.from = Vector3.zero;
+		tutorial.smallPopupTween.duration = 0.25f;
+		tutorial.smallPopupTween.transform.localScale = Vector3.zero;
+		tutorial.smallPopupTween.enabled = false;
+		tutorial.smallPopupTween.eventReceiver = t;
+		tutorial.smallPopupTween.callWhenFinished = "DisablePopup";
+		tutorial.arrow = MatchHidden(scene, t, "arrow").transform;
+		tutorial.arrow.gameObject.AddComponent<UISprite>().spriteName = "Tutorial_arrow";
+	}
+
+	// Once every panel's content is made and wired: the tutorial's buttons, under a holder of the panel.
+	static void ShellTutorialButtons(TutorialPanel tutorial)
+	{
+		GameObject holder = new GameObject("tutorialButtons");
+		holder.transform.SetParent(tutorial.transform, false);
+		tutorial.tutorialButtons = new TutorialButton[ShellTutorialTargets.GetLength(0)];
+		for (int i = 0; i < tutorial.tutorialButtons.Length; i++)
+		{
+			GameObject place = new GameObject("tutorialButton" + i);
+			place.transform.SetParent(holder.transform, false);
+			TutorialButton button = tutorial.tutorialButtons[i] = place.AddComponent<TutorialButton>();
+			button.tutorialButtonID = i;
+			button.buttonTransform = ShellTutorialTarget(ShellTutorialTargets[i, 0], ShellTutorialTargets[i, 1]);
+			if (button.buttonTransform == null)
+			{
+				button.buttonTransform = new GameObject(ShellTutorialTargets[i, 1] == "" ? "button" : ShellTutorialTargets[i, 1]).transform;
+				button.buttonTransform.SetParent(place.transform, false);
+			}
+			button.parentTransform = button.buttonTransform.parent;
+			button.arrowPosition = button.buttonTransform;
+		}
+	}
+
+	// The button of that panel whose click sends the handler, or the (first) object a field of the panel names.
+	static Transform ShellTutorialTarget(string panel, string handler)
+	{
+		GameObject root = Commands.Find(panel);
+		if (root == null)
+			return null;
+		foreach (UIButtonMessage message in root.GetComponentsInChildren<UIButtonMessage>(true))
+		{
+			if (message.functionName == handler)
+				return message.transform;
+		}
+		foreach (Component c in root.GetComponents<Component>())
+		{
+			object value = c.GetType().GetField(handler)?.GetValue(c);
+			if (value is Array array && array.Length > 0)
+				value = array.GetValue(0);
+			if (value is Component part && part != null)
+				return part.transform;
+		}
+		return null;
 	}
 
 	// The panel's Show activates the holder; the dialog asked for is shown by the panel, the rest stay hidden.

@@ -1,5 +1,6 @@
 // Stand-in for NGUI 2.x's tweens: UITweener (factor 0..1 over duration seconds of game time, styles Once, Loop and
-// PingPong, Play(forward), Reset, the project's own ResetAsForward; switching it off stops it) and the kinds src uses:
+// PingPong, Play(forward), Reset, the project's own ResetAsForward; switching it off stops it; a Once tween that
+// reaches either end sends callWhenFinished to eventReceiver, as a scene may set) and the kinds src uses:
 // TweenPosition, TweenScale, TweenColor, TweenAlpha, TweenTransform.
 using UnityEngine;
 
@@ -9,6 +10,8 @@ public abstract class UITweener : MonoBehaviour
 
 	public Style style = Style.Once;
 	public float duration = 1f;
+	public GameObject eventReceiver;
+	public string callWhenFinished;
 
 	float mFactor;
 	float mDir = 1f;
@@ -39,6 +42,8 @@ public abstract class UITweener : MonoBehaviour
 			mFactor = Mathf.Clamp(mFactor, 0f, 1f);
 			OnUpdate(mFactor, true);
 			enabled = false;
+			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
+				eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
 		}
 		else
 		{
