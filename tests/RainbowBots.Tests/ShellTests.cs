@@ -1,0 +1,165 @@
+// The shell (issue 9): the start into the main menu or the tutorial, the tutorial's first steps, the back key's quit,
+// the map, the free-bolt video offer and the debug buttons (wipe data, test game, unlock districts).
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class ShellTests : GameTest
+{
+	static DialogueDisplayPanel Dialogue => DialogueDisplayPanel.Instance;
+	static TutorialPanel Tutorial => TutorialPanel.Instance;
+
+	// The start for a player past the tutorial.
+	void StartFinished()
+	{
+		KeychainPrefs.SetInt(DataKeys.TUTORIAL_FINISHED_KEY, 1);
+		KeychainPrefs.SetInt(DataKeys.TUTORIAL_MATCH_FINISHED, 1);
+		KeychainPrefs.SetString(DataKeys.TUTORIAL_CARD, "Hipster");
+		StartGame();
+	}
+
+	static void Send(string path, string method, string arg = null)
+	{
+		Commands.Send(path, method, arg);
+	}
+
+	[Fact]
+	public void SplashLeadsToTheMainMenuOnceTheTutorialIsDone()
+	{
+		KeychainPrefs.SetInt(DataKeys.TUTORIAL_FINISHED_KEY, 1);
+		Load(Scenes.Splash);
+		Step(1f);
+		Assert.Equal("RainbowBotsSplash", Commands.Find("SplashScreenControl").GetComponent<SplashScreenControl>().splashTex.mainTexture.name);
+		RunUntil(() => MainMenuPanel.Instance != null);
+		Step();
+
+		Assert.Equal(Scenes.MainGame, SceneManager.CurrentScene);
+		Assert.True(MainMenuPanel.Instance.transform.Find("storeButton").gameObject.activeSelf);
+		Assert.Equal("FRIEND BOT", ProfileHUDPanel.Instance.playerName.text);
+		Assert.False(Tutorial.popupObject.activeSelf);
+		Assert.False(StorePanel.Instance.transform.GetChild(0).gameObject.activeSelf);
+		Assert.False(Dialogue.okMessage.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void FirstRunTutorialTakesNameAvatarAndPower()
+	{
+		StartGame();
+		Assert.Equal("HELLO FRIEND!\nTHE GAYBOTS NEED YOUR HELP!", Tutorial.largeMessage.text);
+		Send("TutorialPanel/popupObject/okButton", "OnClick");
+		Send("TutorialPanel/popupObject/okButton", "OnClick");
+		Assert.True(Tutorial.nameInputObject.gameObject.activeSelf);
+
+		Commands.Type("TutorialPanel/popupObject/nameInputObject/nameInput", "ab");
+		RunFor(0.5f);
+		Assert.Equal(Vector3.one, Tutorial.smallPopupTween.transform.localScale);
+		Assert.Equal(2, Tutorial.currentTutorialStep);
+		RunFor(3f);
+		Assert.Equal(Vector3.zero, Tutorial.smallPopupTween.transform.localScale);
+		Commands.Type("TutorialPanel/popupObject/nameInputObject/nameInput", "Robo");
+		Assert.Equal("ROBO", KeychainPrefs.GetString(DataKeys.USER_NAME_KEY));
+		Assert.Equal("NOW, CHOOSE YOUR AVATAR!", Tutorial.largeMessage.text);
+
+		Send("TutorialPanel", "CloseMessage");
+		Assert.True(UserAvatarSelectionPanel.Instance.IsShowing());
+		Send("UserAvatarSelectionPanel", "AvatarButtonHit", "1");
+		Send("UserAvatarSelectionPanel", "OnCloseClicked");
+		Assert.Equal("KnowledgeBot", KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY));
+		Assert.Equal("HERE ARE SOME CARDS! LET'S TRY A MATCH.", Tutorial.largeMessage.text);
+
+		Send("TutorialPanel", "CloseMessage");
+		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());
+		MainGameGUIPanel.Instance.DebugVictory();
+		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
+		EndGamePanel.Instance.continueBtn.SendMessage("OnClick");
+		Send("TutorialPanel", "CloseMessage");
+		Send("TutorialPanel", "CloseMessage");
+		Assert.True(ComboPowerSelectionPanel.Instance.IsShowing());
+		Send("ComboPowerSelectionPanel", "BlueBtnHit");
+		Assert.Equal((int)PlayerActivatorType.Blue, KeychainPrefs.GetInt(DataKeys.USER_POWERTYPE_KEY));
+		Assert.Equal((int)PlayerActivatorType.Blue, KeychainPrefs.GetInt(DataKeys.TUTORIAL_TYPE_CHOSEN_KEY));
+		Assert.Equal("OK! LETS TRY ANOTHER MATCH!", Tutorial.largeMessage.text);
+	}
+
+	[Fact]
+	public void BackKeyOnTheMainMenuAsksToQuitAndYesQuits()
+	{
+		StartFinished();
+		Engine.PressKey(KeyCode.Escape);
+		Step();
+		Assert.True(Dialogue.quitMessage.gameObject.activeSelf);
+		Send("DialogueDisplayPanel/dialogs/quitMessage/yesButton", "OnClick");
+		Assert.True(Engine.Quitting);
+	}
+
+	[Fact]
+	public void MapLeadsToAnOpenDistrictAndBack()
+	{
+		StartFinished();
+		Send("WorldSelectPanel", "ZoomInToPlanet");
+		RunFor(1.5f);
+		Assert.True(MapPanel.Instance.IsShowing());
+		Assert.False(MainMenuPanel.Instance.IsShowing());
+
+		Send("MapPanel/World2/nameButton", "OnClick");
+		Assert.Equal("DISTRICT UNAVAILABLE", Dialogue.msgTitle.text);
+		Send("DialogueDisplayPanel", "DoneViewingMessage");
+		Send("MapPanel/World1/nameButton", "OnClick");
+		Assert.True(LevelSelectPanel.Instance.IsShowing());
+		Assert.Equal("DISTRICT 1", LevelSelectPanel.Instance.sectorName.text);
+
+		Send("LevelSelectPanel/backButton", "OnClick");
+		Assert.True(MapPanel.Instance.IsShowing());
+		Send("MapPanel/backButton", "OnClick");
+		RunFor(1f);
+		Assert.True(MainMenuPanel.Instance.IsShowing());
+		Assert.False(MapPanel.Instance.IsShowing());
+	}
+
+	[Fact]
+	public void FreeBoltVideoIsUnavailableWithoutAnAd()
+	{
+		StartFinished();
+		Send("MainMenuPanel", "FreeBoltButton");
+		Assert.Equal("EARN A FREE BOLT!", Dialogue.yesNoTitle.text);
+		Send("DialogueDisplayPanel", "YesToMessage");
+		Assert.Equal("VIDEO UNAVAILABLE", Dialogue.msgTitle.text);
+	}
+
+	[Fact]
+	public void WipedDataStartsTheTutorialAgain()
+	{
+		StartFinished();
+		Send("MainMenuPanel/clearDataBtn", "OnClick");
+		Send("DialogueDisplayPanel", "YesToMessage");
+		Assert.False(KeychainPrefs.HasKey(DataKeys.TUTORIAL_FINISHED_KEY));
+
+		StartGame();
+		Assert.True(Tutorial.IsShowing());
+		Assert.Equal("HELLO FRIEND!\nTHE GAYBOTS NEED YOUR HELP!", Tutorial.largeMessage.text);
+	}
+
+	[Fact]
+	public void TestGameStartsAMatchAgainstTestBot()
+	{
+		StartFinished();
+		Send("MainMenuPanel/testGameButton", "OnClick");
+		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());
+		Assert.Equal("TEST BOT", CurrentGameData.Instance.opponentData.playerName);
+		Assert.False(MainMenuPanel.Instance.IsShowing());
+	}
+
+	[Fact]
+	public void UnlockAllOpensEveryDistrict()
+	{
+		StartFinished();
+		Send("WorldSelectPanel", "ZoomInToPlanet");
+		RunFor(1.5f);
+		Assert.Equal(SingleplayerWorldMarker.ProgressState.locked, MapPanel.Instance.worlds[4].worldState);
+		Send("MapPanel/unlockButton", "OnClick");
+		MapPanel.Instance.Show();
+		Assert.Equal(SingleplayerWorldMarker.ProgressState.beaten, MapPanel.Instance.worlds[4].worldState);
+		Send("MapPanel/World5/nameButton", "OnClick");
+		Assert.Equal("DISTRICT 5", LevelSelectPanel.Instance.sectorName.text);
+	}
+}
