@@ -1,0 +1,282 @@
+// The meta screens (issue 9): the daily reward, the profile (name, avatar, combo power), the options and the language,
+// cloud save and restore, bolts bought with real money, new Funderdome opponents for nuts; and what the game keeps
+// between two launches (KeychainPrefs, edited decks).
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class MetaTests : GameTest, IDisposable
+{
+	VSServer.Server server;
+
+	static DialogueDisplayPanel Dialogue => DialogueDisplayPanel.Instance;
+	static int Bolts => InventoryManager.Instance.GetCurrencyCount(CurrencyType.Bolts);
+	static int Nuts => InventoryManager.Instance.GetCurrencyCount(CurrencyType.Nuts);
+
+	// The game from its start for a player past the tutorial (who has chosen an avatar in it).
+	new void StartGame()
+	{
+		KeychainPrefs.SetInt(DataKeys.TUTORIAL_FINISHED_KEY, 1);
+		KeychainPrefs.SetString(DataKeys.USER_AVATARID_KEY, GameConstants.defaultPlayerAvatar);
+		base.StartGame();
+	}
+
+	// The game ended and started anew (a new process: no KeychainPrefs cache), on what the data folder holds.
+	void Restart()
+	{
+		Engine.Reset();
+		const BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
+		typeof(KeychainPrefs).GetField("_cache", statics).SetValue(null, null);
+		typeof(KeychainPrefs).GetField("_isSerializerDirty", statics).SetValue(null, false);
+		Scenes.Register();
+	}
+
+	static void Send(string path, string method)
+	{
+		Commands.Send(path, method, null);
+	}
+
+	static void Click(string path)
+	{
+		Send(path, "OnClick");
+	}
+
+	// The Funderdome's VS server, in-process.
+	void StartServer()
+	{
+		server = VSServer.Server.Start(0);
+		Environment.SetEnvironmentVariable("RAINBOWBOTS_VS_HOST", "127.0.0.1:" + server.Port);
+	}
+
+	public new void Dispose()
+	{
+		base.Dispose();
+		Environment.SetEnvironmentVariable("RAINBOWBOTS_VS_HOST", null);
+		server?.Dispose();
+	}
+
+	// Frames until the server has answered (the requests run on other threads).
+	void Until(Func<bool> done)
+	{
+		for (int i = 0; i < 300 && !done(); i++)
+		{
+			Thread.Sleep(10);
+			Step();
+		}
+		Assert.True(done());
+	}
+
+	[Fact]
+	public void DailyRewardIsEarnedByAnArenaWin()
+	{
+		StartServer();
+		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, GameConstants.arenaUnlockLevel);
+		StartGame();
+		DailyRewardPanel daily = DailyRewardPanel.Instance;
+		// back on the main menu from the profile: it has checked the Funderdome's lock
+		Send("MainMenuPanel", "ShowProfileEdit");
+		Click("ProfileEditPanel/closeButton");
+		Send("MainMenuPanel", "ShowArenaMode");
+		ArenaModePanel arena = ArenaModePanel.Instance;
+		Until(() => arena.searchButton.activeSelf);
+		Send("ArenaModePanel", "FindOpponents");
+		Until(() => arena.opponentDisplay.activeSelf);
+		arena.BattleOpponent(0);
+		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());
+		MainGameGUIPanel.Instance.DebugVictory();
+
+		RunUntil(() => daily.okayButton.activeInHierarchy);
+		Assert.Equal("20", RewardPanel.Instance.currencyRewardScreen.label.text);
+		Assert.True(daily.rewardBoxes[0].onSprite.gameObject.activeSelf);
+		Assert.Equal(1, KeychainPrefs.GetInt(DataKeys.DAILYREWARD_CURRENTREWARD_KEY));
+		Click("RewardPanel/currencyRewardScreen/continueBtn");
+		Click("DailyRewardPanel/buttons/okayButton");
+		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
+		Assert.Equal("VICTORY!", EndGamePanel.Instance.title.text);
+		Assert.False(daily.IsShowing());
+	}
+
+	[Fact]
+	public void NewArenaOpponentsCostNuts()
+	{
+		StartServer();
+		StartGame();
+		ArenaModePanel arena = ArenaModePanel.Instance;
+		arena.Show();
+		Until(() => arena.searchButton.activeSelf);
+		Send("ArenaModePanel", "FindNewOpponents");
+		Until(() => arena.opponentDisplay.activeSelf);
+		Assert.Equal(100 - GameConstants.funderdomeOpponentRefreshCost, Nuts);
+
+		InventoryManager.Instance.SpendCurrency(CurrencyType.Nuts, -(Nuts - 1));
+		Send("ArenaModePanel", "FindNewOpponents");
+		Assert.Equal("NEED MORE NUTS", Dialogue.msgTitle.text);
+		Assert.Equal(1, Nuts);
+	}
+
+	[Fact]
+	public void ProfileNameIsChangedAndABlankOneRefused()
+	{
+		StartGame();
+		Send("MainMenuPanel", "ShowProfileEdit");
+		Commands.Type("ProfileEditPanel/playerName", " ZAPPY ");
+		Commands.Type("ProfileEditPanel/playerName", "  ");
+		Assert.Equal("ZAPPY", KeychainPrefs.GetString(DataKeys.USER_NAME_KEY));
+		Click("ProfileEditPanel/closeButton");
+		Assert.True(MainMenuPanel.Instance.IsShowing());
+		Assert.Equal("ZAPPY", ProfileHUDPanel.Instance.playerName.text);
+	}
+
+	[Fact]
+	public void AvatarIsChangedButALockedOneRefused()
+	{
+		StartGame();
+		Send("MainMenuPanel", "ShowProfileEdit");
+		Click("ProfileEditPanel/avatarButton");
+		Click("UserAvatarSelectionPanel/avatar1");
+		Click("UserAvatarSelectionPanel/avatar3");
+		Assert.Equal("AVATAR LOCKED!", Dialogue.msgTitle.text);
+		Assert.Equal("KnowledgeBot", KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY));
+		Assert.True(UserAvatarSelectionPanel.Instance.buttonControls[1].equipBanner.activeSelf);
+		Click("UserAvatarSelectionPanel/closeButton");
+		Assert.True(ProfileEditPanel.Instance.IsShowing());
+		Assert.Equal("KnowledgeBot", ProfileEditPanel.Instance.playerTexture.mainTexture.name);
+	}
+
+	[Fact]
+	public void ComboPowerIsChanged()
+	{
+		StartGame();
+		Send("MainMenuPanel", "ShowProfileEdit");
+		Click("ProfileEditPanel/powerButton");
+		Click("ComboPowerSelectionPanel/greenBtn");
+		Assert.Equal((int)PlayerActivatorType.Green, KeychainPrefs.GetInt(DataKeys.USER_POWERTYPE_KEY));
+		Assert.False(ComboPowerSelectionPanel.Instance.IsShowing());
+		Assert.Equal("Cyan-Energy-Symbol", ProfileEditPanel.Instance.powerIcon[0].spriteName);
+		Assert.Equal("Cyan-Energy-Symbol", ProfileHUDPanel.Instance.playerPower.spriteName);
+	}
+
+	[Fact]
+	public void OptionsTurnMusicSoundAndPushNotesOffAndOn()
+	{
+		StartGame();
+		OptionsPanel options = OptionsPanel.Instance;
+		Send("MainMenuPanel", "Settings");
+		Click("OptionsPanel/musicToggle");
+		Click("OptionsPanel/soundFXToggle");
+		Click("OptionsPanel/pushNotesToggle");
+		Assert.Equal(new[] { 0, 0, 0 }, new[] { KeychainPrefs.GetInt(DataKeys.OPTIONS_MUSIC_KEY), KeychainPrefs.GetInt(DataKeys.OPTIONS_SOUNDFX_KEY), KeychainPrefs.GetInt(DataKeys.OPTIONS_PUSHNOTES_KEY) });
+		Assert.Equal(0f, SoundManager.GetInstance.GetMusicVol());
+		Assert.Equal(0f, SoundManager.GetInstance.guiVolume);
+		Assert.True(options.musicToggle.offSprite.gameObject.activeSelf);
+
+		Click("OptionsPanel/musicToggle");
+		Click("OptionsPanel/soundFXToggle");
+		Assert.Equal(0.3f, SoundManager.GetInstance.GetMusicVol());
+		Assert.Equal(1f, SoundManager.GetInstance.guiVolume);
+		Assert.Equal(1, KeychainPrefs.GetInt(DataKeys.OPTIONS_MUSIC_KEY));
+		Assert.True(options.musicToggle.onSprite.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void LanguageIsChangedAndKeptAtOnce()
+	{
+		KeychainPrefs.SetString(DataKeys.LANGUAGE, "English");
+		StartGame();
+		Send("MainMenuPanel", "Settings");
+		Click("OptionsPanel/languageButton");
+		Assert.Equal(LocalizationManager.EvvoRoSystemLanguage.French, LocalizationManager.Instance.CurrentLanguage);
+		Assert.Equal("frenchTexture", OptionsPanel.Instance.GetComponentInChildren<LanguageButton>().flagMat.mainTexture.name);
+
+		Restart();
+		base.StartGame();
+		Assert.Equal("French", KeychainPrefs.GetString(DataKeys.LANGUAGE));
+	}
+
+	// A new install: the local data is gone but the cloud copy, with more play time, is found at the start.
+	[Fact]
+	public void CloudCopyRestoresTheProgressOnANewInstall()
+	{
+		StartGame();
+		KeychainPrefs.SetString(DataKeys.USER_NAME_KEY, "ZAPPY");
+		DeckEditor.AddCardToPlayerCollection("Love Bot");
+		RunFor(5f);
+		Engine.Pause(true);
+		Engine.Pause(false);
+
+		foreach (string file in Directory.GetFiles(DataFolder))
+			File.Delete(file);
+		Restart();
+		Load(Scenes.Splash);
+		RunUntil(() => Dialogue != null && Dialogue.gameSaveMessage.gameObject.activeInHierarchy);
+		Assert.Equal("A NEWER SAVE GAME HAS BEEN FOUND", Dialogue.gameSaveBodyLabel.text);
+		Click("DialogueDisplayPanel/dialogs/gameSaveMessage/yesButton");
+		RunUntil(() => MainMenuPanel.Instance != null);
+		Step();
+
+		Send("MainMenuPanel", "ShowProfileEdit");
+		Assert.Equal("ZAPPY", ProfileEditPanel.Instance.playerName.text);
+		DeckEditor.LoadDeck("PlayerCollection");
+		Assert.Equal(1, DeckEditor.GetCountOfCardInCurrentDeck("Love Bot"));
+	}
+
+	[Fact]
+	public void BoltsBoughtWithRealMoneyComeOnlyWhenPaid()
+	{
+		StartGame();
+		int bolts = Bolts;
+		Send("MainMenuPanel", "ShowStore");
+		Send("StorePanel", "BoltsHit");
+		Click("StorePanel/pages/boltsButtons/anchor4/StoreButton(Clone)");
+		Assert.Equal("BUY SMALL BOLT PACK?", Dialogue.yesNoTitle.text);
+		Send("DialogueDisplayPanel", "YesToMessage");
+		Step();
+		Assert.Equal("PURCHASE INCOMPLETE", Dialogue.msgTitle.text);
+		Assert.Equal(bolts, Bolts);
+
+		Send("DialogueDisplayPanel", "DoneViewingMessage");
+		Click("StorePanel/pages/boltsButtons/anchor4/StoreButton(Clone)");
+		Assert.True(UnibillHelper.PayForTest());
+		Assert.Equal(bolts + 10, Bolts);
+		Assert.Equal("10", RewardPanel.Instance.currencyRewardScreen.label.text);
+	}
+
+	[Fact]
+	public void KeychainValuesSavedOnQuitAreThereAtTheNextStart()
+	{
+		StartGame();
+		KeychainPrefs.SetString(DataKeys.USER_NAME_KEY, "ZAPPY");
+		KeychainPrefs.SetInt(DataKeys.USER_WINSARENA_KEY, 7);
+		Engine.PressKey(KeyCode.Escape);
+		Step();
+		Send("DialogueDisplayPanel", "YesToMessage");
+		Assert.True(Engine.Quitting);
+
+		Restart();
+		base.StartGame();
+		Send("MainMenuPanel", "ShowProfileEdit");
+		Assert.Equal("ZAPPY", ProfileEditPanel.Instance.playerName.text);
+		Assert.Equal("7", ProfileEditPanel.Instance.arenaWins.text);
+	}
+
+	[Fact]
+	public void EditedDeckIsReadBackAndAnUneditedOneComesFromTheShippedDecks()
+	{
+		StartGame();
+		DeckEditor.LoadDeck(GameConstants.MainUserDeckName);
+		DeckEditor.AddCardToDeck("Love Bot");
+		DeckEditor.SaveDeckChanges();
+		KeychainPrefs.Save();
+
+		Restart();
+		base.StartGame();
+		DeckEditor.LoadDeck(GameConstants.MainUserDeckName);
+		Assert.Equal(26, DeckEditor.GetCurrentlyLoadedDeckSize());
+		Assert.Equal(3, DeckEditor.GetCountOfCardInCurrentDeck("Love Bot"));
+		DeckEditor.LoadDeck("Starter_Boost");
+		Assert.Equal(25, DeckEditor.GetCurrentlyLoadedDeckSize());
+	}
+}
