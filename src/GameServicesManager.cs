@@ -255,6 +255,8 @@ public class GameServicesManager : MonoBehaviour {
     void onOverwriteCloudSaveClick(ISavedGameMetadata game) {
         // Something else has been enqueued already, so no need
         // to set _waitingForAppRestart
+        _ranCloudSyncOnce = true;
+        _waitingForGameSave = false;
     }
 
     // data is the Binary data saved to the cloud

@@ -84,11 +84,13 @@ public class MetaTests : GameTest, IDisposable
 		Until(() => arena.searchButton.activeSelf);
 		Send("ArenaModePanel", "FindOpponents");
 		Until(() => arena.opponentDisplay.activeSelf);
+		int nuts = Nuts + int.Parse(arena.opponentDisplays[0].opponentRewardDisplay.text);
 		arena.BattleOpponent(0);
 		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());
 		MainGameGUIPanel.Instance.DebugVictory();
 
 		RunUntil(() => daily.okayButton.activeInHierarchy);
+		Assert.Equal(nuts + DailyRewardPanel.baseReward, Nuts);
 		Assert.Equal("20", RewardPanel.Instance.currencyRewardScreen.label.text);
 		Assert.True(daily.rewardBoxes[0].onSprite.gameObject.activeSelf);
 		Assert.Equal(1, KeychainPrefs.GetInt(DataKeys.DAILYREWARD_CURRENTREWARD_KEY));
@@ -196,9 +198,9 @@ public class MetaTests : GameTest, IDisposable
 		Assert.Equal("French", KeychainPrefs.GetString(DataKeys.LANGUAGE));
 	}
 
-	// A new install: the local data is gone but the cloud copy, with more play time, is found at the start.
-	[Fact]
-	public void CloudCopyRestoresTheProgressOnANewInstall()
+	// Progress saved to the cloud (the game goes to the background), then a new install: the local data is gone but
+	// the cloud copy, with more play time, is found at the start, which asks what to do.
+	void SaveToCloudAndReinstall()
 	{
 		StartGame();
 		KeychainPrefs.SetString(DataKeys.USER_NAME_KEY, "ZAPPY");
@@ -211,16 +213,34 @@ public class MetaTests : GameTest, IDisposable
 			File.Delete(file);
 		Restart();
 		Load(Scenes.Splash);
-		RunUntil(() => Dialogue != null && Dialogue.gameSaveMessage.gameObject.activeInHierarchy);
+		RunUntil(() => Dialogue != null && Dialogue.gameSaveMessage.gameObject.activeInHierarchy, 20f);
 		Assert.Equal("A NEWER SAVE GAME HAS BEEN FOUND", Dialogue.gameSaveBodyLabel.text);
+	}
+
+	[Fact]
+	public void CloudCopyRestoresTheProgressOnANewInstall()
+	{
+		SaveToCloudAndReinstall();
 		Click("DialogueDisplayPanel/dialogs/gameSaveMessage/yesButton");
-		RunUntil(() => MainMenuPanel.Instance != null);
+		RunUntil(() => MainMenuPanel.Instance != null, 20f);
 		Step();
 
 		Send("MainMenuPanel", "ShowProfileEdit");
 		Assert.Equal("ZAPPY", ProfileEditPanel.Instance.playerName.text);
 		DeckEditor.LoadDeck("PlayerCollection");
 		Assert.Equal(1, DeckEditor.GetCountOfCardInCurrentDeck("Love Bot"));
+	}
+
+	// No, and no again to "you will lose the version saved on the cloud": the start goes on with the local data.
+	[Fact]
+	public void CloudCopyDeclinedTwiceKeepsTheLocalData()
+	{
+		SaveToCloudAndReinstall();
+		Click("DialogueDisplayPanel/dialogs/gameSaveMessage/noButton");
+		Assert.Equal("YOU WILL LOSE THE VERSION SAVED ON THE CLOUD", Dialogue.gameSaveBodyLabel.text);
+		Click("DialogueDisplayPanel/dialogs/gameSaveMessage/noButton");
+		RunUntil(() => MainMenuPanel.Instance != null, 20f);
+		Assert.False(KeychainPrefs.HasKey(DataKeys.USER_NAME_KEY));
 	}
 
 	[Fact]
