@@ -143,7 +143,10 @@ public static partial class Scenes
 		scene.None(container, "gameCard");
 		flag(container);
 		item.AddComponent<UIDragPanelContents>();
-		item.AddComponent<CardEdgeColliderControl>();
+		// the edge colliders sit on the item itself: the lists take an item's first child for its card
+		CardEdgeColliderControl edges = item.AddComponent<CardEdgeColliderControl>();
+		edges.leftCollider = item.AddComponent<Collider>();
+		edges.rightCollider = item.AddComponent<Collider>();
 		return item;
 	}
 
