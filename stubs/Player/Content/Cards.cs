@@ -6,7 +6,7 @@
 //     CardAddControl (and its UIDraggablePanel), whose item prefab takes the click (UIButtonMessage -> GameCard.CardHit ->
 //     CardDeckEditContainer.CardSelected, flagged for its screen); CardEnchantPanel's display card;
 //   - the research slots of ComboResearchPanel (three ComboResearchButtons; slots 2 and 3 locked below levels 4/8)
-//     and the combo dialogs of DialogueDisplayPanel (ComboRevealDialog, its button says yes to the dialog);
+//     and the combo dialogs of DialogueDisplayPanel (ComboRevealDialog; the purchase's button says yes to the dialog, the reveal's closes it);
 //   - RewardPanel's pack view: four card anchors, its continue, rebuy and done buttons;
 //   - the screen edges of those lists (wide: nothing scrolls here);
 //   - the references the scene leaves empty: the research screen's chosen cards, the list items' card (set when filled),
@@ -79,8 +79,8 @@ public static partial class Scenes
 
 		DialogueDisplayPanel dialogue = scene.Get<DialogueDisplayPanel>();
 		GameObject dialogs = scene.Child(dialogue.gameObject, "comboDialogs");
-		dialogue.comboRevealMessage = ComboDialog(scene, dialogs, "comboRevealMessage", dialogue.gameObject);
-		dialogue.comboCompletePurchaseMessage = ComboDialog(scene, dialogs, "comboCompletePurchaseMessage", dialogue.gameObject);
+		dialogue.comboRevealMessage = ComboDialog(scene, dialogs, "comboRevealMessage", dialogue.gameObject, "CloseComboReveal");
+		dialogue.comboCompletePurchaseMessage = ComboDialog(scene, dialogs, "comboCompletePurchaseMessage", dialogue.gameObject, "YesToMessage");
 
 		RewardPanel reward = scene.Get<RewardPanel>();
 		PackRewardView packView = reward.packRewardScreen = scene.Child(reward.gameObject, "packRewardScreen").AddComponent<PackRewardView>();
@@ -170,10 +170,10 @@ public static partial class Scenes
 	}
 
 	// Under a holder, so the panel's Show (which shows its children) leaves it hidden until asked for.
-	static Transform ComboDialog(SceneContent scene, GameObject holder, string name, GameObject dialogue)
+	static Transform ComboDialog(SceneContent scene, GameObject holder, string name, GameObject dialogue, string function = "YesToMessage")
 	{
 		GameObject dialog = Hidden(scene.Child(holder, name));
-		dialog.AddComponent<ComboRevealDialog>().button = Button(scene, dialog, "button", dialogue, "YesToMessage").GetComponent<UIButton>();
+		dialog.AddComponent<ComboRevealDialog>().button = Button(scene, dialog, "button", dialogue, function).GetComponent<UIButton>();
 		return dialog.transform;
 	}
 

@@ -9,10 +9,11 @@
 //   - the main menu's buttons (and its debug ones: clear data, test game), the planet's PLAY and energy buttons,
 //     the map's district markers (name button, lock/new/progress states), BACK and debug UNLOCK ALL, the level screen's BACK and
 //     arrows, the load, fade, message and waiting screens, the highlight effect the tutorial copies;
+//   - the buttons the tutorial points at that the card screens lack: the deck editor's COLLECTION, research's START;
 //   - the tutorial: its message box (text, OK, the name field whose submit goes to OnNameSubmit), the invalid-name
 //     popup (a tween from scale 0 that, once grown, calls DisablePopup: gone 2 s later), the arrow, and its TutorialButtons: key k points at the button the tutorial
-//     pulls in front of its messages (found, once the whole scene is wired, by the handler its click sends, or a
-//     field of its panel; else a placeholder of that name).
+//     pulls in front of its messages (found, once the whole scene is wired, by the handler its click sends, the
+//     store item it buys or a field of its panel; else a placeholder of that name).
 using System;
 using UnityEngine;
 
@@ -23,11 +24,11 @@ public static partial class Scenes
 	// The button each tutorial arrow (TutorialMessage.buttonKey) points at: panel and the handler its click sends.
 	static readonly string[,] ShellTutorialTargets =
 	{
-		{ "WorldSelectPanel", "ZoomInToPlanet" }, { "StorePanel", "CardsHit" }, { "StorePanel", "storeItemAnchors" },
+		{ "WorldSelectPanel", "ZoomInToPlanet" }, { "StorePanel", "CardsHit" }, { "StorePanel", "Rare_Pack" },
 		{ "", "" }, { "", "" }, { "CardEnchantPanel", "SellCard" }, { "CardEnchantPanel", "BuyCard" },
 		{ "GaragePanel", "ShowResearch" }, { "ComboResearchPanel", "comboBtns" }, { "ResearchSelectPanel", "startResearchBtn" },
 		{ "", "" }, { "InGameDeckEditorPanel", "SwitchViewCollection" }, { "WorldSelectPanel", "ZoomInToPlanet" },
-		{ "MapPanel", "worlds" }, { "ArenaModePanel", "FindOpponents" }, { "ArenaModePanel", "opponentDisplays" },
+		{ "MapPanel", "worlds" }, { "ArenaModePanel", "searchButton" }, { "ArenaModePanel", "opponentDisplays" },
 		{ "LevelSelectPanel", "levelInspector" }
 	};
 
@@ -58,6 +59,10 @@ public static partial class Scenes
 		ShellMainMenu(scene, scene.Get<MainMenuPanel>());
 		ShellMap(scene);
 		ShellTutorial(scene, scene.Get<TutorialPanel>());
+		InGameDeckEditorPanel editor = scene.Get<InGameDeckEditorPanel>();
+		MatchButton(scene, editor.gameObject, "collectionButton", "COLLECTION", editor.gameObject, "SwitchViewCollection");
+		ResearchSelectPanel research = scene.Get<ResearchSelectPanel>();
+		research.startResearchBtn = MatchButton(scene, research.gameObject, "startResearchBtn", "START", research.gameObject, "StartResearch");
 
 		MatchLabel(scene, scene.Get<LoadScreenPanel>().gameObject, "loadingLabel", "LOADING...");
 		MatchLabel(scene, scene.Get<WaitingPanel>().gameObject, "waitingLabel", "PLEASE WAIT...");
@@ -213,7 +218,8 @@ public static partial class Scenes
 		}
 	}
 
-	// The button of that panel whose click sends the handler, or the (first) object a field of the panel names.
+	// The button of that panel whose click sends the handler, the anchor of the store item with that award (the
+	// tutorial's pack is the rare one, StorePanel.GiveRarePack), or the (first) object a field of the panel names.
 	static Transform ShellTutorialTarget(string panel, string handler)
 	{
 		GameObject root = Commands.Find(panel);
@@ -224,6 +230,10 @@ public static partial class Scenes
 			if (message.functionName == handler)
 				return message.transform;
 		}
+		StorePanel store = root.GetComponent<StorePanel>();
+		int item = store != null ? Array.FindIndex(store.storeItems, s => s.awardType.ToString() == handler) : -1;
+		if (item >= 0 && item < store.storeItemAnchors.Length)
+			return store.storeItemAnchors[item];
 		foreach (Component c in root.GetComponents<Component>())
 		{
 			object value = c.GetType().GetField(handler)?.GetValue(c);
