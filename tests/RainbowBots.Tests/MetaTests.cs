@@ -94,7 +94,7 @@ public class MetaTests : GameTest, IDisposable
 		Assert.Equal("20", RewardPanel.Instance.currencyRewardScreen.label.text);
 		Assert.True(daily.rewardBoxes[0].onSprite.gameObject.activeSelf);
 		Assert.Equal(1, KeychainPrefs.GetInt(DataKeys.DAILYREWARD_CURRENTREWARD_KEY));
-		Click("RewardPanel/currencyRewardScreen/continueBtn");
+		Click("RewardPanel/views/currencyRewardScreen/continueBtn");
 		Click("DailyRewardPanel/buttons/okayButton");
 		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
 		Assert.Equal("VICTORY!", EndGamePanel.Instance.title.text);

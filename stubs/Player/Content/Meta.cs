@@ -1,7 +1,7 @@
 // Stand-in for what the MainGame scene file holds for the meta screens, in their plainest working form:
 //   - DailyRewardPanel: five reward boxes (toggle look, frame, nut or bolt icon, amount, day, check mark), its OK,
 //     BATTLE and X buttons (under a holder, so the panel's Show leaves BATTLE and X to DisplayWithBattleButton);
-//   - RewardPanel's currency view (icon, amount, CONTINUE);
+//   - RewardPanel's currency view (icon, amount, CONTINUE), under a holder: shown when asked for, not with a pack;
 //   - ProfileEditPanel: the name is a text field (submit -> PlayerNameChanged), buttons to the avatar and power screens
 //     and X; UserAvatarSelectionPanel: one AvatarButtonControl per selectable texture (Content/Match.cs), and X;
 //     ComboPowerSelectionPanel: RED, BLUE, GREEN and X;
@@ -60,7 +60,8 @@ public static partial class Scenes
 		daily.exitXButton = Hidden(MatchButton(scene, dailyButtons, "exitXButton", "X", daily.gameObject, "DoneViewingReward").gameObject);
 
 		RewardPanel reward = scene.Get<RewardPanel>();
-		CurrencyRewardView currency = reward.currencyRewardScreen = scene.Child(reward.gameObject, "currencyRewardScreen").AddComponent<CurrencyRewardView>();
+		GameObject views = scene.Child(reward.gameObject, "views");
+		CurrencyRewardView currency = reward.currencyRewardScreen = Hidden(scene.Child(views, "currencyRewardScreen")).AddComponent<CurrencyRewardView>();
 		currency.icon = Sprite(scene, currency.gameObject, "icon", "Nut");
 		currency.label = Label(scene, currency.gameObject, "label", "");
 		MatchButton(scene, currency.gameObject, "continueBtn", "CONTINUE", reward.gameObject, "DoneViewingReward");
