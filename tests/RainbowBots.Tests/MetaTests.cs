@@ -76,9 +76,6 @@ public class MetaTests : GameTest, IDisposable
 		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, GameConstants.arenaUnlockLevel);
 		StartGame();
 		DailyRewardPanel daily = DailyRewardPanel.Instance;
-		// back on the main menu from the profile: it has checked the Funderdome's lock
-		Send("MainMenuPanel", "ShowProfileEdit");
-		Click("ProfileEditPanel/closeButton");
 		Send("MainMenuPanel", "ShowArenaMode");
 		ArenaModePanel arena = ArenaModePanel.Instance;
 		Until(() => arena.searchButton.activeSelf);
