@@ -7,6 +7,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -40,7 +41,8 @@ public static class Program
 	}
 }
 
-// The typed commands: send OBJECT METHOD [ARG], screen, type OBJECT TEXT, key KEY, wait SECONDS, quit.
+// The typed commands: send OBJECT METHOD [ARG], screen, type OBJECT TEXT, key KEY, wait SECONDS, quit. An OBJECT in
+// double quotes may hold spaces (card list items are named like "BaseUserDeck Build Bot").
 public static class Commands
 {
 	// Commands wait until Time.realtimeSinceStartup reaches this (set by `wait`).
@@ -48,7 +50,8 @@ public static class Commands
 
 	public static void Run(string line)
 	{
-		string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		MatchCollection tokens = Regex.Matches(line.Trim(), "\"[^\"]*\"|\\S+");
+		string[] words = tokens.Select(t => t.Value.Trim('"')).ToArray();
 		if (words.Length == 0 || words[0].StartsWith("#"))
 			return;
 		Debug.Log("> " + line.Trim());
@@ -61,7 +64,7 @@ public static class Commands
 				ScreenText.Print(Console.Out);
 				break;
 			case "type" when words.Length >= 2:
-				Type(words[1], line.Trim().Substring(line.Trim().IndexOf(words[1], words[0].Length) + words[1].Length).Trim());
+				Type(words[1], line.Trim().Substring(tokens[1].Index + tokens[1].Length).Trim());
 				break;
 			case "key" when words.Length == 2 && Enum.TryParse(words[1], true, out KeyCode key):
 				Engine.PressKey(key);
