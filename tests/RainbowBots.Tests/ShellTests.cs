@@ -1,5 +1,5 @@
-// The shell (issue 9): the start into the main menu or the tutorial, the tutorial's first steps, the back key's quit,
-// the map, the free-bolt video offer and the debug buttons (wipe data, test game, unlock districts).
+// The shell (issue 9): the start into the main menu or the tutorial, the tutorial's first steps and guided matches,
+// the back key's quit, the map, the free-bolt video offer and the debug buttons (wipe data, test game, unlock all).
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -23,6 +23,30 @@ public class ShellTests : GameTest
 		Commands.Send(path, method, arg);
 	}
 
+	// A tutorial match played as its messages ask: OK, then the card it highlights (in the hand, then in the combo
+	// inspector) and PLAY, until the end screen; the plays made.
+	int FollowTutorialMatch()
+	{
+		int plays = 0;
+		RunUntil(() =>
+		{
+			GameCard[] cards = ComboInspectionPanel.Instance.IsShowing() ? ComboInspectionPanel.Instance.inspectedHandAnchor.GetComponentsInChildren<GameCard>()
+				: PlayerHandPanel.Instance.readyToPlay ? PlayerHandPanel.Instance.handContainer.GetComponentsInChildren<GameCard>() : new GameCard[0];
+			GameCard asked = System.Array.Find(cards, c => c.cardName == Tutorial.cardToSelect);
+			if (Tutorial.IsShowing() && Tutorial.okButton.activeSelf)
+				Send("TutorialPanel/popupObject/okButton", "OnClick");
+			else if (asked != null)
+				asked.SendMessage("CardHit");
+			else if (ComboInspectionPanel.Instance.IsShowing() && ComboInspectionPanel.Instance.playBtn.isEnabled)
+			{
+				ComboInspectionPanel.Instance.playBtn.SendMessage("OnClick");
+				plays++;
+			}
+			return EndGamePanel.Instance.IsShowing();
+		});
+		return plays;
+	}
+
 	[Fact]
 	public void SplashLeadsToTheMainMenuOnceTheTutorialIsDone()
 	{
@@ -42,7 +66,7 @@ public class ShellTests : GameTest
 	}
 
 	[Fact]
-	public void FirstRunTutorialTakesNameAvatarAndPower()
+	public void FirstRunTutorialTakesNameAvatarPowerAndTwoGuidedMatches()
 	{
 		StartGame();
 		Assert.Equal("HELLO FRIEND!\nTHE GAYBOTS NEED YOUR HELP!", Tutorial.largeMessage.text);
@@ -68,8 +92,7 @@ public class ShellTests : GameTest
 		Assert.Equal("HERE ARE SOME CARDS! LET'S TRY A MATCH.", Tutorial.largeMessage.text);
 
 		Send("TutorialPanel", "CloseMessage");
-		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());
-		MainGameGUIPanel.Instance.DebugVictory();
+		Assert.Equal(3, FollowTutorialMatch());
 		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
 		EndGamePanel.Instance.continueBtn.SendMessage("OnClick");
 		Send("TutorialPanel", "CloseMessage");
@@ -79,6 +102,13 @@ public class ShellTests : GameTest
 		Assert.Equal((int)PlayerActivatorType.Blue, KeychainPrefs.GetInt(DataKeys.USER_POWERTYPE_KEY));
 		Assert.Equal((int)PlayerActivatorType.Blue, KeychainPrefs.GetInt(DataKeys.TUTORIAL_TYPE_CHOSEN_KEY));
 		Assert.Equal("OK! LETS TRY ANOTHER MATCH!", Tutorial.largeMessage.text);
+
+		Send("TutorialPanel", "CloseMessage");
+		Assert.Equal(4, FollowTutorialMatch());
+		Assert.Equal("VICTORY!", EndGamePanel.Instance.title.text);
+		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
+		EndGamePanel.Instance.continueBtn.SendMessage("OnClick");
+		Assert.Equal("I'M GOING TO GIVE YOU A DECK OF YOUR OWN, FEEL FREE TO LOOK AROUND.", Tutorial.largeMessage.text);
 	}
 
 	[Fact]
