@@ -6,7 +6,8 @@
 //     CardAddControl (and its UIDraggablePanel), whose item prefab takes the click (UIButtonMessage -> GameCard.CardHit ->
 //     CardDeckEditContainer.CardSelected, flagged for its screen); CardEnchantPanel's display card;
 //   - the research slots of ComboResearchPanel (three ComboResearchButtons; slots 2 and 3 locked below levels 4/8)
-//     and the combo dialogs of DialogueDisplayPanel (ComboRevealDialog; the purchase's button says yes to the dialog, the reveal's closes it);
+//     and the combo dialogs of DialogueDisplayPanel (ComboRevealDialog; the purchase's button says yes to the dialog,
+//     the reveal's closes it);
 //   - RewardPanel's pack view: four card anchors, its continue, rebuy and done buttons;
 //   - the screen edges of those lists (wide: nothing scrolls here);
 //   - the references the scene leaves empty: the research screen's chosen cards, the list items' card (set when filled),

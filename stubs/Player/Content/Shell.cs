@@ -7,13 +7,14 @@
 //     InGameSplashScreenFadeout that takes the picture away over MainGame once it is loaded;
 //   - SoundManager's volumes (music at 0.3, the rest full) and ring sources, in Splash, where it lives across scenes;
 //   - the main menu's buttons (and its debug ones: clear data, test game), the planet's PLAY and energy buttons,
-//     the map's district markers (name button, lock/new/progress states), BACK and debug UNLOCK ALL, the level screen's BACK and
-//     arrows, the load, fade, message and waiting screens, the highlight effect the tutorial copies;
+//     the map's district markers (name button, lock/new/progress states), BACK and debug UNLOCK ALL, the level
+//     screen's BACK, the load, fade, message and waiting screens, the highlight effect the tutorial copies;
 //   - the buttons the tutorial points at that the card screens lack: the deck editor's COLLECTION, research's START;
 //   - the tutorial: its message box (text, OK, the name field whose submit goes to OnNameSubmit), the invalid-name
-//     popup (a tween from scale 0 that, once grown, calls DisablePopup: gone 2 s later), the arrow, and its TutorialButtons: key k points at the button the tutorial
-//     pulls in front of its messages (found, once the whole scene is wired, by the handler its click sends, the
-//     store item it buys or a field of its panel; else a placeholder of that name).
+//     popup (a tween from scale 0 that, once grown, calls DisablePopup: gone 2 s later), the arrow, and its
+//     TutorialButtons: key k points at the button the tutorial pulls in front of its messages (found, once the whole
+//     scene is wired, by the handler its click sends, the store item it buys or a field of its panel; else a
+//     placeholder of that name).
 using System;
 using UnityEngine;
 
@@ -21,7 +22,8 @@ public static partial class Scenes
 {
 	static readonly string[] ShellShownAtLoad = { "MainMenuPanel", "WorldSelectPanel", "ProfileHUDPanel" };
 
-	// The button each tutorial arrow (TutorialMessage.buttonKey) points at: panel and the handler its click sends.
+	// The button each tutorial arrow (TutorialMessage.buttonKey) points at: its panel and the handler its click sends
+	// (or the award of the store item it buys, or the panel's field that holds it); keys 3, 4 and 10 are not used.
 	static readonly string[,] ShellTutorialTargets =
 	{
 		{ "WorldSelectPanel", "ZoomInToPlanet" }, { "StorePanel", "CardsHit" }, { "StorePanel", "Rare_Pack" },
