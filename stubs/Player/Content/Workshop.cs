@@ -4,7 +4,7 @@
 //     to the counter when a card is salvaged (a prefab with a UITexture);
 //   - CardEnchantPanel's upgrade, salvage and X buttons (buy needs a UIButton) and the level numbers 2-5 its animation
 //     shows, each with its alpha tween, in a panel moved by a transform tween;
-//   - DeckOptimizerPanel's apply and X buttons;
+//   - ComboResearchPanel's X and its debug RESEARCH ALL button; DeckOptimizerPanel's apply and X buttons;
 //   - the end screen's smart-defeat tip: its yes/no buttons and its four targets, hidden until a defeat picks one;
 //   - the in-match menu's lock over the super speed button.
 // The inspector wiring fills every other field (labels, anchors, the level-up container's parts).
@@ -30,10 +30,7 @@ public static partial class Scenes
 		upgrade.SortDisplayLabel = Label(scene, upgrade.sortButton, "SortDisplayLabel", "");
 		upgrade.quickSellButton = Button(scene, upgrade.gameObject, "quickSellButton", upgrade.gameObject, "ToggleClicked");
 		upgrade.toggleLabel = Label(scene, upgrade.quickSellButton, "toggleLabel", "QUICK SELL");
-		upgrade.quickSellToggle = upgrade.quickSellButton.AddComponent<ToggleButton>();
-		upgrade.quickSellToggle.onSprite = Sprite(scene, upgrade.quickSellButton, "onSprite", "Toggle_on");
-		upgrade.quickSellToggle.offSprite = Sprite(scene, upgrade.quickSellButton, "offSprite", "Toggle_off");
-		Hidden(upgrade.quickSellToggle.onSprite.gameObject);
+		upgrade.quickSellToggle = MetaToggle(scene, upgrade.quickSellButton, false);
 		upgrade.chipParticle = scene.Prefab("chipParticle");
 		upgrade.chipParticle.AddComponent<UITexture>();
 
@@ -50,6 +47,10 @@ public static partial class Scenes
 			enchant.numbers[i] = Hidden(Label(scene, enchant.numberPanel, "number" + (i + 2), (i + 2).ToString()).gameObject);
 			enchant.numberAlphaTween[i] = enchant.numbers[i].AddComponent<TweenAlpha>();
 		}
+
+		ComboResearchPanel research = scene.Get<ComboResearchPanel>();
+		MatchButton(scene, research.gameObject, "xButton", "X", research.gameObject, "OnCloseClicked");
+		MatchButton(scene, research.gameObject, "researchAllButton", "RESEARCH ALL", research.gameObject, "ResearchAllClicked");
 
 		DeckOptimizerPanel optimizer = scene.Get<DeckOptimizerPanel>();
 		MatchButton(scene, optimizer.gameObject, "applyButton", "APPLY", optimizer.gameObject, "ApplyNewDeck");
