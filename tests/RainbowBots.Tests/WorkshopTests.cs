@@ -32,7 +32,7 @@ public class WorkshopTests : GameTest
 		return StorageConstants.DeserializeObjectFromPersistentStore<RawDeck>(Application.persistentDataPath + "/" + deckName);
 	}
 
-	// The upgrade screen, opened from the main menu's workshop; a tap on a card of that deck there.
+	// The upgrade screen, opened from the main menu's workshop.
 	void OpenUpgrade()
 	{
 		Commands.Send("MainMenuPanel", "ShowUpgrade", null);
@@ -40,6 +40,7 @@ public class WorkshopTests : GameTest
 		RunFor(1.2f);
 	}
 
+	// A tap on a card of that deck in the upgrade screen's list.
 	static void Tap(string deckName, string cardName)
 	{
 		GameCard card = UpgradePanel.Instance.deckAddControl.GetComponentsInChildren<GameCard>().First(c => c.cardName == cardName && c.GetContainingDeck() == deckName);

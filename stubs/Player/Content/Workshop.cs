@@ -56,8 +56,8 @@ public static partial class Scenes
 		MatchButton(scene, optimizer.gameObject, "applyButton", "APPLY", optimizer.gameObject, "ApplyNewDeck");
 		MatchButton(scene, optimizer.gameObject, "xButton", "X", optimizer.gameObject, "OnCloseClicked");
 
-		SmartDefeatScreen defeat = scene.Child(scene.Get<EndGamePanel>().gameObject, "smartDefeatContainer").AddComponent<SmartDefeatScreen>();
-		scene.Get<EndGamePanel>().smartDefeatContainer = defeat;
+		EndGamePanel end = scene.Get<EndGamePanel>();
+		SmartDefeatScreen defeat = end.smartDefeatContainer = scene.Child(end.gameObject, "smartDefeatContainer").AddComponent<SmartDefeatScreen>();
 		MatchButton(scene, defeat.gameObject, "yesButton", "YES", defeat.gameObject, "YesClicked");
 		MatchButton(scene, defeat.gameObject, "noButton", "NO", defeat.gameObject, "NoClicked");
 		defeat.storeMessage = Hidden(scene.Child(defeat.gameObject, "storeMessage"));
