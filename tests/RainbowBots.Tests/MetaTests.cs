@@ -76,9 +76,6 @@ public class MetaTests : GameTest, IDisposable
 		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, GameConstants.arenaUnlockLevel);
 		StartGame();
 		DailyRewardPanel daily = DailyRewardPanel.Instance;
-		// back on the main menu from the profile: it has checked the Funderdome's lock
-		Send("MainMenuPanel", "ShowProfileEdit");
-		Click("ProfileEditPanel/closeButton");
 		Send("MainMenuPanel", "ShowArenaMode");
 		ArenaModePanel arena = ArenaModePanel.Instance;
 		Until(() => arena.searchButton.activeSelf);
@@ -94,7 +91,7 @@ public class MetaTests : GameTest, IDisposable
 		Assert.Equal("20", RewardPanel.Instance.currencyRewardScreen.label.text);
 		Assert.True(daily.rewardBoxes[0].onSprite.gameObject.activeSelf);
 		Assert.Equal(1, KeychainPrefs.GetInt(DataKeys.DAILYREWARD_CURRENTREWARD_KEY));
-		Click("RewardPanel/currencyRewardScreen/continueBtn");
+		Click("RewardPanel/views/currencyRewardScreen/continueBtn");
 		Click("DailyRewardPanel/buttons/okayButton");
 		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
 		Assert.Equal("VICTORY!", EndGamePanel.Instance.title.text);
