@@ -16,20 +16,10 @@ public class CardsTests : GameTest
 		Engine.Exceptions.Clear();
 	}
 
-	static void Send(string path, string method)
-	{
-		Commands.Send(path, method, null);
-	}
-
 	// A tap on the first card of that name in a card list
 	static void Tap(CardAddControl list, string cardName)
 	{
 		list.GetCardContainerList().First(c => c.name == cardName).SendMessage("OnClick");
-	}
-
-	static RawDeck SavedDeck(string deckName)
-	{
-		return StorageConstants.DeserializeObjectFromPersistentStore<RawDeck>(Application.persistentDataPath + "/" + deckName);
 	}
 
 	static int Count(RawDeck deck, string cardName)

@@ -55,6 +55,23 @@ public abstract class GameTest : IDisposable
 		}
 	}
 
+	// A click as the Player's `send` makes it: the message to the object at that path.
+	protected static void Send(string path, string method, string arg = null)
+	{
+		Commands.Send(path, method, arg);
+	}
+
+	protected static void Click(string path)
+	{
+		Send(path, "OnClick");
+	}
+
+	// A deck as the game saved it in the data folder.
+	protected static RawDeck SavedDeck(string deckName)
+	{
+		return StorageConstants.DeserializeObjectFromPersistentStore<RawDeck>(Application.persistentDataPath + "/" + deckName);
+	}
+
 	// Frames of 1/30 s until that much time has passed.
 	protected void RunFor(float seconds)
 	{

@@ -1,17 +1,13 @@
-// The meta screens (issue 9): the daily reward, the profile (name, avatar, combo power), the options and the language,
-// cloud save and restore, bolts bought with real money, new Funderdome opponents for nuts; and what the game keeps
+// The meta screens (issue 9): the profile (name, avatar, combo power), the options and the language,
+// cloud save and restore, bolts bought with real money; and what the game keeps
 // between two launches (KeychainPrefs, edited decks).
-using System;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
-public class MetaTests : GameTest, IDisposable
+public class MetaTests : GameTest
 {
-	VSServer.Server server;
-
 	static DialogueDisplayPanel Dialogue => DialogueDisplayPanel.Instance;
 	static int Bolts => InventoryManager.Instance.GetCurrencyCount(CurrencyType.Bolts);
 	static int Nuts => InventoryManager.Instance.GetCurrencyCount(CurrencyType.Nuts);
@@ -32,88 +28,6 @@ public class MetaTests : GameTest, IDisposable
 		typeof(KeychainPrefs).GetField("_cache", statics).SetValue(null, null);
 		typeof(KeychainPrefs).GetField("_isSerializerDirty", statics).SetValue(null, false);
 		Scenes.Register();
-	}
-
-	static void Send(string path, string method)
-	{
-		Commands.Send(path, method, null);
-	}
-
-	static void Click(string path)
-	{
-		Send(path, "OnClick");
-	}
-
-	// The Funderdome's VS server, in-process.
-	void StartServer()
-	{
-		server = VSServer.Server.Start(0);
-		Environment.SetEnvironmentVariable("RAINBOWBOTS_VS_HOST", "127.0.0.1:" + server.Port);
-	}
-
-	public new void Dispose()
-	{
-		base.Dispose();
-		Environment.SetEnvironmentVariable("RAINBOWBOTS_VS_HOST", null);
-		server?.Dispose();
-	}
-
-	// Frames until the server has answered (the requests run on other threads).
-	void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 300 && !done(); i++)
-		{
-			Thread.Sleep(10);
-			Step();
-		}
-		Assert.True(done());
-	}
-
-	[Fact]
-	public void DailyRewardIsEarnedByAnArenaWin()
-	{
-		StartServer();
-		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, GameConstants.arenaUnlockLevel);
-		StartGame();
-		DailyRewardPanel daily = DailyRewardPanel.Instance;
-		Send("MainMenuPanel", "ShowArenaMode");
-		ArenaModePanel arena = ArenaModePanel.Instance;
-		Until(() => arena.searchButton.activeSelf);
-		Send("ArenaModePanel", "FindOpponents");
-		Until(() => arena.opponentDisplay.activeSelf);
-		int nuts = Nuts + int.Parse(arena.opponentDisplays[0].opponentRewardDisplay.text);
-		arena.BattleOpponent(0);
-		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());
-		MainGameGUIPanel.Instance.DebugVictory();
-
-		RunUntil(() => daily.okayButton.activeInHierarchy);
-		Assert.Equal(nuts + DailyRewardPanel.baseReward, Nuts);
-		Assert.Equal("20", RewardPanel.Instance.currencyRewardScreen.label.text);
-		Assert.True(daily.rewardBoxes[0].onSprite.gameObject.activeSelf);
-		Assert.Equal(1, KeychainPrefs.GetInt(DataKeys.DAILYREWARD_CURRENTREWARD_KEY));
-		Click("RewardPanel/views/currencyRewardScreen/continueBtn");
-		Click("DailyRewardPanel/buttons/okayButton");
-		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
-		Assert.Equal("VICTORY!", EndGamePanel.Instance.title.text);
-		Assert.False(daily.IsShowing());
-	}
-
-	[Fact]
-	public void NewArenaOpponentsCostNuts()
-	{
-		StartServer();
-		StartGame();
-		ArenaModePanel arena = ArenaModePanel.Instance;
-		arena.Show();
-		Until(() => arena.searchButton.activeSelf);
-		Send("ArenaModePanel", "FindNewOpponents");
-		Until(() => arena.opponentDisplay.activeSelf);
-		Assert.Equal(100 - GameConstants.funderdomeOpponentRefreshCost, Nuts);
-
-		InventoryManager.Instance.SpendCurrency(CurrencyType.Nuts, -(Nuts - 1));
-		Send("ArenaModePanel", "FindNewOpponents");
-		Assert.Equal("NEED MORE NUTS", Dialogue.msgTitle.text);
-		Assert.Equal(1, Nuts);
 	}
 
 	[Fact]

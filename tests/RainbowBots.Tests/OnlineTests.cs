@@ -1,4 +1,5 @@
-// Online play through the game's VS classes, against the VS server stand-in started in-process for each test.
+// Online play through the game's VS classes, against the VS server stand-in started in-process for each test; the
+// Funderdome's new opponents for nuts and the daily reward its wins earn.
 using System;
 using System.Text;
 using System.Threading;
@@ -8,6 +9,8 @@ using Xunit;
 public class OnlineTests : GameTest, IDisposable
 {
 	readonly VSServer.Server server = VSServer.Server.Start(0);
+
+	static int Nuts => InventoryManager.Instance.GetCurrencyCount(CurrencyType.Nuts);
 
 	public OnlineTests()
 	{
@@ -99,5 +102,52 @@ public class OnlineTests : GameTest, IDisposable
 		arena.Show();
 		Until(() => arena.searchButton.activeSelf);
 		Assert.NotEqual(oldUuid, KeychainPrefs.GetString("VSService_Guest_UUID"));
+	}
+
+	[Fact]
+	public void DailyRewardIsEarnedByAnArenaWin()
+	{
+		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, GameConstants.arenaUnlockLevel);
+		KeychainPrefs.SetInt(DataKeys.TUTORIAL_FINISHED_KEY, 1);
+		StartGame();
+		DailyRewardPanel daily = DailyRewardPanel.Instance;
+		Send("MainMenuPanel", "ShowArenaMode");
+		ArenaModePanel arena = ArenaModePanel.Instance;
+		Until(() => arena.searchButton.activeSelf);
+		Send("ArenaModePanel", "FindOpponents");
+		Until(() => arena.opponentDisplay.activeSelf);
+		int nuts = Nuts + int.Parse(arena.opponentDisplays[0].opponentRewardDisplay.text);
+		arena.BattleOpponent(0);
+		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());
+		MainGameGUIPanel.Instance.DebugVictory();
+
+		RunUntil(() => daily.okayButton.activeInHierarchy);
+		Assert.Equal(nuts + DailyRewardPanel.baseReward, Nuts);
+		Assert.Equal("20", RewardPanel.Instance.currencyRewardScreen.label.text);
+		Assert.True(daily.rewardBoxes[0].onSprite.gameObject.activeSelf);
+		Assert.Equal(1, KeychainPrefs.GetInt(DataKeys.DAILYREWARD_CURRENTREWARD_KEY));
+		Click("RewardPanel/views/currencyRewardScreen/continueBtn");
+		Click("DailyRewardPanel/buttons/okayButton");
+		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
+		Assert.Equal("VICTORY!", EndGamePanel.Instance.title.text);
+		Assert.False(daily.IsShowing());
+	}
+
+	[Fact]
+	public void NewArenaOpponentsCostNuts()
+	{
+		KeychainPrefs.SetInt(DataKeys.TUTORIAL_FINISHED_KEY, 1);
+		StartGame();
+		ArenaModePanel arena = ArenaModePanel.Instance;
+		arena.Show();
+		Until(() => arena.searchButton.activeSelf);
+		Send("ArenaModePanel", "FindNewOpponents");
+		Until(() => arena.opponentDisplay.activeSelf);
+		Assert.Equal(100 - GameConstants.funderdomeOpponentRefreshCost, Nuts);
+
+		InventoryManager.Instance.SpendCurrency(CurrencyType.Nuts, -(Nuts - 1));
+		Send("ArenaModePanel", "FindNewOpponents");
+		Assert.Equal("NEED MORE NUTS", DialogueDisplayPanel.Instance.msgTitle.text);
+		Assert.Equal(1, Nuts);
 	}
 }

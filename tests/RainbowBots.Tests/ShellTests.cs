@@ -18,11 +18,6 @@ public class ShellTests : GameTest
 		StartGame();
 	}
 
-	static void Send(string path, string method, string arg = null)
-	{
-		Commands.Send(path, method, arg);
-	}
-
 	// A tutorial match played as its messages ask: OK, then the card it highlights (in the hand, then in the combo
 	// inspector) and PLAY, until the end screen; the plays made.
 	int FollowTutorialMatch()

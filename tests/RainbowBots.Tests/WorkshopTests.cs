@@ -17,25 +17,15 @@ public class WorkshopTests : GameTest
 		Engine.Exceptions.Clear();
 	}
 
-	static void Click(string path)
-	{
-		Commands.Send(path, "OnClick", null);
-	}
-
 	static int Chips
 	{
 		get { return InventoryManager.Instance.GetCurrencyCount(CurrencyType.Chips); }
 	}
 
-	static RawDeck SavedDeck(string deckName)
-	{
-		return StorageConstants.DeserializeObjectFromPersistentStore<RawDeck>(Application.persistentDataPath + "/" + deckName);
-	}
-
 	// The upgrade screen, opened from the main menu's workshop.
 	void OpenUpgrade()
 	{
-		Commands.Send("MainMenuPanel", "ShowUpgrade", null);
+		Send("MainMenuPanel", "ShowUpgrade");
 		Click("GaragePanel/upgradeButton");
 		RunFor(1.2f);
 	}
@@ -95,9 +85,9 @@ public class WorkshopTests : GameTest
 		StartAtLevel(1);
 		DeckEditor.AddCardToPlayerCollection("Hipster");
 		float power = ComboManager.Instance.GetUserDeckPower(DeckEditor.FetchPersistantDeck(GameConstants.MainUserDeckName));
-		Commands.Send("MainMenuPanel", "ShowDeckEditor", null);
+		Send("MainMenuPanel", "ShowDeckEditor");
 		RunFor(1.2f);
-		Commands.Send("InGameDeckEditorPanel", "OptimizeDeck", null);
+		Send("InGameDeckEditorPanel", "OptimizeDeck");
 		RunFor(1.2f);
 		Click("DeckOptimizerPanel/applyButton");
 		RunFor(1.2f);
@@ -114,7 +104,7 @@ public class WorkshopTests : GameTest
 	public void ResearchAllMakesEveryComboKnown()
 	{
 		StartAtLevel(1);
-		Commands.Send("ComboResearchPanel", "ResearchAllClicked", null);
+		Send("ComboResearchPanel", "ResearchAllClicked");
 		Assert.Equal(ComboManager.Instance.GetTotalComboCount(), ComboManager.Instance.GetTotalDiscoveredComboCount());
 	}
 
@@ -155,7 +145,7 @@ public class WorkshopTests : GameTest
 		Assert.Equal("FEATURE LOCKED", DialogueDisplayPanel.Instance.msgTitle.text);
 		Assert.Equal(GameConstants.baseSpeedTimeScale, Time.timeScale);
 
-		Commands.Send("DialogueDisplayPanel", "DoneViewingMessage", null);
+		Send("DialogueDisplayPanel", "DoneViewingMessage");
 		Click("MainGameMenuPanel/fastSpeedButton");
 		Assert.Equal(GameConstants.medSpeedTimeScale, Time.timeScale);
 
