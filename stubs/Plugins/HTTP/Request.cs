@@ -1,6 +1,7 @@
 // Stand-in for UnityHTTP (namespace HTTP): Request and Response doing real HTTP through System.Net.Http. Send()
 // runs in the background; the game polls isDone each frame, then reads response or exception. A Request can be
-// sent again (the game retries with the same object).
+// sent again (the game retries with the same object). Like UnityHTTP (its own sockets), it goes to the host directly,
+// never through a system proxy.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -10,7 +11,7 @@ namespace HTTP
 {
 	public class Request
 	{
-		static readonly HttpClient sClient = new HttpClient(new HttpClientHandler { UseCookies = false });
+		static readonly HttpClient sClient = new HttpClient(new HttpClientHandler { UseCookies = false, UseProxy = false });
 
 		readonly List<KeyValuePair<string, string>> mHeaders = new List<KeyValuePair<string, string>>();
 		volatile bool mDone;
