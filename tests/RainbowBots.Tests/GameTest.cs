@@ -2,7 +2,9 @@
 // scenes; Load, Step and RunFor drive the frames. The engine and the game keep static state, so tests run one at
 // a time.
 using System;
+using System.Collections;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -19,10 +21,20 @@ public abstract class GameTest : IDisposable
 		DataFolder = Path.Combine(Path.GetTempPath(), "RainbowBotsTest-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(DataFolder);
 		Environment.SetEnvironmentVariable("RAINBOWBOTS_DATA", DataFolder);
-		Engine.Reset();
+		NewProcess();
 		KeychainPrefs.DeleteAll();
-		Scenes.Register();
 		Commands.ResumeAt = 0f;
+	}
+
+	// The engine and the game's static caches as a new run of the program has them, on what the data folder holds.
+	protected static void NewProcess()
+	{
+		Engine.Reset();
+		const BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
+		typeof(KeychainPrefs).GetField("_cache", statics).SetValue(null, null);
+		typeof(KeychainPrefs).GetField("_isSerializerDirty", statics).SetValue(null, false);
+		((IDictionary)typeof(DeckEditor).GetField("_persistantDeckCache", statics).GetValue(null)).Clear();
+		Scenes.Register();
 	}
 
 	// Loads the scene (Awake/OnEnable run) and runs its first frame (Start, Update).

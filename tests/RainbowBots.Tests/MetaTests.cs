@@ -2,7 +2,6 @@
 // cloud save and restore, bolts bought with real money; and what the game keeps
 // between two launches (KeychainPrefs, edited decks).
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -18,16 +17,6 @@ public class MetaTests : GameTest
 		KeychainPrefs.SetInt(DataKeys.TUTORIAL_FINISHED_KEY, 1);
 		KeychainPrefs.SetString(DataKeys.USER_AVATARID_KEY, GameConstants.defaultPlayerAvatar);
 		base.StartGame();
-	}
-
-	// The game ended and started anew (a new process: no KeychainPrefs cache), on what the data folder holds.
-	void Restart()
-	{
-		Engine.Reset();
-		const BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
-		typeof(KeychainPrefs).GetField("_cache", statics).SetValue(null, null);
-		typeof(KeychainPrefs).GetField("_isSerializerDirty", statics).SetValue(null, false);
-		Scenes.Register();
 	}
 
 	[Fact]
@@ -104,7 +93,7 @@ public class MetaTests : GameTest
 		Assert.Equal(LocalizationManager.EvvoRoSystemLanguage.French, LocalizationManager.Instance.CurrentLanguage);
 		Assert.Equal("frenchTexture", OptionsPanel.Instance.GetComponentInChildren<LanguageButton>().flagMat.mainTexture.name);
 
-		Restart();
+		NewProcess();
 		base.StartGame();
 		Assert.Equal("French", KeychainPrefs.GetString(DataKeys.LANGUAGE));
 	}
@@ -122,7 +111,7 @@ public class MetaTests : GameTest
 
 		foreach (string file in Directory.GetFiles(DataFolder))
 			File.Delete(file);
-		Restart();
+		NewProcess();
 		Load(Scenes.Splash);
 		RunUntil(() => Dialogue != null && Dialogue.gameSaveMessage.gameObject.activeInHierarchy, 20f);
 		Assert.Equal("A NEWER SAVE GAME HAS BEEN FOUND", Dialogue.gameSaveBodyLabel.text);
@@ -186,7 +175,7 @@ public class MetaTests : GameTest
 		Send("DialogueDisplayPanel", "YesToMessage");
 		Assert.True(Engine.Quitting);
 
-		Restart();
+		NewProcess();
 		base.StartGame();
 		Send("MainMenuPanel", "ShowProfileEdit");
 		Assert.Equal("ZAPPY", ProfileEditPanel.Instance.playerName.text);
@@ -202,7 +191,7 @@ public class MetaTests : GameTest
 		DeckEditor.SaveDeckChanges();
 		KeychainPrefs.Save();
 
-		Restart();
+		NewProcess();
 		base.StartGame();
 		DeckEditor.LoadDeck(GameConstants.MainUserDeckName);
 		Assert.Equal(26, DeckEditor.GetCurrentlyLoadedDeckSize());
