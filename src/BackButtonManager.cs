@@ -3,6 +3,7 @@ using UnityEngine;
 
 // The back key (Escape, Android's back button): the open popup's handler first, taken and cleared before it runs
 // (a popup handler may register the next one); else the current screen's handler. A null handler turns back off.
+// A popup's handler applies only while the panel it belongs to shows: one closed by its own button is dropped.
 public class BackButtonManager : MonoBehaviour
 {
 	public static BackButtonManager Instance;
@@ -20,6 +21,11 @@ public class BackButtonManager : MonoBehaviour
 		if (!Input.GetKeyDown(KeyCode.Escape))
 		{
 			return;
+		}
+		BasePanel popup = popupHandler != null ? popupHandler.Target as BasePanel : null;
+		if (popup != null && !popup.IsShowing())
+		{
+			popupHandler = null;
 		}
 		if (popupHandler != null)
 		{

@@ -117,6 +117,28 @@ public class ShellTests : GameTest
 		Assert.True(Engine.Quitting);
 	}
 
+	// A popup closed by its own button leaves the back key to the screen under it.
+	[Fact]
+	public void BackKeyAfterAPopupClosedByItsButtonServesTheScreen()
+	{
+		StartFinished();
+		Engine.PressKey(KeyCode.Escape);
+		Step();
+		Click("DialogueDisplayPanel/dialogs/quitMessage/noButton");
+		Click("MainMenuPanel/settingsButton");
+		Engine.PressKey(KeyCode.Escape);
+		Step();
+		Assert.False(OptionsPanel.Instance.IsShowing());
+		Assert.True(MainMenuPanel.Instance.IsShowing());
+		Assert.False(Dialogue.IsShowing());
+
+		Click("WorldSelectPanel/energyButton");
+		Click("DialogueDisplayPanel/dialogs/okMessage/okMessageButton");
+		Engine.PressKey(KeyCode.Escape);
+		Step();
+		Assert.True(Dialogue.quitMessage.gameObject.activeSelf);
+	}
+
 	[Fact]
 	public void MapLeadsToAnOpenDistrictAndBack()
 	{
