@@ -82,7 +82,7 @@ public class DailyRewardPanel : BasePanel
             else if (i == dailyRewardCount)
             {
                 GreyOut(i,true);
-                if (IsRewardAvailable())
+                if (hoursRemaining <= 0)
                 {
                     Check(i,true);
                 }

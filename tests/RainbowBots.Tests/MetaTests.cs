@@ -182,6 +182,24 @@ public class MetaTests : GameTest
 		Assert.Equal("7", ProfileEditPanel.Instance.arenaWins.text);
 	}
 
+	// A Funderdome player whose daily reward is due: the main menu offers it with BATTLE at the start, once.
+	[Fact]
+	public void DueDailyRewardIsOfferedOnceWithABattleButton()
+	{
+		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, GameConstants.arenaUnlockLevel);
+		KeychainPrefs.SetString(DataKeys.DAILYREWARD_LASTTIMECOLLECTED_KEY, System.DateTime.Now.AddHours(-30).ToString());
+		StartGame();
+		Assert.True(DailyRewardPanel.Instance.IsShowing());
+		Click("DailyRewardPanel/buttons/goToArenaButton");
+		Assert.False(DailyRewardPanel.Instance.IsShowing());
+		Assert.True(ArenaModePanel.Instance.IsShowing());
+
+		Engine.PressKey(KeyCode.Escape);
+		Step();
+		Assert.True(MainMenuPanel.Instance.IsShowing());
+		Assert.False(DailyRewardPanel.Instance.IsShowing());
+	}
+
 	[Fact]
 	public void EditedDeckIsReadBackAndAnUneditedOneComesFromTheShippedDecks()
 	{
