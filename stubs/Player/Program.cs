@@ -1,7 +1,8 @@
 // The start (stands in for the Unity player): registers the scenes, loads scene 0 (Splash) and runs frames in real
 // time, 30 a second, until the game quits. Commands are read from standard input, one a line, on a background
 // thread and carried out between frames, at the start of the next one (see Commands). The end of the input quits,
-// after the commands before it.
+// after the commands before it; a quit puts the app in the background first (OnApplicationPause(true)), as a phone
+// does before it closes an app.
 // Log lines go to standard error.
 using System;
 using System.Collections.Concurrent;
@@ -73,6 +74,7 @@ public static class Commands
 				ResumeAt = Time.realtimeSinceStartup + seconds;
 				break;
 			case "quit":
+				Engine.Pause(true);
 				Application.Quit();
 				break;
 			default:

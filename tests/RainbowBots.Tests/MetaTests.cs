@@ -98,16 +98,17 @@ public class MetaTests : GameTest
 		Assert.Equal("French", KeychainPrefs.GetString(DataKeys.LANGUAGE));
 	}
 
-	// Progress saved to the cloud (the game goes to the background), then a new install: the local data is gone but
-	// the cloud copy, with more play time, is found at the start, which asks what to do.
+	// Progress saved to the cloud (the Player's quit puts the game in the background first), then a new install: the
+	// local data is gone but the cloud copy, with more play time, is found at the start, which asks what to do.
 	void SaveToCloudAndReinstall()
 	{
 		StartGame();
 		KeychainPrefs.SetString(DataKeys.USER_NAME_KEY, "ZAPPY");
 		DeckEditor.AddCardToPlayerCollection("Love Bot");
+		PlayerLevelManager.Instance.GainExperience(PlayerLevelManager.Instance.GetRequiredXPtoLevelUp());
 		RunFor(5f);
-		Engine.Pause(true);
-		Engine.Pause(false);
+		Commands.Run("quit");
+		Assert.True(Engine.Quitting);
 
 		foreach (string file in Directory.GetFiles(DataFolder))
 			File.Delete(file);
@@ -124,6 +125,7 @@ public class MetaTests : GameTest
 		Click("DialogueDisplayPanel/dialogs/gameSaveMessage/yesButton");
 		RunUntil(() => MainMenuPanel.Instance != null, 20f);
 		Step();
+		Assert.Equal("LEVEL 2", ProfileHUDPanel.Instance.playerLevel.text);
 
 		Send("MainMenuPanel", "ShowProfileEdit");
 		Assert.Equal("ZAPPY", ProfileEditPanel.Instance.playerName.text);
