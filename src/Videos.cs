@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Full-screen movies (the intro). The movie files are missing art, so a video logs its name and ends at once.
+// Full-screen movies (the intro): NAME.mp4 in StreamingAssets, on a black background, cancelled by a touch.
 public class Videos : MonoBehaviour
 {
 	public static Videos Instance;
@@ -12,6 +12,6 @@ public class Videos : MonoBehaviour
 
 	public void PlayVideo(string name)
 	{
-		Debug.Log("Videos: \"" + name + "\" is missing art; nothing to play");
+		Handheld.PlayFullScreenMovie(name + ".mp4", Color.black, FullScreenMovieControlMode.CancelOnInput);
 	}
 }

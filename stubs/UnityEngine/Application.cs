@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: Application (paths, platform, language, Quit, OpenURL, LoadLevel), Time, Screen,
-// Input, Debug (to standard error) and WWW.EscapeURL.
+// Handheld (full-screen movies), Input, Debug (to standard error) and WWW.EscapeURL.
 using System;
 using System.Globalization;
 using System.IO;
@@ -202,6 +202,28 @@ namespace UnityEngine
 	{
 		public static int width => 1024;
 		public static int height => 768;
+	}
+
+	public enum FullScreenMovieControlMode
+	{
+		CancelOnInput = 2
+	}
+
+	// The device's full-screen movie player. There is no renderer here: the movie (a path under StreamingAssets) is
+	// found and logged as played, with its size, or an error is logged when it is not there.
+	public static class Handheld
+	{
+		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode)
+		{
+			FileInfo movie = new FileInfo(Path.Combine(Application.streamingAssetsPath, path));
+			if (!movie.Exists)
+			{
+				Debug.LogError("Handheld: no movie " + path + " in StreamingAssets");
+				return false;
+			}
+			Debug.Log("Handheld: played movie \"" + path + "\" (" + movie.Length + " bytes)");
+			return true;
+		}
 	}
 
 	public enum KeyCode
