@@ -1,6 +1,10 @@
 // Stand-in for Google Play Games for Unity (0.9.x): the platform with one local player who signs in on this
-// machine, its configuration builder and its logger.
+// machine, its achievements, its configuration builder and its logger.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine.SocialPlatforms;
@@ -70,6 +74,41 @@ namespace GooglePlayGames
 		{
 			mUser.authenticated = false;
 			OurUtils.Logger.d("Local player signed out");
+		}
+
+		// Achievements are kept as "ID PROGRESS" lines in PlayGamesSaves/Achievements.txt; each keeps its highest
+		// progress, at most 100 (unlocked).
+		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
+		{
+			Dictionary<string, double> achievements = Achievements();
+			double old;
+			achievements.TryGetValue(achievementID, out old);
+			achievements[achievementID] = Math.Min(100, Math.Max(old, progress));
+			File.WriteAllLines(LocalSavedGameClient.PathOf("Achievements", ".txt"),
+				achievements.Select(a => a.Key + " " + a.Value.ToString(CultureInfo.InvariantCulture)));
+			callback(true);
+		}
+
+		// Google's achievements screen is the log here: each achievement with its progress, one a line.
+		public void ShowAchievementsUI()
+		{
+			if (!mUser.authenticated)
+			{
+				OurUtils.Logger.e("ShowAchievementsUI can only be called after authentication.");
+				return;
+			}
+			foreach (KeyValuePair<string, double> a in Achievements())
+				UnityEngine.Debug.Log(" [Play Games Plugin] Achievement " + a.Key + ": "
+					+ (a.Value >= 100 ? "unlocked" : a.Value.ToString(CultureInfo.InvariantCulture) + "%"));
+		}
+
+		static Dictionary<string, double> Achievements()
+		{
+			string path = LocalSavedGameClient.PathOf("Achievements", ".txt");
+			if (!File.Exists(path))
+				return new Dictionary<string, double>();
+			return File.ReadAllLines(path).Select(line => line.Split(' '))
+				.ToDictionary(p => p[0], p => double.Parse(p[1], CultureInfo.InvariantCulture));
 		}
 	}
 

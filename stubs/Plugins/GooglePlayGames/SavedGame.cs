@@ -80,7 +80,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 			mEnabled = enabled;
 		}
 
-		static string PathOf(string filename, string ext)
+		internal static string PathOf(string filename, string ext)
 		{
 			string dir = Path.Combine(Application.persistentDataPath, "PlayGamesSaves");
 			Directory.CreateDirectory(dir);
