@@ -505,11 +505,14 @@ public class GameServicesManager : MonoBehaviour {
     }
 
     public void showAchievementsUI() {
-
+        PlayGamesPlatform.Instance.ShowAchievementsUI();
     }
 
 	public void setAchievementProgress(GOOGLE_ACHIEVEMENTS achievement, float progress) {
 		if( isAuthenticated ) {
+            PlayGamesPlatform.Instance.ReportProgress(GetDescriptionFromEnumValue(achievement), progress, (bool success) => {
+                trace("ReportProgress " + achievement, success ? "Success" : "Failure", !success);
+            });
         }
 	}
 

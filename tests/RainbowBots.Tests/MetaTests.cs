@@ -1,6 +1,7 @@
 // The meta screens (issue 9): the profile (name, avatar, combo power), the options and the language,
-// cloud save and restore, bolts bought with real money; and what the game keeps
+// cloud save and restore, achievements, bolts bought with real money; and what the game keeps
 // between two launches (KeychainPrefs, edited decks).
+using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -141,6 +142,58 @@ public class MetaTests : GameTest
 		Click("DialogueDisplayPanel/dialogs/gameSaveMessage/noButton");
 		RunUntil(() => MainMenuPanel.Instance != null, 20f);
 		Assert.False(KeychainPrefs.HasKey(DataKeys.USER_NAME_KEY));
+	}
+
+	// The first level of district 1 won, back on the main menu.
+	void WinFirstLevel()
+	{
+		Click("WorldSelectPanel/playButton");
+		RunFor(1.5f);
+		Click("MapPanel/World1/nameButton");
+		LevelSelectPanel.Instance.SendMessage("LevelButtonHit", 0);
+		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());
+		MainGameGUIPanel.Instance.DebugVictory();
+		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
+		Click("EndGamePanel/continueBtn");
+		Click("LevelSelectPanel/backButton");
+		Click("MapPanel/backButton");
+		RunFor(1f);
+	}
+
+	// What Google Play's achievements screen, opened by ACHIEVEMENTS, writes to the log.
+	static string ShowAchievements()
+	{
+		TextWriter stderr = Console.Error;
+		StringWriter log = new StringWriter();
+		Console.SetError(log);
+		Click("MainMenuPanel/achievementsButton");
+		Console.SetError(stderr);
+		return log.ToString();
+	}
+
+	static void ToggleGooglePlay()
+	{
+		Click("MainMenuPanel/settingsButton");
+		Click("OptionsPanel/googlePlayToggle");
+		Click("OptionsPanel/closeButton");
+	}
+
+	// Signed in (as every start is), an adventure win is reported; signed out, another is not.
+	[Fact]
+	public void AdventureWinIsListedInAchievementsOnlyWhenSignedIn()
+	{
+		KeychainPrefs.SetInt(DataKeys.TUTORIAL_MATCH_FINISHED, 1);
+		StartGame();
+		WinFirstLevel();
+		string shown = ShowAchievements();
+		Assert.Contains("ACHIEVEMENT_ID_ADVENTURE_WIN_1: unlocked", shown);
+		Assert.Contains("ACHIEVEMENT_ID_ADVENTURE_WIN_5: 20%", shown);
+
+		ToggleGooglePlay();
+		WinFirstLevel();
+		Assert.Equal(2, KeychainPrefs.GetInt(DataKeys.USER_WINSSINGLEPLAYER_KEY));
+		ToggleGooglePlay();
+		Assert.Equal(shown, ShowAchievements());
 	}
 
 	[Fact]
