@@ -7,7 +7,8 @@ using UnityEngine;
 // so a slow or failed one never holds up a frame.
 public class FetchTime : MonoBehaviour
 {
-	private const string ntpServer = "pool.ntp.org";
+	// The time server: the one named by RAINBOWBOTS_NTP_HOST (one on this machine), else the public pool.
+	private static string NtpServer => Environment.GetEnvironmentVariable("RAINBOWBOTS_NTP_HOST") ?? "pool.ntp.org";
 
 	private static FetchTime instance;
 
@@ -41,7 +42,7 @@ public class FetchTime : MonoBehaviour
 
 	private void Fetch()
 	{
-		FetchTimeThread fetch = new FetchTimeThread(ntpServer);
+		FetchTimeThread fetch = new FetchTimeThread(NtpServer);
 		try
 		{
 			fetch.Run();

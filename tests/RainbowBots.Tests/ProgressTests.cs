@@ -1,4 +1,8 @@
 // Issue 5: balances, energy, levels and the back key, through the panels that show and use them.
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -45,6 +49,65 @@ public class ProgressTests : GameTest
 		Assert.Equal("NOT ENOUGH BOLTS", Dialogue.msgTitle.text);
 		Assert.Equal(GameConstants.energyRefillCost - 1, Bolts);
 		Assert.Equal(GameConstants.energyStartingValue - 6, Energy);
+	}
+
+	// A time server on 127.0.0.1:123 that answers one SNTP request with this machine's clock (its transmit time).
+	static void AnswerOneTimeRequest()
+	{
+		UdpClient server = new UdpClient(new IPEndPoint(IPAddress.Loopback, 123));
+		new Thread(() =>
+		{
+			using (server)
+			{
+				IPEndPoint client = null;
+				server.Receive(ref client);
+				byte[] reply = new byte[48];
+				reply[0] = 0x1C;
+				uint seconds = (uint)(DateTime.UtcNow - new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+				BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int)seconds)).CopyTo(reply, 40);
+				server.Send(reply, reply.Length, client);
+			}
+		}) { IsBackground = true }.Start();
+	}
+
+	// The Funderdome's Enerjuice counter needs network time: without a time server it says NO CONNECTION; with one
+	// (RAINBOWBOTS_NTP_HOST) it says full, and once a battle has used some it sells a refill for bolts.
+	[Fact]
+	public void ArenaEnerjuiceIsRefilledForBoltsWithNetworkTime()
+	{
+		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, GameConstants.arenaUnlockLevel);
+		StartGame();
+		Click("MainMenuPanel/arenaButton");
+		Send("ArenaModePanel", "ShowEnergyExplanation");
+		Assert.Equal("NO CONNECTION!", Dialogue.msgTitle.text);
+
+		AnswerOneTimeRequest();
+		Environment.SetEnvironmentVariable("RAINBOWBOTS_NTP_HOST", "127.0.0.1");
+		try
+		{
+			NewProcess();
+			StartGame();
+			for (int i = 0; i < 300 && !FetchTime.GetInstance().NtpAvailable(); i++)
+				Thread.Sleep(10);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("RAINBOWBOTS_NTP_HOST", null);
+		}
+		Click("MainMenuPanel/arenaButton");
+		Send("ArenaModePanel", "ShowEnergyExplanation");
+		Assert.Equal("ENERJUICE FULL!", Dialogue.msgTitle.text);
+		Click("DialogueDisplayPanel/dialogs/okMessage/okMessageButton");
+
+		ArenaEnergyManager.Instance.SetLastFillTimeToNow();
+		ArenaEnergyManager.Instance.ConsumeEnergy(1);
+		InventoryManager.Instance.AwardCurrency(CurrencyType.Bolts, CurrencyAwardType.Purchased, GameConstants.arenaEnergyRefillCost);
+		int bolts = Bolts;
+		Send("ArenaModePanel", "ShowEnergyExplanation");
+		Click("DialogueDisplayPanel/dialogs/energyMessage/buyButton");
+		Click("DialogueDisplayPanel/dialogs/yesNoMessage/yesButton");
+		Assert.Equal(bolts - GameConstants.arenaEnergyRefillCost, Bolts);
+		Assert.True(ArenaModePanel.Instance.EnergyIsFull());
 	}
 
 	[Fact]
