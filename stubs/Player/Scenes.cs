@@ -51,7 +51,7 @@ public static partial class Scenes
 		Screens(content);
 	}
 
-	// One per area (issue); each is written in stubs/Player/Content/<Area>.cs when its content exists.
+	// One per area; each is written in stubs/Player/Content/<Area>.cs.
 	static partial void Plugins(SceneContent scene);
 	static partial void Progress(SceneContent scene);
 	static partial void Cards(SceneContent scene);

@@ -1,4 +1,4 @@
-// The meta screens (issue 9): the profile (name, avatar, combo power), the options and the language,
+// The meta screens: the profile (name, avatar, combo power), the options and the language,
 // cloud save and restore, achievements, bolts bought with real money; and what the game keeps
 // between two launches (KeychainPrefs, edited decks).
 using System;

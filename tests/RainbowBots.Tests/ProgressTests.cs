@@ -1,4 +1,5 @@
-// Issue 5: balances, energy, levels and the back key, through the panels that show and use them.
+// Balances, energy (the Funderdome's Enerjuice with network time), levels and the back key, through the panels
+// that show and use them.
 using System;
 using System.Net;
 using System.Net.Sockets;
