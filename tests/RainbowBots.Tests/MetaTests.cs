@@ -1,6 +1,6 @@
-// The meta screens: the profile (name, avatar, combo power), the options and the language,
-// cloud save and restore, achievements, bolts bought with real money; and what the game keeps
-// between two launches (KeychainPrefs, edited decks).
+// The meta screens: the profile (name, avatar, combo power), the options and the language, cloud save and restore,
+// achievements, the main menu's daily reward offer, bolts bought with real money; and what the game keeps between
+// two launches (KeychainPrefs, edited decks).
 using System;
 using System.IO;
 using UnityEngine;
