@@ -67,8 +67,14 @@ public class VSManager : MonoBehaviour
 		return VSUserManager.Instance.CurrentUser != null;
 	}
 
+	// With no user logged in (the login not ended, or failed) the answer is the server's to a call without one: 401.
 	public void FindArenaOpponent(VSArenaUserInfo info)
 	{
+		if (VSUserManager.Instance.CurrentUser == null)
+		{
+			arenaOpponentGetFailureCB(401, "Not logged in");
+			return;
+		}
 		info.Uuid = VSUserManager.Instance.CurrentUser.Uuid;
 		VSArenaService service = gameObject.AddComponent<VSArenaService>();
 		service.destroyWhenFinished = true;

@@ -82,6 +82,18 @@ public class OnlineTests : GameTest, IDisposable
 	}
 
 	[Fact]
+	public void SearchBeforeTheLoginEndsSearchesOnceLoggedIn()
+	{
+		StartGame();
+		ArenaModePanel arena = ArenaModePanel.Instance;
+		arena.Show();
+		// SEARCH while the login is under way (the screen hides its button then, so the handler is called by name)
+		arena.gameObject.SendMessage("FindOpponents");
+		Assert.False(VSManager.Instance.GetIsLoggedIn());
+		Until(() => arena.opponentDisplay.activeSelf);
+	}
+
+	[Fact]
 	public void WrongStoredGuestPasswordMakesTheClientRegisterAnew()
 	{
 		StartGame();
