@@ -1,6 +1,7 @@
 // Online play through the game's VS classes, against the VS server stand-in started in-process for each test; the
-// Funderdome's new opponents for nuts and the daily reward its wins earn.
+// Funderdome's search and battle, its new opponents for nuts and the daily reward its wins earn.
 using System;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -65,20 +66,38 @@ public class OnlineTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void FunderdomeLogsInAsNewGuestAndShowsThreeOpponents()
+	public void FunderdomeSearchShowsThreeOpponentsAndAClickBattlesOne()
 	{
+		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, GameConstants.arenaUnlockLevel);
+		KeychainPrefs.SetInt(DataKeys.TUTORIAL_FINISHED_KEY, 1);
 		StartGame();
-		KeychainPrefs.SetString(DataKeys.USER_NAME_KEY, "ZAPPY");
 		ArenaModePanel arena = ArenaModePanel.Instance;
-		arena.Show();
-		Until(() => arena.searchButton.activeSelf);
-		Assert.True(KeychainPrefs.HasKey("VSService_Guest_UUID"));
+		// Three other players (new guests) have searched before, so the opponents are theirs, one each.
+		foreach (string rival in new[] { "ALPHA", "BETA", "GAMMA" })
+		{
+			KeychainPrefs.DeleteKey("VSService_Guest_UUID");
+			VSManager.Instance.Logout();
+			VSManager.Instance.Login(null, null);
+			Until(VSManager.Instance.GetIsLoggedIn);
+			KeychainPrefs.SetString(DataKeys.USER_NAME_KEY, rival);
+			arena.gameObject.SendMessage("FindOpponents");
+			Until(() => arena.opponentDisplay.activeSelf);
+		}
+		KeychainPrefs.DeleteKey("VSService_Guest_UUID");
+		VSManager.Instance.Logout();
+		KeychainPrefs.SetString(DataKeys.USER_NAME_KEY, "ZAPPY");
 
-		arena.gameObject.SendMessage("FindOpponents");
+		Click("MainMenuPanel/arenaButton");
+		Until(() => arena.searchButton.activeSelf);
+		Click("ArenaModePanel/views/searchButton");
 		Until(() => arena.opponentDisplay.activeSelf);
-		// No one else has uploaded arena data, so all three opponents are built from the player's own.
-		foreach (ArenaOpponentDisplay display in arena.opponentDisplays)
-			Assert.Equal("ZAPPY", display.opponentNameDisplay.text);
+		string[] names = Array.ConvertAll(arena.opponentDisplays, d => d.opponentNameDisplay.text);
+		Assert.Equal(new[] { "ALPHA", "BETA", "GAMMA" }, names.OrderBy(n => n));
+
+		Click("ArenaModePanel/views/opponentDisplay/Opponent2");
+		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());
+		Assert.Equal("FUNDERDOME", VSScreenPanel.Instance.matchTypeLabel.text);
+		Assert.Equal(names[1], MainGameGUIPanel.Instance.opponentInfoDisplay.playerName.text);
 	}
 
 	[Fact]
@@ -129,7 +148,7 @@ public class OnlineTests : GameTest, IDisposable
 		Send("ArenaModePanel", "FindOpponents");
 		Until(() => arena.opponentDisplay.activeSelf);
 		int nuts = Nuts + int.Parse(arena.opponentDisplays[0].opponentRewardDisplay.text);
-		arena.BattleOpponent(0);
+		Click("ArenaModePanel/views/opponentDisplay/Opponent1");
 		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());
 		MainGameGUIPanel.Instance.DebugVictory();
 

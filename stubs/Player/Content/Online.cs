@@ -1,5 +1,9 @@
 // Stand-in for what the MainGame scene file holds for online play: the VS server's app name (VSManager) and the
-// Funderdome's three opponent displays (ArenaModePanel).
+// Funderdome's screen (ArenaModePanel): X, the Enerjuice counter and the daily reward as buttons; under a holder (so
+// the panel's Show leaves them as the panel last set them) SEARCH, NEW OPPONENT with its price, the no-connection and
+// searching labels and the three opponent displays, a click on one battling it.
+using UnityEngine;
+
 public static partial class Scenes
 {
 	static partial void Online(SceneContent scene)
@@ -10,9 +14,34 @@ public static partial class Scenes
 		ArenaModePanel arena = scene.Get<ArenaModePanel>();
 		if (arena == null)
 			return;
-		arena.opponentDisplay = scene.Child(arena.gameObject, "opponentDisplay");
+		GameObject a = arena.gameObject;
+		MatchButton(scene, a, "closeButton", "X", a, "CloseArenaMode");
+		arena.arenaEnergy = MatchButton(scene, a, "arenaEnergy", "", a, "ShowEnergyExplanation").GetComponent<UILabel>();
+		MatchButton(scene, a, "dailyRewardButton", "DAILY REWARD", a, "ShowDailyRewards");
+		GameObject views = scene.Child(a, "views");
+		arena.searchButton = MatchButton(scene, views, "searchButton", "SEARCH", a, "FindOpponents").gameObject;
+		arena.refreshSearchBtn = Button(scene, views, "refreshSearchBtn", a, "FindNewOpponents");
+		arena.newOpponentText = Label(scene, arena.refreshSearchBtn, "newOpponentText", "");
+		arena.noInternetWarning = Label(scene, views, "noInternetWarning", "NO CONNECTION").gameObject;
+		arena.waitingOverlay = Label(scene, views, "waitingOverlay", "SEARCHING...").gameObject;
+		arena.opponentDisplay = scene.Child(views, "opponentDisplay");
 		arena.opponentDisplays = new ArenaOpponentDisplay[3];
 		for (int i = 0; i < 3; i++)
+		{
 			arena.opponentDisplays[i] = scene.Child(arena.opponentDisplay, "Opponent" + (i + 1)).AddComponent<ArenaOpponentDisplay>();
+			arena.opponentDisplays[i].gameObject.AddComponent<ArenaOpponentClick>().index = i;
+		}
+	}
+}
+
+// On an opponent display: a click battles that opponent. NGUI's UIButtonMessage sends its GameObject, not the
+// display's index that BattleOpponent takes.
+public class ArenaOpponentClick : MonoBehaviour
+{
+	public int index;
+
+	void OnClick()
+	{
+		ArenaModePanel.Instance.BattleOpponent(index);
 	}
 }
