@@ -79,7 +79,7 @@ public class ProgressTests : GameTest
 		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, GameConstants.arenaUnlockLevel);
 		StartGame();
 		Click("MainMenuPanel/arenaButton");
-		Send("ArenaModePanel", "ShowEnergyExplanation");
+		Click("ArenaModePanel/arenaEnergy");
 		Assert.Equal("NO CONNECTION!", Dialogue.msgTitle.text);
 
 		AnswerOneTimeRequest();
@@ -96,7 +96,7 @@ public class ProgressTests : GameTest
 			Environment.SetEnvironmentVariable("RAINBOWBOTS_NTP_HOST", null);
 		}
 		Click("MainMenuPanel/arenaButton");
-		Send("ArenaModePanel", "ShowEnergyExplanation");
+		Click("ArenaModePanel/arenaEnergy");
 		Assert.Equal("ENERJUICE FULL!", Dialogue.msgTitle.text);
 		Click("DialogueDisplayPanel/dialogs/okMessage/okMessageButton");
 
@@ -104,7 +104,7 @@ public class ProgressTests : GameTest
 		ArenaEnergyManager.Instance.ConsumeEnergy(1);
 		InventoryManager.Instance.AwardCurrency(CurrencyType.Bolts, CurrencyAwardType.Purchased, GameConstants.arenaEnergyRefillCost);
 		int bolts = Bolts;
-		Send("ArenaModePanel", "ShowEnergyExplanation");
+		Click("ArenaModePanel/arenaEnergy");
 		Click("DialogueDisplayPanel/dialogs/energyMessage/buyButton");
 		Click("DialogueDisplayPanel/dialogs/yesNoMessage/yesButton");
 		Assert.Equal(bolts - GameConstants.arenaEnergyRefillCost, Bolts);
