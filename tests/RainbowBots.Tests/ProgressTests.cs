@@ -71,14 +71,19 @@ public class ProgressTests : GameTest
 		}) { IsBackground = true }.Start();
 	}
 
+	void StartInTheFunderdome()
+	{
+		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, GameConstants.arenaUnlockLevel);
+		StartGame();
+		Click("MainMenuPanel/arenaButton");
+	}
+
 	// The Funderdome's Enerjuice counter needs network time: without a time server it says NO CONNECTION; with one
 	// (RAINBOWBOTS_NTP_HOST) it says full, and once a battle has used some it sells a refill for bolts.
 	[Fact]
 	public void ArenaEnerjuiceIsRefilledForBoltsWithNetworkTime()
 	{
-		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, GameConstants.arenaUnlockLevel);
-		StartGame();
-		Click("MainMenuPanel/arenaButton");
+		StartInTheFunderdome();
 		Click("ArenaModePanel/arenaEnergy");
 		Assert.Equal("NO CONNECTION!", Dialogue.msgTitle.text);
 
@@ -87,7 +92,7 @@ public class ProgressTests : GameTest
 		try
 		{
 			NewProcess();
-			StartGame();
+			StartInTheFunderdome();
 			for (int i = 0; i < 300 && !FetchTime.GetInstance().NtpAvailable(); i++)
 				Thread.Sleep(10);
 		}
@@ -95,7 +100,6 @@ public class ProgressTests : GameTest
 		{
 			Environment.SetEnvironmentVariable("RAINBOWBOTS_NTP_HOST", null);
 		}
-		Click("MainMenuPanel/arenaButton");
 		Click("ArenaModePanel/arenaEnergy");
 		Assert.Equal("ENERJUICE FULL!", Dialogue.msgTitle.text);
 		Click("DialogueDisplayPanel/dialogs/okMessage/okMessageButton");
