@@ -71,6 +71,7 @@ public class ProgressTests : GameTest
 		}) { IsBackground = true }.Start();
 	}
 
+	// A level-5 player's start, on into the Funderdome.
 	void StartInTheFunderdome()
 	{
 		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, GameConstants.arenaUnlockLevel);
