@@ -46,7 +46,7 @@ public class CardsTests : GameTest
 		Assert.Equal("DECK SIZE", MessageTitle());
 		Send("DialogueDisplayPanel", "DoneViewingMessage");
 
-		Send("InGameDeckEditorPanel", "SwitchViewCollection");
+		Click("InGameDeckEditorPanel/collectionButton");
 		Tap(editor.collectionAddControl, "Love Bot");
 		RunFor(1.2f);
 		Assert.Equal(26, SavedDeck("BaseUserDeck").cardsInDeck.Count);
@@ -57,6 +57,28 @@ public class CardsTests : GameTest
 		Tap(editor.collectionAddControl, "Love Bot");
 		Assert.Equal("LIMIT REACHED!", MessageTitle());
 		Assert.Equal(3, Count(SavedDeck("BaseUserDeck"), "Love Bot"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void CollectionViewShowsOnlyTheCollectionAndItsCardMovesIntoTheDeck()
+	{
+		StartGame();
+		DeckEditor.AddCardToPlayerCollection("Hipster");
+		Send("MainMenuPanel", "ShowDeckEditor");
+		RunFor(1.2f);
+		InGameDeckEditorPanel editor = InGameDeckEditorPanel.Instance;
+		Click("InGameDeckEditorPanel/collectionButton");
+		Assert.False(editor.deckAddControl.gameObject.activeInHierarchy);
+		Assert.True(editor.collectionAddControl.gameObject.activeInHierarchy);
+
+		Click("InGameDeckEditorPanel/collectionAddControl/Hipster");
+		RunFor(1.2f);
+		Assert.Equal(1, Count(SavedDeck("BaseUserDeck"), "Hipster"));
+		Assert.Empty(SavedDeck("PlayerCollection").cardsInDeck);
+		Click("InGameDeckEditorPanel/deckButton");
+		Assert.True(editor.deckAddControl.gameObject.activeInHierarchy);
+		Assert.Contains(editor.deckAddControl.GetCardContainerList(), c => c.name == "Hipster");
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -146,6 +168,12 @@ public class CardsTests : GameTest
 		GameCard queen = archive.GetCardContainerList().First(c => c.name == "Prism Queen").GetComponent<CardDeckEditContainer>().gameCard;
 		Assert.True(hipster.cardObj.front.activeSelf);
 		Assert.False(queen.cardObj.front.activeSelf);
+
+		Tap(archive, "Hipster");
+		Assert.True(CardEnchantPanel.Instance.IsShowing());
+		Assert.False(CardEnchantPanel.Instance.buttonBuy.activeInHierarchy);
+		Assert.False(CardEnchantPanel.Instance.buttonSell.activeInHierarchy);
+		Click("CardEnchantPanel/xButton");
 
 		Tap(archive, "Prism Queen");
 		Assert.Equal("UNKNOWN CARD", MessageTitle());

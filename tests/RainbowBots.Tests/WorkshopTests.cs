@@ -44,11 +44,11 @@ public class WorkshopTests : GameTest
 		OpenUpgrade();
 		Tap("BaseUserDeck", "Build Bot");
 		int cost = int.Parse(CardEnchantPanel.Instance.buyPrice.text);
-		Click("CardEnchantPanel/buttonBuy");
+		Click("CardEnchantPanel/controls/buttonBuy");
 		Assert.Equal("SORRY", DialogueDisplayPanel.Instance.msgTitle.text);
 
 		InventoryManager.Instance.AwardCurrency(CurrencyType.Chips, CurrencyAwardType.Earned, cost);
-		Click("CardEnchantPanel/buttonBuy");
+		Click("CardEnchantPanel/controls/buttonBuy");
 		RunFor(2.5f);
 		Assert.Equal(0, Chips);
 		Assert.Equal(new[] { 1, 2 }, SavedDeck("BaseUserDeck").cardsInDeck.Where(c => c.cardName == "Build Bot").Select(c => c.level).OrderBy(l => l));
@@ -63,7 +63,7 @@ public class WorkshopTests : GameTest
 		DeckEditor.AddCardToPlayerCollection("Art Bot");
 		OpenUpgrade();
 		Tap("BaseUserDeck", "Build Bot");
-		Click("CardEnchantPanel/buttonSell");
+		Click("CardEnchantPanel/controls/buttonSell");
 		Assert.Equal("DECK SIZE", DialogueDisplayPanel.Instance.msgTitle.text);
 		Assert.Equal(GameConstants.minDeckSize, DeckEditor.FetchPersistantDeck(GameConstants.MainUserDeckName).cardsInDeck.Count);
 		Assert.Equal(0, Chips);
@@ -71,7 +71,7 @@ public class WorkshopTests : GameTest
 		RunFor(1f);
 		Tap("PlayerCollection", "Art Bot");
 		int value = int.Parse(CardEnchantPanel.Instance.sellPrice.text);
-		Click("CardEnchantPanel/buttonSell");
+		Click("CardEnchantPanel/controls/buttonSell");
 		RunFor(4f);
 		Assert.Equal(value, Chips);
 		Assert.Empty(SavedDeck("PlayerCollection").cardsInDeck);
@@ -87,7 +87,7 @@ public class WorkshopTests : GameTest
 		float power = ComboManager.Instance.GetUserDeckPower(DeckEditor.FetchPersistantDeck(GameConstants.MainUserDeckName));
 		Send("MainMenuPanel", "ShowDeckEditor");
 		RunFor(1.2f);
-		Send("InGameDeckEditorPanel", "OptimizeDeck");
+		Click("InGameDeckEditorPanel/optimizeButton");
 		RunFor(1.2f);
 		Click("DeckOptimizerPanel/applyButton");
 		RunFor(1.2f);

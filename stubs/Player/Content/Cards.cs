@@ -5,10 +5,15 @@
 //   - the card lists of the deck editor, archive, research, upgrade and optimizer screens: a UIGrid with the
 //     CardAddControl (and its UIDraggablePanel), whose item prefab takes the click (UIButtonMessage -> GameCard.CardHit ->
 //     CardDeckEditContainer.CardSelected, flagged for its screen); CardEnchantPanel's display card;
-//   - the research slots of ComboResearchPanel (three ComboResearchButtons; slots 2 and 3 locked below levels 4/8)
-//     and the combo dialogs of DialogueDisplayPanel (ComboRevealDialog; the purchase's button says yes to the dialog,
-//     the reveal's closes it);
-//   - RewardPanel's pack view: four card anchors, its continue, rebuy and done buttons;
+//   - the buttons of those screens: the deck editor's X and its two sides, one shown at a time (the deck: its list,
+//     count, sort, COLLECTION and OPTIMIZE; the collection: its list, count, sort and DECK, back to the deck), the
+//     archive's sort and X, research's START, the RETURN of its left and right card and its sort; each sort label
+//     starts at A-Z, where its toggle's cycle starts;
+//   - the research slots of ComboResearchPanel (three ComboResearchButtons; slots 2 and 3 locked below levels 4/8,
+//     their lock a ResearchLockedButton that tells so) and the combo dialogs of DialogueDisplayPanel (ComboRevealDialog;
+//     the purchase's button says yes to the dialog, the reveal's closes it);
+//   - RewardPanel's pack view: four card anchors, its continue button, and rebuy and done under the holder it shows
+//     for a bought pack;
 //   - the screen edges of those lists (wide: nothing scrolls here);
 //   - the references the scene leaves empty: the research screen's chosen cards, the list items' card (set when filled),
 //     the archive's debug target;
@@ -28,20 +33,37 @@ public static partial class Scenes
 		scene.Get<InGameCardContainer>().cardPrefab = CardPrefab(scene);
 
 		InGameDeckEditorPanel editor = scene.Get<InGameDeckEditorPanel>();
+		GameObject e = editor.gameObject;
 		GameObject deckItem = CardItem(scene, "DeckCardItem", c => { });
 		editor.deckAddControl = CardList(scene, editor, "deckAddControl", deckItem, out editor.deckUIGrid);
 		editor.collectionAddControl = CardList(scene, editor, "collectionAddControl", deckItem, out editor.collectionUIGrid);
 		ScreenEdges(scene, editor, out editor.screenLeft, out editor.screenRight);
+		editor.deckCount = Label(scene, e, "deckCount", "");
+		editor.collectionCount = Label(scene, e, "collectionCount", "");
+		editor.sortDeckDisplayLabel = SortButton(scene, editor, "sortDeckButton", "SORT A-Z", "SortDeckToggle", out editor.sortDeckLabel);
+		editor.sortCollectionDisplayLabel = SortButton(scene, editor, "sortCollectionButton", "SORT A-Z", "SortCollectionToggle", out editor.sortCollectionLabel);
+		editor.backButton = MatchButton(scene, e, "xButton", "X", e, "OnCloseClicked").gameObject;
+		editor.deckEditDisplays = new[] { editor.deckAddControl.transform, editor.deckCount.transform, editor.sortDeckDisplayLabel.transform,
+			MatchButton(scene, e, "collectionButton", "COLLECTION", e, "SwitchViewCollection").transform, MatchButton(scene, e, "optimizeButton", "OPTIMIZE", e, "OptimizeDeck").transform };
+		editor.collectionEditDisplays = new[] { editor.collectionAddControl.transform, editor.collectionCount.transform, editor.sortCollectionDisplayLabel.transform,
+			MatchButton(scene, e, "deckButton", "DECK", e, "SwitchViewDeck").transform };
 
 		ArchivePanel archive = scene.Get<ArchivePanel>();
 		archive.deckAddControl = CardList(scene, archive, "deckAddControl", CardItem(scene, "ArchiveCardItem", c => c.inArchive = true), out archive.deckUIGrid);
 		ScreenEdges(scene, archive, out archive.screenLeft, out archive.screenRight);
 		scene.None(archive, "targetTrans");
+		archive.SortDisplayLabel = SortButton(scene, archive, "sortButton", "SORT A-Z", "SortToggle", out archive.SortLabel);
+		MatchButton(scene, archive.gameObject, "xButton", "X", archive.gameObject, "OnCloseClicked");
 
 		ResearchSelectPanel research = scene.Get<ResearchSelectPanel>();
 		research.cardViewAddControl = CardList(scene, research, "cardViewAddControl", CardItem(scene, "ResearchCardItem", c => c.inResearch = true), out research.cardViewGrid);
 		ScreenEdges(scene, research, out research.cardLeftMax, out research.cardRightMax);
 		scene.None(research, "leftCard", "rightCard", "primaryGameCard");
+		research.startResearchBtn = MatchButton(scene, research.gameObject, "startResearchBtn", "START", research.gameObject, "StartResearch");
+		MatchButton(scene, research.gameObject, "returnLeftButton", "RETURN", research.gameObject, "ReturnLeftCard");
+		MatchButton(scene, research.gameObject, "returnRightButton", "RETURN", research.gameObject, "ReturnRightCard");
+		// its toggle never changes the display label, so that one just says SORT
+		research.SortDisplayLabel = SortButton(scene, research, "sortButton", "SORT", "SortToggle", out research.SortLabel);
 
 		UpgradePanel upgrade = scene.Get<UpgradePanel>();
 		upgrade.deckAddControl = CardList(scene, upgrade, "deckAddControl", CardItem(scene, "UpgradeCardItem", c => c.inUpgrade = true), out upgrade.deckUIGrid);
@@ -75,7 +97,12 @@ public static partial class Scenes
 		for (int i = 0; i < 2; i++)
 		{
 			researchPanel.lockLabels[i] = Label(scene, researchPanel.comboBtns[i + 1].gameObject, "lockLabel", "LEVEL " + (i == 0 ? 4 : 8));
-			researchPanel.locks[i] = Sprite(scene, researchPanel.comboBtns[i + 1].gameObject, "lock", "Icon_lock").gameObject;
+			// the lock over the slot takes its taps: ShowLockedResearchMessage names level 4 for 0, level 8 for 1
+			researchPanel.locks[i] = Button(scene, researchPanel.comboBtns[i + 1].gameObject, "lock", null, "ResearchLockedButtonHit");
+			researchPanel.locks[i].AddComponent<UISprite>().spriteName = "Icon_lock";
+			ResearchLockedButton locked = researchPanel.locks[i].AddComponent<ResearchLockedButton>();
+			locked.target = researchPanel.gameObject;
+			locked.level = i;
 		}
 
 		DialogueDisplayPanel dialogue = scene.Get<DialogueDisplayPanel>();
@@ -88,8 +115,9 @@ public static partial class Scenes
 		packView.cardAnchors = new Transform[4];
 		for (int i = 0; i < 4; i++)
 			packView.cardAnchors[i] = scene.Child(packView.gameObject, "cardAnchor" + i).transform;
-		packView.continueBtn = Button(scene, packView.gameObject, "continueBtn", reward.gameObject, "DoneViewingReward").GetComponent<UIButton>();
-		packView.rebuyButtons = new[] { Button(scene, packView.gameObject, "rebuyButton", reward.gameObject, "Rebuy").GetComponent<UIButton>(), Button(scene, packView.gameObject, "doneButton", reward.gameObject, "DoneViewingReward").GetComponent<UIButton>() };
+		packView.continueBtn = MatchButton(scene, packView.gameObject, "continueBtn", "CONTINUE", reward.gameObject, "DoneViewingReward");
+		packView.rebuyObject = scene.Child(packView.gameObject, "rebuyObject");
+		packView.rebuyButtons = new[] { MatchButton(scene, packView.rebuyObject, "rebuyButton", "REBUY", reward.gameObject, "Rebuy"), MatchButton(scene, packView.rebuyObject, "doneButton", "DONE", reward.gameObject, "DoneViewingReward") };
 	}
 
 	static GameObject CardPrefab(SceneContent scene)
@@ -168,6 +196,15 @@ public static partial class Scenes
 		left.localPosition = new Vector3(-100f, 0f, 0f);
 		right = scene.Child(panel.gameObject, "screenRight").transform;
 		right.localPosition = new Vector3(100000f, 0f, 0f);
+	}
+
+	// A sort button: its label (the toggle writes "SORT " and the value there) over the label holding the value the toggle
+	// cycles from.
+	static UILabel SortButton(SceneContent scene, Component panel, string name, string text, string function, out UILabel value)
+	{
+		UILabel display = MatchButton(scene, panel.gameObject, name, text, panel.gameObject, function).GetComponent<UILabel>();
+		value = Label(scene, display.gameObject, "sortLabel", "A-Z");
+		return display;
 	}
 
 	// Under a holder, so the panel's Show (which shows its children) leaves it hidden until asked for.

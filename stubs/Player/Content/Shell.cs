@@ -9,7 +9,6 @@
 //   - the main menu's buttons (and its debug ones: clear data, test game), the planet's PLAY and energy buttons,
 //     the map's district markers (name button, lock/new/progress states), BACK and debug UNLOCK ALL, the level
 //     screen's BACK, the load, fade, message and waiting screens, the highlight effect the tutorial copies;
-//   - the buttons the tutorial points at that the card screens lack: the deck editor's COLLECTION, research's START;
 //   - the tutorial: its message box (text, OK, the name field whose submit goes to OnNameSubmit), the invalid-name
 //     popup (a tween from scale 0 that, once grown, calls DisablePopup: gone 2 s later), the arrow, and its
 //     TutorialButtons: key k points at the button the tutorial pulls in front of its messages (found, once the whole
@@ -61,10 +60,6 @@ public static partial class Scenes
 		ShellMainMenu(scene, scene.Get<MainMenuPanel>());
 		ShellMap(scene);
 		ShellTutorial(scene, scene.Get<TutorialPanel>());
-		InGameDeckEditorPanel editor = scene.Get<InGameDeckEditorPanel>();
-		MatchButton(scene, editor.gameObject, "collectionButton", "COLLECTION", editor.gameObject, "SwitchViewCollection");
-		ResearchSelectPanel research = scene.Get<ResearchSelectPanel>();
-		research.startResearchBtn = MatchButton(scene, research.gameObject, "startResearchBtn", "START", research.gameObject, "StartResearch");
 
 		MatchLabel(scene, scene.Get<LoadScreenPanel>().gameObject, "loadingLabel", "LOADING...");
 		MatchLabel(scene, scene.Get<WaitingPanel>().gameObject, "waitingLabel", "PLEASE WAIT...");

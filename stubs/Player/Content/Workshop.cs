@@ -2,8 +2,9 @@
 //   - GaragePanel's buttons (research, upgrade, back) and its upgrade and lock icons;
 //   - UpgradePanel's buttons (X, sort, quick sell: a toggle whose "on" sprite is off at load) and the chip that flies
 //     to the counter when a card is salvaged (a prefab with a UITexture);
-//   - CardEnchantPanel's upgrade, salvage and X buttons (buy needs a UIButton) and the level numbers 2-5 its animation
-//     shows, each with its alpha tween, in a panel moved by a transform tween;
+//   - CardEnchantPanel's upgrade, salvage and X buttons (buy needs a UIButton; upgrade and salvage with their prices and
+//     the chip counter under a holder, so the panel's Show leaves them as the archive hides them) and the level numbers
+//     2-5 its animation shows, each with its alpha tween, in a panel moved by a transform tween;
 //   - ComboResearchPanel's X and its debug RESEARCH ALL button; DeckOptimizerPanel's apply and X buttons;
 //   - the end screen's smart-defeat tip: its yes/no buttons and its four targets, hidden until a defeat picks one;
 //   - the in-match menu's lock over the super speed button.
@@ -35,8 +36,13 @@ public static partial class Scenes
 		upgrade.chipParticle.AddComponent<UITexture>();
 
 		CardEnchantPanel enchant = scene.Get<CardEnchantPanel>();
-		enchant.buttonBuy = MatchButton(scene, enchant.gameObject, "buttonBuy", "UPGRADE", enchant.gameObject, "BuyCard").gameObject;
-		enchant.buttonSell = MatchButton(scene, enchant.gameObject, "buttonSell", "SALVAGE", enchant.gameObject, "SellCard").gameObject;
+		GameObject controls = scene.Child(enchant.gameObject, "controls");
+		enchant.buttonBuy = MatchButton(scene, controls, "buttonBuy", "UPGRADE", enchant.gameObject, "BuyCard").gameObject;
+		enchant.buyPrice = Label(scene, enchant.buttonBuy, "buyPrice", "");
+		enchant.buttonSell = MatchButton(scene, controls, "buttonSell", "SALVAGE", enchant.gameObject, "SellCard").gameObject;
+		enchant.sellPrice = Label(scene, enchant.buttonSell, "sellPrice", "");
+		enchant.chipCounter = scene.Child(controls, "chipCounter");
+		enchant.deckCount = Label(scene, enchant.chipCounter, "deckCount", "");
 		MatchButton(scene, enchant.gameObject, "xButton", "X", enchant.gameObject, "DoneWithCard");
 		enchant.numberPanel = scene.Child(enchant.gameObject, "numberPanel");
 		enchant.numberPosTween = enchant.numberPanel.AddComponent<TweenTransform>();
