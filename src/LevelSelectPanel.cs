@@ -268,7 +268,8 @@ public class LevelSelectPanel : BasePanel
             currentInspectedWorld = (currentInspectedWorld + 1) % levelContainers.Length;
         }
 
-        CheckUnlockedWorlds();
+        SetInspectedWorld(currentInspectedWorld);
+        Show();
 
         yield break;
     }

@@ -66,7 +66,7 @@ public class MatchTests : GameTest
 		int energy = SinglePlayerEnergyManager.Instance.GetCurrentEnergy();
 		int nuts = InventoryManager.Instance.GetCurrencyCount(CurrencyType.Nuts);
 
-		LevelSelectPanel.Instance.SendMessage("LevelButtonHit", 0);
+		Click("LevelSelectPanel/LevelInspector1/playButton");
 		while (!EndGamePanel.Instance.IsShowing())
 			PlayTurn();
 
@@ -83,12 +83,44 @@ public class MatchTests : GameTest
 		Assert.False(EndGamePanel.Instance.IsShowing());
 	}
 
+	// A level not yet reached answers its PLAY with what unlocks it, and no match starts.
+	[Fact]
+	public void LockedLevelTellsWhatUnlocksIt()
+	{
+		OpenFirstDistrict();
+		Click("LevelSelectPanel/LevelInspector2/playButton");
+
+		Assert.Equal("LOCKED", DialogueDisplayPanel.Instance.msgTitle.text);
+		Assert.Equal("DEFEAT HARD BODY TO UNLOCK PUMP JUMP.", DialogueDisplayPanel.Instance.msgBody.text);
+		Assert.Equal(GameConstants.energyStartingValue, SinglePlayerEnergyManager.Instance.GetCurrentEnergy());
+	}
+
+	// The arrows show the next district once the last level of this one is beaten, and back; its locked arrow says why.
+	[Fact]
+	public void ArrowsMoveBetweenDistricts()
+	{
+		KeychainPrefs.SetInt(DataKeys.SINGLEPLAYER_MAXLEVEL_WORLD + 0, 3);
+		KeychainPrefs.SetInt(DataKeys.SINGLEPLAYER_STARS_APPEND_WORLD + 0 + DataKeys.LEVELINFIX + 2, 1);
+		OpenFirstDistrict();
+
+		Click("LevelSelectPanel/rightUnlocked");
+		Assert.Equal("DISTRICT 2", LevelSelectPanel.Instance.sectorName.text);
+		Assert.Equal("SCREW\nWELL", LevelSelectPanel.Instance.levelInspector[0].opponentName.text);
+		Assert.True(LevelSelectPanel.Instance.levelInspector[1].transform.Find("lockedObj").gameObject.activeSelf);
+		Click("LevelSelectPanel/rightLocked");
+		Assert.Equal("DISTRICT LOCKED", DialogueDisplayPanel.Instance.msgTitle.text);
+
+		Click("LevelSelectPanel/leftUnlocked");
+		Assert.Equal("DISTRICT 1", LevelSelectPanel.Instance.sectorName.text);
+		Assert.Equal(0, KeychainPrefs.GetInt(DataKeys.CURRENT_SINGLEPLAYER_WORLD));
+	}
+
 	[Fact]
 	public void ForfeitEndsTheMatchWithoutReward()
 	{
 		OpenFirstDistrict();
 		int nuts = InventoryManager.Instance.GetCurrencyCount(CurrencyType.Nuts);
-		LevelSelectPanel.Instance.SendMessage("LevelButtonHit", 0);
+		Click("LevelSelectPanel/LevelInspector1/playButton");
 		RunUntil(HandReady);
 
 		MainGameGUIPanel.Instance.menuButton.SendMessage("OnClick");
@@ -107,7 +139,7 @@ public class MatchTests : GameTest
 	{
 		OpenFirstDistrict();
 		UseComboDeck();
-		LevelSelectPanel.Instance.SendMessage("LevelButtonHit", 0);
+		Click("LevelSelectPanel/LevelInspector1/playButton");
 		PlayTurn(Glowing);
 
 		Assert.Equal(1, CurrentGameData.Instance.userData.currentComboPoints);
@@ -119,7 +151,7 @@ public class MatchTests : GameTest
 	{
 		OpenFirstDistrict();
 		UseComboDeck();
-		LevelSelectPanel.Instance.SendMessage("LevelButtonHit", 0);
+		Click("LevelSelectPanel/LevelInspector1/playButton");
 		PlayTurn(Glowing, LeftPiece);
 
 		Assert.Equal(2, CurrentGameData.Instance.gameData.currentTurn);

@@ -1,7 +1,8 @@
 // The start's scene content for a match (issue 7): what the saved MainGame scene holds for it, in its plainest working
 // form. The adventure map's worlds and their levels (opponents, difficulty levels, decks Adventure_0<world+1>), the
-// avatar textures the opponents take theirs from, and the match panels' arrays and parts the code indexes or needs
-// a component on. The inspector wiring fills every other field.
+// level screen's inspectors (PLAY, lock, stars) and arrows, the avatar textures the opponents take theirs from, and
+// the match panels' arrays and parts the code indexes or needs a component on. The inspector wiring fills every other
+// field.
 using UnityEngine;
 
 public static partial class Scenes
@@ -48,18 +49,35 @@ public static partial class Scenes
 			levels.levelContainers[w] = container;
 		}
 
+		// each inspector's PLAY (LevelSelectButton) asks its marker's lock state, which the marker of every world shows on it
 		levels.levelInspector = new SinglePlayerLevelInspector[3];
 		for (int l = 0; l < 3; l++)
 		{
 			SinglePlayerLevelInspector inspector = scene.Child(levels.gameObject, "LevelInspector" + (l + 1)).AddComponent<SinglePlayerLevelInspector>();
+			UIButton play = MatchButton(scene, inspector.gameObject, "playButton", "PLAY", null, "PressedLevelButton");
+			inspector.playButton = play.gameObject.AddComponent<UISprite>();
+			LevelSelectButton button = play.gameObject.AddComponent<LevelSelectButton>();
+			button.target = levels.gameObject;
+			button.level = l;
+			button.unlockedObj = scene.Child(inspector.gameObject, "unlockedObj");
+			button.lockedObj = Sprite(scene, inspector.gameObject, "lockedObj", "Icon_lock").gameObject;
+			foreach (LevelContainer container in levels.levelContainers)
+			{
+				container.levelMarkers[l].unlockedObj = button.unlockedObj;
+				container.levelMarkers[l].lockedObj = button.lockedObj;
+			}
 			inspector.stars = MatchChildren(scene, inspector.gameObject, "star", 6);
+			foreach (Transform star in inspector.stars)
+				star.gameObject.AddComponent<UISprite>().spriteName = "Icon_star";
 			inspector.lockedStars = MatchChildren(scene, inspector.gameObject, "lockedStar", 6);
 			inspector.Cards = MatchChildren(scene, inspector.gameObject, "card", 3);
 			inspector.lockedCards = MatchChildren(scene, inspector.gameObject, "lockedCard", 3);
 			levels.levelInspector[l] = inspector;
 		}
-		levels.lockedObj = new[] { scene.Child(levels.gameObject, "leftLocked"), scene.Child(levels.gameObject, "rightLocked") };
-		levels.unlockedObj = new[] { scene.Child(levels.gameObject, "leftUnlocked"), scene.Child(levels.gameObject, "rightUnlocked") };
+		levels.lockedObj = new[] { MatchArrow(scene, levels, "leftLocked", "<", "ShowWorldLockedExplanation", true),
+			MatchArrow(scene, levels, "rightLocked", ">", "ShowWorldLockedExplanation", false) };
+		levels.unlockedObj = new[] { MatchArrow(scene, levels, "leftUnlocked", "<", "WorldArrowButtonHit", true),
+			MatchArrow(scene, levels, "rightUnlocked", ">", "WorldArrowButtonHit", false) };
 
 		UserAvatarSelectionPanel avatars = scene.Get<UserAvatarSelectionPanel>();
 		avatars.selectableTextures = new Texture2D[MatchStartingAvatars.Length + GameConstants.singlePlayerOpponentAvatars.Length];
@@ -178,11 +196,32 @@ public static partial class Scenes
 		return label.gameObject.AddComponent<UIButton>();
 	}
 
+	// A level screen arrow: its click sends the panel which side it is (left = true); no script of the game sends that bool.
+	static GameObject MatchArrow(SceneContent scene, LevelSelectPanel levels, string name, string text, string function, bool left)
+	{
+		MatchArrowClick arrow = MatchLabel(scene, levels.gameObject, name, text).gameObject.AddComponent<MatchArrowClick>();
+		arrow.functionName = function;
+		arrow.left = left;
+		return arrow.gameObject;
+	}
+
 	static Transform[] MatchChildren(SceneContent scene, GameObject parent, string name, int count)
 	{
 		Transform[] children = new Transform[count];
 		for (int i = 0; i < count; i++)
 			children[i] = scene.Child(parent, name + (i + 1)).transform;
 		return children;
+	}
+}
+
+// The click of a level screen arrow: the panel's handler, told the arrow's side.
+public class MatchArrowClick : MonoBehaviour
+{
+	public string functionName;
+	public bool left;
+
+	void OnClick()
+	{
+		LevelSelectPanel.Instance.SendMessage(functionName, left);
 	}
 }

@@ -8,7 +8,7 @@
 //   - SoundManager's volumes (music at 0.3, the rest full) and ring sources, in Splash, where it lives across scenes;
 //   - the main menu's buttons (and its debug ones: clear data, test game), the planet's PLAY and energy buttons,
 //     the map's district markers (name button, lock/new/progress states), BACK and debug UNLOCK ALL, the level
-//     screen's BACK, the load, fade, message and waiting screens, the highlight effect the tutorial copies;
+//     screen's BACK and ENERGY, the load, fade, message and waiting screens, the highlight effect the tutorial copies;
 //   - the buttons the tutorial points at that the card screens lack: the deck editor's COLLECTION, research's START;
 //   - the tutorial: its message box (text, OK, the name field whose submit goes to OnNameSubmit), the invalid-name
 //     popup (a tween from scale 0 that, once grown, calls DisablePopup: gone 2 s later), the arrow, and its
@@ -149,7 +149,7 @@ public static partial class Scenes
 			tween.enabled = false;
 	}
 
-	// The districts as the map shows them (Content/Match.cs made the markers), its BACK; the level screen's BACK and arrows.
+	// The districts as the map shows them (Content/Match.cs made the markers), its BACK; the level screen's BACK and ENERGY.
 	static void ShellMap(SceneContent scene)
 	{
 		MapPanel map = scene.Get<MapPanel>();
@@ -169,6 +169,7 @@ public static partial class Scenes
 
 		LevelSelectPanel levels = scene.Get<LevelSelectPanel>();
 		MatchButton(scene, levels.gameObject, "backButton", "BACK", levels.gameObject, "BackHit");
+		MatchButton(scene, levels.gameObject, "energyButton", "ENERGY", levels.gameObject, "ShowEnergyExplanation");
 		levels.energyTween = scene.Child(levels.gameObject, "energyTween").AddComponent<TweenPosition>();
 		levels.energyTween.enabled = false;
 	}
