@@ -145,6 +145,27 @@ public class MatchTests : GameTest
 		Assert.Equal(1, CurrentGameData.Instance.userData.currentComboPoints);
 	}
 
+	// From level 5 the combo inspector has AUTO: switched on, it picks the tapped card's partner itself.
+	[Fact]
+	public void AutoComboPicksThePartner()
+	{
+		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, 5);
+		OpenFirstDistrict();
+		UseComboDeck();
+		Click("LevelSelectPanel/LevelInspector1/playButton");
+		RunUntil(HandReady);
+		if (PlayerHandPanel.Instance.keepHandChoice.activeSelf)
+			Click("PlayerHandPanel/drawPhase/keepHandChoice/keepButton");
+		Array.Find(PlayerHandPanel.Instance.cards, c => c != null).SendMessage("CardHit");
+		Assert.Null(ComboInspectionPanel.Instance.rightComboPieceAnchor.GetComponentInChildren<GameCard>());
+
+		Click("ComboInspectionPanel/views/autoButton");
+		Assert.NotNull(ComboInspectionPanel.Instance.rightComboPieceAnchor.GetComponentInChildren<GameCard>());
+		Assert.True(ComboInspectionPanel.Instance.autoOn.activeSelf);
+		Click("ComboInspectionPanel/playBtn");
+		RunUntil(() => CurrentGameData.Instance.userData.currentComboPoints == 1);
+	}
+
 	// The left-hand piece taken back, the right-hand one is played alone: the turn goes on.
 	[Fact]
 	public void RightHandCardPlayedAlone()
@@ -165,7 +186,7 @@ public class MatchTests : GameTest
 		WorldSelectPanel.Instance.SendMessage("ZoomInToPlanet");
 		DialogueDisplayPanel.Instance.YesToMessage();
 		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());
-		MainGameGUIPanel.Instance.DebugVictory();
+		Click("MainGameGUIPanel/winButton");
 		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
 		EndGamePanel.Instance.continueBtn.SendMessage("OnClick");
 

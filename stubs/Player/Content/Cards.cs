@@ -126,6 +126,8 @@ public static partial class Scenes
 		obj.cardSelectedObj = Hidden(Sprite(scene, obj.gameObject, "cardSelectedObj", "Card_selected").gameObject);
 		obj.noComboCardBlocker = Hidden(Button(scene, obj.gameObject, "noComboCardBlocker", card, "NoComboBlockerHit"));
 		obj.researchComboBlocker = Hidden(Button(scene, obj.gameObject, "researchComboBlocker", card, "ResearchBlockerHit"));
+		foreach (GameObject blocker in new[] { obj.noComboCardBlocker, obj.researchComboBlocker })
+			blocker.AddComponent<UISprite>().spriteName = "Card_blocker";
 		obj.isFinalFormOverLay = Hidden(Sprite(scene, obj.gameObject, "isFinalFormOverLay", "Card_prism_overlay").gameObject);
 		obj.comboLearnedBanner = Hidden(Label(scene, obj.gameObject, "comboLearnedBanner", "LEARNED").gameObject);
 		obj.researchingBanner = Hidden(Label(scene, obj.gameObject, "researchingBanner", "RESEARCHING").gameObject);

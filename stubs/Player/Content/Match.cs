@@ -1,8 +1,8 @@
 // The start's scene content for a match (issue 7): what the saved MainGame scene holds for it, in its plainest working
 // form. The adventure map's worlds and their levels (opponents, difficulty levels, decks Adventure_0<world+1>), the
 // level screen's inspectors (PLAY, lock, stars) and arrows, the avatar textures the opponents take theirs from, and
-// the match panels' arrays and parts the code indexes or needs a component on. The inspector wiring fills every other
-// field.
+// the match panels' arrays and parts the code indexes or needs a component on (with the combo inspector's AUTO and
+// the debug WIN and LOSE). The inspector wiring fills every other field.
 using UnityEngine;
 
 public static partial class Scenes
@@ -112,7 +112,9 @@ public static partial class Scenes
 		inspection.finalFormComboResultAnchor = scene.Child(inspection.finalFormInspection, "finalFormComboResultAnchor").transform;
 		inspection.inspectedHandAnchor = MatchHidden(scene, views, "inspectedHandAnchor");
 		inspection.handCardPlaces = MatchChildren(scene, inspection.inspectedHandAnchor, "handCardPlace", GameConstants.maxCardsInHand);
-		inspection.autoButton = MatchHidden(scene, views, "autoButton");
+		inspection.autoButton = Hidden(MatchButton(scene, views, "autoButton", "AUTO", inspection.gameObject, "ToggleAutoCombo").gameObject);
+		inspection.autoOn = MatchLabel(scene, inspection.autoButton, "autoOn", "ON").gameObject;
+		inspection.autoOff = MatchLabel(scene, inspection.autoButton, "autoOff", "OFF").gameObject;
 		inspection.blocker = MatchHidden(scene, views, "blocker");
 		inspection.playBtn = MatchButton(scene, inspection.gameObject, "playBtn", "PLAY", inspection.gameObject, "PlayPressed");
 		MatchButton(scene, inspection.gameObject, "cancelBtn", "CANCEL", inspection.gameObject, "CancelPressed");
@@ -132,6 +134,8 @@ public static partial class Scenes
 		MatchButton(scene, menu.gameObject, "returnButton", "RETURN", menu.gameObject, "ReturnToGame");
 		MainGameGUIPanel gui = scene.Get<MainGameGUIPanel>();
 		gui.menuButton = MatchButton(scene, gui.gameObject, "menuButton", "MENU", gui.gameObject, "OpenGameMenu");
+		MatchButton(scene, gui.gameObject, "winButton", "WIN", gui.gameObject, "DebugVictory");
+		MatchButton(scene, gui.gameObject, "loseButton", "LOSE", gui.gameObject, "DebugDefeat");
 		EndGamePanel end = scene.Get<EndGamePanel>();
 		end.continueBtn = MatchButton(scene, end.gameObject, "continueBtn", "CONTINUE", end.gameObject, "DoneViewingEndGame").gameObject;
 
