@@ -41,7 +41,7 @@ public static partial class Scenes
 						opponentDeck = "Adventure_0" + (w + 1),
 						startingHealth = 15 + 5 * w + 5 * d + l,
 						coinReward = 10 + 5 * w + 5 * d + l,
-						expReward = 10 + 5 * w + 5 * d
+						expReward = GameConstants.baseLoseConsolationExp + 5 * w + 5 * d
 					};
 				}
 				container.levelMarkers[l] = marker;
