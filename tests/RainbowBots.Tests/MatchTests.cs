@@ -66,7 +66,7 @@ public class MatchTests : GameTest
 		int energy = SinglePlayerEnergyManager.Instance.GetCurrentEnergy();
 		int nuts = InventoryManager.Instance.GetCurrencyCount(CurrencyType.Nuts);
 
-		LevelSelectPanel.Instance.SendMessage("LevelButtonHit", 0);
+		Click("LevelSelectPanel/LevelInspector1/playButton");
 		while (!EndGamePanel.Instance.IsShowing())
 			PlayTurn();
 
@@ -83,12 +83,44 @@ public class MatchTests : GameTest
 		Assert.False(EndGamePanel.Instance.IsShowing());
 	}
 
+	// A level not yet reached answers its PLAY with what unlocks it, and no match starts.
+	[Fact]
+	public void LockedLevelTellsWhatUnlocksIt()
+	{
+		OpenFirstDistrict();
+		Click("LevelSelectPanel/LevelInspector2/playButton");
+
+		Assert.Equal("LOCKED", DialogueDisplayPanel.Instance.msgTitle.text);
+		Assert.Equal("DEFEAT HARD BODY TO UNLOCK PUMP JUMP.", DialogueDisplayPanel.Instance.msgBody.text);
+		Assert.Equal(GameConstants.energyStartingValue, SinglePlayerEnergyManager.Instance.GetCurrentEnergy());
+	}
+
+	// The arrows show the next district once the last level of this one is beaten, and back; its locked arrow says why.
+	[Fact]
+	public void ArrowsMoveBetweenDistricts()
+	{
+		KeychainPrefs.SetInt(DataKeys.SINGLEPLAYER_MAXLEVEL_WORLD + 0, 3);
+		KeychainPrefs.SetInt(DataKeys.SINGLEPLAYER_STARS_APPEND_WORLD + 0 + DataKeys.LEVELINFIX + 2, 1);
+		OpenFirstDistrict();
+
+		Click("LevelSelectPanel/rightUnlocked");
+		Assert.Equal("DISTRICT 2", LevelSelectPanel.Instance.sectorName.text);
+		Assert.Equal("SCREW\nWELL", LevelSelectPanel.Instance.levelInspector[0].opponentName.text);
+		Assert.True(LevelSelectPanel.Instance.levelInspector[1].transform.Find("lockedObj").gameObject.activeSelf);
+		Click("LevelSelectPanel/rightLocked");
+		Assert.Equal("DISTRICT LOCKED", DialogueDisplayPanel.Instance.msgTitle.text);
+
+		Click("LevelSelectPanel/leftUnlocked");
+		Assert.Equal("DISTRICT 1", LevelSelectPanel.Instance.sectorName.text);
+		Assert.Equal(0, KeychainPrefs.GetInt(DataKeys.CURRENT_SINGLEPLAYER_WORLD));
+	}
+
 	[Fact]
 	public void ForfeitEndsTheMatchWithoutReward()
 	{
 		OpenFirstDistrict();
 		int nuts = InventoryManager.Instance.GetCurrencyCount(CurrencyType.Nuts);
-		LevelSelectPanel.Instance.SendMessage("LevelButtonHit", 0);
+		Click("LevelSelectPanel/LevelInspector1/playButton");
 		RunUntil(HandReady);
 
 		MainGameGUIPanel.Instance.menuButton.SendMessage("OnClick");
@@ -107,10 +139,31 @@ public class MatchTests : GameTest
 	{
 		OpenFirstDistrict();
 		UseComboDeck();
-		LevelSelectPanel.Instance.SendMessage("LevelButtonHit", 0);
+		Click("LevelSelectPanel/LevelInspector1/playButton");
 		PlayTurn(Glowing);
 
 		Assert.Equal(1, CurrentGameData.Instance.userData.currentComboPoints);
+	}
+
+	// From level 5 the combo inspector has AUTO: switched on, it picks the tapped card's partner itself.
+	[Fact]
+	public void AutoComboPicksThePartner()
+	{
+		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, 5);
+		OpenFirstDistrict();
+		UseComboDeck();
+		Click("LevelSelectPanel/LevelInspector1/playButton");
+		RunUntil(HandReady);
+		if (PlayerHandPanel.Instance.keepHandChoice.activeSelf)
+			Click("PlayerHandPanel/drawPhase/keepHandChoice/keepButton");
+		Array.Find(PlayerHandPanel.Instance.cards, c => c != null).SendMessage("CardHit");
+		Assert.Null(ComboInspectionPanel.Instance.rightComboPieceAnchor.GetComponentInChildren<GameCard>());
+
+		Click("ComboInspectionPanel/views/autoButton");
+		Assert.NotNull(ComboInspectionPanel.Instance.rightComboPieceAnchor.GetComponentInChildren<GameCard>());
+		Assert.True(ComboInspectionPanel.Instance.autoOn.activeSelf);
+		Click("ComboInspectionPanel/playBtn");
+		RunUntil(() => CurrentGameData.Instance.userData.currentComboPoints == 1);
 	}
 
 	// The left-hand piece taken back, the right-hand one is played alone: the turn goes on.
@@ -119,7 +172,7 @@ public class MatchTests : GameTest
 	{
 		OpenFirstDistrict();
 		UseComboDeck();
-		LevelSelectPanel.Instance.SendMessage("LevelButtonHit", 0);
+		Click("LevelSelectPanel/LevelInspector1/playButton");
 		PlayTurn(Glowing, LeftPiece);
 
 		Assert.Equal(2, CurrentGameData.Instance.gameData.currentTurn);
@@ -133,7 +186,7 @@ public class MatchTests : GameTest
 		WorldSelectPanel.Instance.SendMessage("ZoomInToPlanet");
 		DialogueDisplayPanel.Instance.YesToMessage();
 		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());
-		MainGameGUIPanel.Instance.DebugVictory();
+		Click("MainGameGUIPanel/winButton");
 		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
 		EndGamePanel.Instance.continueBtn.SendMessage("OnClick");
 
