@@ -42,7 +42,7 @@ public static class Program
 	}
 }
 
-// The typed commands: send OBJECT METHOD [ARG], screen, type OBJECT TEXT, key KEY, wait SECONDS, quit. An OBJECT in
+// The typed commands: send OBJECT METHOD, screen, type OBJECT TEXT, key KEY, wait SECONDS, quit. An OBJECT in
 // double quotes may hold spaces (card list items are named like "BaseUserDeck Build Bot").
 public static class Commands
 {
@@ -58,8 +58,8 @@ public static class Commands
 		Debug.Log("> " + line.Trim());
 		switch (words[0])
 		{
-			case "send" when words.Length >= 3:
-				Send(words[1], words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
+			case "send" when words.Length == 3:
+				Send(words[1], words[2]);
 				break;
 			case "screen":
 				ScreenText.Print(Console.Out);
@@ -78,22 +78,41 @@ public static class Commands
 				Application.Quit();
 				break;
 			default:
-				Debug.LogError("Unknown or malformed command: " + line.Trim() + " (send OBJECT METHOD [ARG], screen, type OBJECT TEXT, key KEY, wait SECONDS, quit)");
+				Debug.LogError("Unknown or malformed command: " + line.Trim() + " (send OBJECT METHOD, screen, type OBJECT TEXT, key KEY, wait SECONDS, quit)");
 				break;
 		}
 	}
 
-	// GameObject.SendMessage, as a click on a UIButtonMessage does; ARG is an int when it parses as one.
-	public static void Send(string path, string method, string arg)
+	// A click. `send PATH OnClick` touches that object where it is active in the scene (what NGUI's camera could hit):
+	// the controls on it do what they do. `send OBJECT HANDLER` clicks the one active UIButtonMessage that sends
+	// HANDLER to OBJECT. Nothing else is delivered by name, so no command does what no button on the screen does.
+	public static void Send(string path, string method)
 	{
 		GameObject target = Find(path);
-		if (target == null)
+		if (method == "OnClick")
 		{
-			Debug.LogError("send: no object " + path);
+			if (target == null || !target.activeInHierarchy)
+				Debug.LogError("send: no active object " + path);
+			else
+				target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 			return;
 		}
-		object value = arg == null ? null : int.TryParse(arg, NumberStyles.Integer, CultureInfo.InvariantCulture, out int number) ? number : arg;
-		target.SendMessage(method, value, SendMessageOptions.RequireReceiver);
+		UIButtonMessage[] buttons = Engine.RootObjects.SelectMany(r => r.GetComponentsInChildren<UIButtonMessage>())
+			.Where(b => b.functionName == method && target != null && (b.target != null ? b.target : b.gameObject) == target).ToArray();
+		if (buttons.Length == 1)
+			buttons[0].gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+		else if (buttons.Length == 0)
+			Debug.LogError("send: no active button sends " + method + " to " + path);
+		else
+			Debug.LogError("send: several buttons send " + method + " to " + path + ": " + string.Join(", ", buttons.Select(PathOf)));
+	}
+
+	static string PathOf(Component c)
+	{
+		string path = c.name;
+		for (Transform t = c.transform.parent; t != null; t = t.parent)
+			path = t.name + "/" + path;
+		return path;
 	}
 
 	// Typing TEXT into the UIInput on that object: one keyboard session (select, type, Done).

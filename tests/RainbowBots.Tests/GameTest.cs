@@ -67,10 +67,11 @@ public abstract class GameTest : IDisposable
 		}
 	}
 
-	// A click as the Player's `send` makes it: the message to the object at that path.
-	protected static void Send(string path, string method, string arg = null)
+	// A click as the Player's `send` makes it: on the object at that path (OnClick), or on the button that sends the
+	// handler to that object.
+	protected static void Send(string path, string method)
 	{
-		Commands.Send(path, method, arg);
+		Commands.Send(path, method);
 	}
 
 	protected static void Click(string path)

@@ -167,14 +167,18 @@ public class OnlineTests : GameTest, IDisposable
 	[Fact]
 	public void NewArenaOpponentsCostNuts()
 	{
+		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, GameConstants.arenaUnlockLevel);
 		KeychainPrefs.SetInt(DataKeys.TUTORIAL_FINISHED_KEY, 1);
 		StartGame();
 		ArenaModePanel arena = ArenaModePanel.Instance;
-		arena.Show();
+		Click("MainMenuPanel/arenaButton");
 		Until(() => arena.searchButton.activeSelf);
+		Click("ArenaModePanel/views/searchButton");
+		Until(() => arena.refreshSearchBtn.activeSelf);
+		int nuts = Nuts;
 		Send("ArenaModePanel", "FindNewOpponents");
-		Until(() => arena.opponentDisplay.activeSelf);
-		Assert.Equal(100 - GameConstants.funderdomeOpponentRefreshCost, Nuts);
+		Until(() => arena.refreshSearchBtn.activeSelf);
+		Assert.Equal(nuts - GameConstants.funderdomeOpponentRefreshCost, Nuts);
 
 		InventoryManager.Instance.SpendCurrency(CurrencyType.Nuts, -(Nuts - 1));
 		Send("ArenaModePanel", "FindNewOpponents");

@@ -81,7 +81,7 @@ public class ShellTests : GameTest
 
 		Send("TutorialPanel", "CloseMessage");
 		Assert.True(UserAvatarSelectionPanel.Instance.IsShowing());
-		Send("UserAvatarSelectionPanel", "AvatarButtonHit", "1");
+		Click("UserAvatarSelectionPanel/avatar1");
 		Send("UserAvatarSelectionPanel", "OnCloseClicked");
 		Assert.Equal("KnowledgeBot", KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY));
 		Assert.Equal("HERE ARE SOME CARDS! LET'S TRY A MATCH.", Tutorial.largeMessage.text);
@@ -167,7 +167,7 @@ public class ShellTests : GameTest
 	public void FreeBoltVideoIsUnavailableWithoutAnAd()
 	{
 		StartFinished();
-		Send("MainMenuPanel", "FreeBoltButton");
+		MainMenuPanel.Instance.SendMessage("FreeBoltButton");
 		Assert.Equal("EARN A FREE BOLT!", Dialogue.yesNoTitle.text);
 		Send("DialogueDisplayPanel", "YesToMessage");
 		Assert.Equal("VIDEO UNAVAILABLE", Dialogue.msgTitle.text);

@@ -104,6 +104,8 @@ public class WorkshopTests : GameTest
 	public void ResearchAllMakesEveryComboKnown()
 	{
 		StartAtLevel(1);
+		Send("MainMenuPanel", "ShowUpgrade");
+		Click("GaragePanel/researchButton");
 		Send("ComboResearchPanel", "ResearchAllClicked");
 		Assert.Equal(ComboManager.Instance.GetTotalComboCount(), ComboManager.Instance.GetTotalDiscoveredComboCount());
 	}
