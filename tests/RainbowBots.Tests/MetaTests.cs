@@ -219,6 +219,19 @@ public class MetaTests : GameTest
 		Assert.Equal("10", RewardPanel.Instance.currencyRewardScreen.label.text);
 	}
 
+	// The Player delivers clicks only: a purchase's reward can't be called by name.
+	[Fact]
+	public void PurchaseRewardsAreNotReachedByName()
+	{
+		StartGame();
+		int bolts = Bolts;
+		Send("MainMenuPanel", "ShowStore");
+		Commands.Run("send StorePanel InAppPurchaseSuccess rainbowbots.noads");
+		Commands.Run("send StorePanel AwardBolts");
+		Assert.False(InventoryManager.Instance.HasNoAds());
+		Assert.Equal(bolts, Bolts);
+	}
+
 	[Fact]
 	public void KeychainValuesSavedOnQuitAreThereAtTheNextStart()
 	{
