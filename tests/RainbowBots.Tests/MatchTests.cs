@@ -1,4 +1,4 @@
-// Matches (issue 7) as a player plays them: into a match from the level select (or the practice match offer), turns
+// Matches as a player plays them: into a match from the level select (or the practice match offer), turns
 // played by tapping cards and PLAY, to the end screen and out of it.
 using System;
 using UnityEngine;
@@ -50,9 +50,9 @@ public class MatchTests : GameTest
 		int turn = CurrentGameData.Instance.gameData.currentTurn;
 		if (PlayerHandPanel.Instance.keepHandChoice.activeSelf)
 			PlayerHandPanel.Instance.keepHandChoice.transform.Find("keepButton").SendMessage("OnClick");
-		Array.Find(PlayerHandPanel.Instance.cards, c => c != null).SendMessage("CardHit");
+		Array.Find(PlayerHandPanel.Instance.cards, c => c != null).GetComponent<GameCard>().cardBtn.SendMessage("OnClick");
 		foreach (Func<GameCard> card in inspectorTaps)
-			card().SendMessage("CardHit");
+			card().cardBtn.SendMessage("OnClick");
 		ComboInspectionPanel.Instance.playBtn.SendMessage("OnClick");
 		RunUntil(() => EndGamePanel.Instance.IsShowing() || (HandReady() && CurrentGameData.Instance.gameData.currentTurn > turn));
 	}
@@ -156,7 +156,7 @@ public class MatchTests : GameTest
 		RunUntil(HandReady);
 		if (PlayerHandPanel.Instance.keepHandChoice.activeSelf)
 			Click("PlayerHandPanel/drawPhase/keepHandChoice/keepButton");
-		Array.Find(PlayerHandPanel.Instance.cards, c => c != null).SendMessage("CardHit");
+		Array.Find(PlayerHandPanel.Instance.cards, c => c != null).GetComponent<GameCard>().cardBtn.SendMessage("OnClick");
 		Assert.Null(ComboInspectionPanel.Instance.rightComboPieceAnchor.GetComponentInChildren<GameCard>());
 
 		Click("ComboInspectionPanel/views/autoButton");
@@ -183,8 +183,8 @@ public class MatchTests : GameTest
 	public void PracticeMatchEndsTheTutorial()
 	{
 		StartGame();
-		WorldSelectPanel.Instance.SendMessage("ZoomInToPlanet");
-		DialogueDisplayPanel.Instance.YesToMessage();
+		Click("WorldSelectPanel/playButton");
+		Click("DialogueDisplayPanel/dialogs/yesNoMessage/yesButton");
 		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());
 		Click("MainGameGUIPanel/winButton");
 		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);

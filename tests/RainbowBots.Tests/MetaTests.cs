@@ -152,9 +152,9 @@ public class MetaTests : GameTest
 		Click("WorldSelectPanel/playButton");
 		RunFor(1.5f);
 		Click("MapPanel/World1/nameButton");
-		LevelSelectPanel.Instance.SendMessage("LevelButtonHit", 0);
+		Click("LevelSelectPanel/LevelInspector1/playButton");
 		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());
-		MainGameGUIPanel.Instance.DebugVictory();
+		Click("MainGameGUIPanel/winButton");
 		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
 		Click("EndGamePanel/continueBtn");
 		Click("LevelSelectPanel/backButton");

@@ -150,7 +150,7 @@ public class OnlineTests : GameTest, IDisposable
 		int nuts = Nuts + int.Parse(arena.opponentDisplays[0].opponentRewardDisplay.text);
 		Click("ArenaModePanel/views/opponentDisplay/Opponent1");
 		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());
-		MainGameGUIPanel.Instance.DebugVictory();
+		Click("MainGameGUIPanel/winButton");
 
 		RunUntil(() => daily.okayButton.activeInHierarchy);
 		Assert.Equal(nuts + DailyRewardPanel.baseReward, Nuts);

@@ -25,10 +25,10 @@ public class ProgressTests : GameTest
 	{
 		InventoryManager.Instance.AwardCurrency(CurrencyType.Bolts, CurrencyAwardType.Purchased, bolts);
 		SpendEnergy(6);
-		LevelSelectPanel.Instance.ShowEnergyExplanation();
-		Dialogue.SendMessage("BuyBolts");
+		Click("WorldSelectPanel/energyButton");
+		Click("DialogueDisplayPanel/dialogs/energyMessage/buyButton");
 		Step();
-		Dialogue.SendMessage("YesToMessage");
+		Click("DialogueDisplayPanel/dialogs/yesNoMessage/yesButton");
 		Step();
 	}
 

@@ -1,4 +1,4 @@
-// The shell (issue 9): the start into the main menu or the tutorial, the tutorial's first steps and guided matches,
+// The shell: the start into the main menu or the tutorial, the tutorial's first steps and guided matches,
 // the back key's quit, the map, the free-bolt video offer and the debug buttons (wipe data, test game, unlock all).
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -31,7 +31,7 @@ public class ShellTests : GameTest
 			if (Tutorial.IsShowing() && Tutorial.okButton.activeSelf)
 				Send("TutorialPanel/popupObject/okButton", "OnClick");
 			else if (asked != null)
-				asked.SendMessage("CardHit");
+				asked.cardBtn.SendMessage("OnClick");
 			else if (ComboInspectionPanel.Instance.IsShowing() && ComboInspectionPanel.Instance.playBtn.isEnabled)
 			{
 				ComboInspectionPanel.Instance.playBtn.SendMessage("OnClick");

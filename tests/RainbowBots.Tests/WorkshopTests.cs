@@ -1,4 +1,4 @@
-// The workshop and the end of a match (issue 9, h9c): a card upgraded with chips and salvaged for them, the deck
+// The workshop and the end of a match: a card upgraded with chips and salvaged for them, the deck
 // optimizer, every combo researched at once, and in a match the opening hand redrawn, the speed changed, a defeat's
 // tip and a level-up on the end screen.
 using System.Linq;
@@ -115,7 +115,7 @@ public class WorkshopTests : GameTest
 	{
 		MapPanel.Instance.WorldButtonHit(0);
 		Step();
-		LevelSelectPanel.Instance.SendMessage("LevelButtonHit", 0);
+		Click("LevelSelectPanel/LevelInspector1/playButton");
 		RunUntil(() => PlayerHandPanel.Instance.IsShowing() && PlayerHandPanel.Instance.readyToPlay);
 		Engine.Exceptions.Clear();
 	}
@@ -162,7 +162,7 @@ public class WorkshopTests : GameTest
 	{
 		StartAtLevel(1);
 		StartMatch();
-		MainGameGUIPanel.Instance.DebugDefeat();
+		Click("MainGameGUIPanel/loseButton");
 		SmartDefeatScreen tip = EndGamePanel.Instance.smartDefeatContainer;
 		RunUntil(() => tip.messageLabel.text != "");
 		RunFor(1.5f);
@@ -181,7 +181,7 @@ public class WorkshopTests : GameTest
 	{
 		StartAtLevel(1);
 		StartMatch();
-		MainGameGUIPanel.Instance.DebugVictory();
+		Click("MainGameGUIPanel/winButton");
 		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
 
 		LevelupContainerEndGame levelUp = EndGamePanel.Instance.levelupContainer;

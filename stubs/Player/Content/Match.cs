@@ -1,4 +1,4 @@
-// The start's scene content for a match (issue 7): what the saved MainGame scene holds for it, in its plainest working
+// The start's scene content for a match: what the saved MainGame scene holds for it, in its plainest working
 // form. The adventure map's worlds and their levels (opponents, difficulty levels, decks Adventure_0<world+1>), the
 // level screen's inspectors (PLAY, lock, stars) and arrows, the avatar textures the opponents take theirs from, and
 // the match panels' arrays and parts the code indexes or needs a component on (with the combo inspector's AUTO and
