@@ -203,10 +203,9 @@ public static partial class Scenes
 	// A level screen arrow: its click sends the panel which side it is (left = true); no script of the game sends that bool.
 	static GameObject MatchArrow(SceneContent scene, LevelSelectPanel levels, string name, string text, string function, bool left)
 	{
-		MatchArrowClick arrow = MatchLabel(scene, levels.gameObject, name, text).gameObject.AddComponent<MatchArrowClick>();
-		arrow.functionName = function;
-		arrow.left = left;
-		return arrow.gameObject;
+		GameObject arrow = MatchLabel(scene, levels.gameObject, name, text).gameObject;
+		arrow.AddComponent<MatchClick>().Set(levels.gameObject, function, left);
+		return arrow;
 	}
 
 	static Transform[] MatchChildren(SceneContent scene, GameObject parent, string name, int count)
@@ -218,14 +217,23 @@ public static partial class Scenes
 	}
 }
 
-// The click of a level screen arrow: the panel's handler, told the arrow's side.
-public class MatchArrowClick : MonoBehaviour
+// A click that sends the target's handler a value (an arrow's side, an opponent's index), where NGUI's
+// UIButtonMessage would send its own GameObject.
+public class MatchClick : MonoBehaviour
 {
+	public GameObject target;
 	public string functionName;
-	public bool left;
+	public object value;
+
+	public void Set(GameObject target, string functionName, object value)
+	{
+		this.target = target;
+		this.functionName = functionName;
+		this.value = value;
+	}
 
 	void OnClick()
 	{
-		LevelSelectPanel.Instance.SendMessage(functionName, left);
+		target.SendMessage(functionName, value);
 	}
 }

@@ -29,19 +29,7 @@ public static partial class Scenes
 		for (int i = 0; i < 3; i++)
 		{
 			arena.opponentDisplays[i] = scene.Child(arena.opponentDisplay, "Opponent" + (i + 1)).AddComponent<ArenaOpponentDisplay>();
-			arena.opponentDisplays[i].gameObject.AddComponent<ArenaOpponentClick>().index = i;
+			arena.opponentDisplays[i].gameObject.AddComponent<MatchClick>().Set(a, "BattleOpponent", i);
 		}
-	}
-}
-
-// On an opponent display: a click battles that opponent. NGUI's UIButtonMessage sends its GameObject, not the
-// display's index that BattleOpponent takes.
-public class ArenaOpponentClick : MonoBehaviour
-{
-	public int index;
-
-	void OnClick()
-	{
-		ArenaModePanel.Instance.BattleOpponent(index);
 	}
 }
