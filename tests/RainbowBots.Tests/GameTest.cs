@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -65,6 +66,17 @@ public abstract class GameTest : IDisposable
 			Assert.True(t < timeout, "timed out");
 			Step();
 		}
+	}
+
+	// Frames, with real time between them, until done (what other threads answer: a server, a time fetch); at most 3 s.
+	protected void Until(Func<bool> done)
+	{
+		for (int i = 0; i < 300 && !done(); i++)
+		{
+			Thread.Sleep(10);
+			Step();
+		}
+		Assert.True(done());
 	}
 
 	// A click as the Player's `send` makes it: on the object at that path (OnClick), or on the button that sends the

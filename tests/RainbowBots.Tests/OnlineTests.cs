@@ -3,7 +3,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -23,17 +22,6 @@ public class OnlineTests : GameTest, IDisposable
 		base.Dispose();
 		Environment.SetEnvironmentVariable("RAINBOWBOTS_VS_HOST", null);
 		server.Dispose();
-	}
-
-	// Frames until the server has answered (the requests run on other threads).
-	void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 300 && !done(); i++)
-		{
-			Thread.Sleep(10);
-			Step();
-		}
-		Assert.True(done());
 	}
 
 	[Fact]

@@ -94,8 +94,7 @@ public class ProgressTests : GameTest
 		{
 			NewProcess();
 			StartInTheFunderdome();
-			for (int i = 0; i < 300 && !FetchTime.GetInstance().NtpAvailable(); i++)
-				Thread.Sleep(10);
+			Until(FetchTime.GetInstance().NtpAvailable);
 		}
 		finally
 		{
