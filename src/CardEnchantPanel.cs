@@ -131,6 +131,7 @@ public class CardEnchantPanel : BasePanel
         buttonSell.SetActive(false);
 
         Show();
+        BackButtonManager.Instance.OnPopupBackButtonPressed(DoneWithCard);
     }
 
     private void DoneWithCard()

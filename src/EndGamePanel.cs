@@ -408,7 +408,7 @@ public class EndGamePanel: BasePanel
 				int finalValue = addedExp.baseXP + expToGain < addedExp.baseExpToLevel ? addedExp.baseXP + expToGain : addedExp.baseExpToLevel;
 
 				int prevBaseExpToLevel = addedExp.baseExpToLevel;
-				int prevExpToGain = addedExp.baseXP + expToGain;
+				int prevExpToGain = addedExp.baseXP + addedExp.totalExpGained;
 
 				float sliderVal = (float)finalValue / (float)addedExp.baseExpToLevel;
 

@@ -173,7 +173,10 @@ public class CardsTests : GameTest
 		Assert.True(CardEnchantPanel.Instance.IsShowing());
 		Assert.False(CardEnchantPanel.Instance.buttonBuy.activeInHierarchy);
 		Assert.False(CardEnchantPanel.Instance.buttonSell.activeInHierarchy);
-		Click("CardEnchantPanel/xButton");
+		Engine.PressKey(KeyCode.Escape);
+		Step();
+		Assert.False(CardEnchantPanel.Instance.IsShowing());
+		Assert.True(ArchivePanel.Instance.IsShowing());
 
 		Tap(archive, "Prism Queen");
 		Assert.Equal("UNKNOWN CARD", MessageTitle());

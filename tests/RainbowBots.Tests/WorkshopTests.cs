@@ -187,6 +187,7 @@ public class WorkshopTests : GameTest
 		LevelupContainerEndGame levelUp = EndGamePanel.Instance.levelupContainer;
 		Assert.Equal(2, PlayerLevelManager.Instance.GetCurrentLevel());
 		Assert.Equal("LEVEL UP 2!", levelUp.playerLevel.text);
+		Assert.Equal(PlayerLevelManager.Instance.GetCurrentXP() + "/20", levelUp.totalExpAmnt.text);
 		Assert.Equal("YOU GOT 5 BOLTS!", levelUp.nextLevelUpRewardTitle.text);
 		Assert.Empty(Engine.Exceptions);
 	}
