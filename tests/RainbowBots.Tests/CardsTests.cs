@@ -46,7 +46,7 @@ public class CardsTests : GameTest
 		Assert.Equal("DECK SIZE", MessageTitle());
 		Send("DialogueDisplayPanel", "DoneViewingMessage");
 
-		Click("InGameDeckEditorPanel/collectionButton");
+		Click("InGameDeckEditorPanel/views/collectionButton");
 		Tap(editor.collectionAddControl, "Love Bot");
 		RunFor(1.2f);
 		Assert.Equal(26, SavedDeck("BaseUserDeck").cardsInDeck.Count);
@@ -68,15 +68,15 @@ public class CardsTests : GameTest
 		Send("MainMenuPanel", "ShowDeckEditor");
 		RunFor(1.2f);
 		InGameDeckEditorPanel editor = InGameDeckEditorPanel.Instance;
-		Click("InGameDeckEditorPanel/collectionButton");
+		Click("InGameDeckEditorPanel/views/collectionButton");
 		Assert.False(editor.deckAddControl.gameObject.activeInHierarchy);
 		Assert.True(editor.collectionAddControl.gameObject.activeInHierarchy);
 
-		Click("InGameDeckEditorPanel/collectionAddControl/Hipster");
+		Click("InGameDeckEditorPanel/views/collectionAddControl/Hipster");
 		RunFor(1.2f);
 		Assert.Equal(1, Count(SavedDeck("BaseUserDeck"), "Hipster"));
 		Assert.Empty(SavedDeck("PlayerCollection").cardsInDeck);
-		Click("InGameDeckEditorPanel/deckButton");
+		Click("InGameDeckEditorPanel/views/deckButton");
 		Assert.True(editor.deckAddControl.gameObject.activeInHierarchy);
 		Assert.Contains(editor.deckAddControl.GetCardContainerList(), c => c.name == "Hipster");
 		Assert.Empty(Engine.Exceptions);
@@ -104,11 +104,34 @@ public class CardsTests : GameTest
 		Assert.False(ComboManager.Instance.ComboKnown("TV Bot", "Love Bot"));
 
 		Send("ComboResearchPanel/comboBtn0", "OnClick");
+		Step();
+		Assert.StartsWith("FINISH NOW FOR ", DialogueDisplayPanel.Instance.comboCompletePurchaseMessage.GetComponent<ComboRevealDialog>().button.GetComponent<UILabel>().text);
 		Send("DialogueDisplayPanel/comboDialogs/comboCompletePurchaseMessage/button", "OnClick");
 		Send("DialogueDisplayPanel", "YesToMessage");
 		RunFor(1f);
 		Assert.True(ComboManager.Instance.ComboKnown("TV Bot", "Love Bot"));
 		Assert.Equal(0, InventoryManager.Instance.GetCurrencyCount(CurrencyType.Bolts));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// A locked slot's tap lands on its lock, which tells the level it opens at; an open slot's card list closes by its X.
+	[Fact]
+	public void LockedResearchSlotTellsItsLevelAndTheCardListClosesByItsX()
+	{
+		StartGame();
+		Send("MainMenuPanel", "ShowComboResearch");
+		Send("GaragePanel", "ShowResearch");
+		Click("ComboResearchPanel/comboBtn1");
+		Assert.Equal("YOU MUST BE LEVEL 4 TO UNLOCK THIS RESEARCH TAB!", DialogueDisplayPanel.Instance.msgBody.text);
+		Assert.False(ResearchSelectPanel.Instance.IsShowing());
+
+		Click("DialogueDisplayPanel/dialogs/okMessage/okMessageButton");
+		Click("ComboResearchPanel/comboBtn0");
+		RunFor(1.2f);
+		Assert.True(ResearchSelectPanel.Instance.IsShowing());
+		Click("ResearchSelectPanel/xButton");
+		Assert.False(ResearchSelectPanel.Instance.IsShowing());
+		Assert.True(ComboResearchPanel.Instance.IsShowing());
 		Assert.Empty(Engine.Exceptions);
 	}
 

@@ -92,7 +92,7 @@ public class MetaTests : GameTest
 		Send("MainMenuPanel", "Settings");
 		Click("OptionsPanel/languageButton");
 		Assert.Equal(LocalizationManager.EvvoRoSystemLanguage.French, LocalizationManager.Instance.CurrentLanguage);
-		Assert.Equal("frenchTexture", OptionsPanel.Instance.GetComponentInChildren<LanguageButton>().flagMat.mainTexture.name);
+		Assert.Equal("French", Commands.Find("OptionsPanel/languageButton/flag").GetComponent<UITexture>().mainTexture.name);
 
 		NewProcess();
 		base.StartGame();

@@ -68,6 +68,7 @@ public class OnlineTests : GameTest, IDisposable
 			VSManager.Instance.Login(null, null);
 			Until(VSManager.Instance.GetIsLoggedIn);
 			KeychainPrefs.SetString(DataKeys.USER_NAME_KEY, rival);
+			KeychainPrefs.SetInt(DataKeys.USER_POWERTYPE_KEY, (int)(rival == "GAMMA" ? PlayerActivatorType.Green : PlayerActivatorType.Red));
 			arena.gameObject.SendMessage("FindOpponents");
 			Until(() => arena.opponentDisplay.activeSelf);
 		}
@@ -81,6 +82,8 @@ public class OnlineTests : GameTest, IDisposable
 		Until(() => arena.opponentDisplay.activeSelf);
 		string[] names = Array.ConvertAll(arena.opponentDisplays, d => d.opponentNameDisplay.text);
 		Assert.Equal(new[] { "ALPHA", "BETA", "GAMMA" }, names.OrderBy(n => n));
+		ArenaOpponentDisplay gamma = Array.Find(arena.opponentDisplays, d => d.opponentNameDisplay.text == "GAMMA");
+		Assert.Equal(new[] { "Cyan-Energy-Symbol" }, gamma.GetComponentsInChildren<UISprite>().Select(s => s.spriteName));
 
 		Click("ArenaModePanel/views/opponentDisplay/Opponent2");
 		RunUntil(() => MainGameGUIPanel.Instance.IsShowing());

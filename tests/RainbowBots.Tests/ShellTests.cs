@@ -104,6 +104,7 @@ public class ShellTests : GameTest
 		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
 		EndGamePanel.Instance.continueBtn.SendMessage("OnClick");
 		Assert.Equal("I'M GOING TO GIVE YOU A DECK OF YOUR OWN, FEEL FREE TO LOOK AROUND.", Tutorial.largeMessage.text);
+		Assert.False(InGameDeckEditorPanel.Instance.deckAddControl.gameObject.activeInHierarchy);
 	}
 
 	[Fact]

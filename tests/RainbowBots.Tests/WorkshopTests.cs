@@ -87,7 +87,7 @@ public class WorkshopTests : GameTest
 		float power = ComboManager.Instance.GetUserDeckPower(DeckEditor.FetchPersistantDeck(GameConstants.MainUserDeckName));
 		Send("MainMenuPanel", "ShowDeckEditor");
 		RunFor(1.2f);
-		Click("InGameDeckEditorPanel/optimizeButton");
+		Click("InGameDeckEditorPanel/views/optimizeButton");
 		RunFor(1.2f);
 		Click("DeckOptimizerPanel/applyButton");
 		RunFor(1.2f);

@@ -5,13 +5,14 @@
 //   - the card lists of the deck editor, archive, research, upgrade and optimizer screens: a UIGrid with the
 //     CardAddControl (and its UIDraggablePanel), whose item prefab takes the click (UIButtonMessage -> GameCard.CardHit ->
 //     CardDeckEditContainer.CardSelected, flagged for its screen); CardEnchantPanel's display card;
-//   - the buttons of those screens: the deck editor's X and its two sides, one shown at a time (the deck: its list,
-//     count, sort, COLLECTION and OPTIMIZE; the collection: its list, count, sort and DECK, back to the deck), the
-//     archive's sort and X, research's START, the RETURN of its left and right card and its sort; each sort label
-//     starts at A-Z, where its toggle's cycle starts;
+//   - the buttons of those screens: the deck editor's X and its two sides under a holder (hidden with the editor), one
+//     shown at a time (the deck: its list, count, sort, COLLECTION and OPTIMIZE; the collection: its list, count, sort
+//     and DECK, back to the deck), the archive's sort and X, research's START, the RETURN of its left and right card,
+//     its sort and X; each sort label starts at A-Z, where its toggle's cycle starts;
 //   - the research slots of ComboResearchPanel (three ComboResearchButtons; slots 2 and 3 locked below levels 4/8,
-//     their lock a ResearchLockedButton that tells so) and the combo dialogs of DialogueDisplayPanel (ComboRevealDialog;
-//     the purchase's button says yes to the dialog, the reveal's closes it);
+//     their lock a ResearchLockedButton that tells so and, while it shows, takes the slot's taps) and the combo dialogs
+//     of DialogueDisplayPanel (ComboRevealDialog; the purchase's button says yes to the dialog and shows its price,
+//     the reveal's OK closes it);
 //   - RewardPanel's pack view: four card anchors, its continue button, and rebuy and done under the holder it shows
 //     for a bought pack;
 //   - the screen edges of those lists (wide: nothing scrolls here);
@@ -20,6 +21,7 @@
 //   - CardContainer and ComboManager live across scenes from Splash (the cloud restore there writes to them); MainGame
 //     holds them too, as in the editor, and its copies remove themselves when Splash's came along.
 using System;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -47,6 +49,9 @@ public static partial class Scenes
 			MatchButton(scene, e, "collectionButton", "COLLECTION", e, "SwitchViewCollection").transform, MatchButton(scene, e, "optimizeButton", "OPTIMIZE", e, "OptimizeDeck").transform };
 		editor.collectionEditDisplays = new[] { editor.collectionAddControl.transform, editor.collectionCount.transform, editor.sortCollectionDisplayLabel.transform,
 			MatchButton(scene, e, "deckButton", "DECK", e, "SwitchViewDeck").transform };
+		GameObject views = scene.Child(e, "views");
+		foreach (Transform side in editor.deckEditDisplays.Concat(editor.collectionEditDisplays))
+			side.SetParent(views.transform, false);
 
 		ArchivePanel archive = scene.Get<ArchivePanel>();
 		archive.deckAddControl = CardList(scene, archive, "deckAddControl", CardItem(scene, "ArchiveCardItem", c => c.inArchive = true), out archive.deckUIGrid);
@@ -62,6 +67,7 @@ public static partial class Scenes
 		research.startResearchBtn = MatchButton(scene, research.gameObject, "startResearchBtn", "START", research.gameObject, "StartResearch");
 		MatchButton(scene, research.gameObject, "returnLeftButton", "RETURN", research.gameObject, "ReturnLeftCard");
 		MatchButton(scene, research.gameObject, "returnRightButton", "RETURN", research.gameObject, "ReturnRightCard");
+		MatchButton(scene, research.gameObject, "xButton", "X", research.gameObject, "OnCloseClicked");
 		// its toggle never changes the display label, so that one just says SORT
 		research.SortDisplayLabel = SortButton(scene, research, "sortButton", "SORT", "SortToggle", out research.SortLabel);
 
@@ -85,7 +91,7 @@ public static partial class Scenes
 		for (int i = 0; i < 3; i++)
 		{
 			GameObject slot = scene.Child(researchPanel.gameObject, "comboBtn" + i);
-			slot.AddComponent<UIButtonMessage>().functionName = "ComboResearchButtonHit";
+			scene.None(slot.AddComponent<CoveredSlot>(), "cover");
 			researchPanel.comboBtns[i] = slot.AddComponent<ComboResearchButton>();
 			researchPanel.comboBtns[i].comboResearchPanel = researchPanel.gameObject;
 			researchPanel.comboBtns[i].comboBtn = i;
@@ -99,6 +105,7 @@ public static partial class Scenes
 			researchPanel.lockLabels[i] = Label(scene, researchPanel.comboBtns[i + 1].gameObject, "lockLabel", "LEVEL " + (i == 0 ? 4 : 8));
 			// the lock over the slot takes its taps: ShowLockedResearchMessage names level 4 for 0, level 8 for 1
 			researchPanel.locks[i] = Button(scene, researchPanel.comboBtns[i + 1].gameObject, "lock", null, "ResearchLockedButtonHit");
+			researchPanel.comboBtns[i + 1].GetComponent<CoveredSlot>().cover = researchPanel.locks[i];
 			researchPanel.locks[i].AddComponent<UISprite>().spriteName = "Icon_lock";
 			ResearchLockedButton locked = researchPanel.locks[i].AddComponent<ResearchLockedButton>();
 			locked.target = researchPanel.gameObject;
@@ -106,9 +113,7 @@ public static partial class Scenes
 		}
 
 		DialogueDisplayPanel dialogue = scene.Get<DialogueDisplayPanel>();
-		GameObject dialogs = scene.Child(dialogue.gameObject, "comboDialogs");
-		dialogue.comboRevealMessage = ComboDialog(scene, dialogs, "comboRevealMessage", dialogue.gameObject, "CloseComboReveal");
-		dialogue.comboCompletePurchaseMessage = ComboDialog(scene, dialogs, "comboCompletePurchaseMessage", dialogue.gameObject, "YesToMessage");
+		ComboDialogs(scene, dialogue);
 
 		RewardPanel reward = scene.Get<RewardPanel>();
 		PackRewardView packView = reward.packRewardScreen = scene.Child(reward.gameObject, "packRewardScreen").AddComponent<PackRewardView>();
@@ -210,11 +215,22 @@ public static partial class Scenes
 	}
 
 	// Under a holder, so the panel's Show (which shows its children) leaves it hidden until asked for.
-	static Transform ComboDialog(SceneContent scene, GameObject holder, string name, GameObject dialogue, string function = "YesToMessage")
+	// The combo dialogs: the reveal's button (OK) closes it, the purchase's says yes to it and shows its price (costTxt:
+	// FINISH NOW FOR n).
+	static void ComboDialogs(SceneContent scene, DialogueDisplayPanel dialogue)
 	{
-		GameObject dialog = Hidden(scene.Child(holder, name));
-		dialog.AddComponent<ComboRevealDialog>().button = Button(scene, dialog, "button", dialogue, function).GetComponent<UIButton>();
-		return dialog.transform;
+		GameObject dialogs = scene.Child(dialogue.gameObject, "comboDialogs");
+		dialogue.comboRevealMessage = ComboDialog(scene, dialogs, "comboRevealMessage", dialogue.gameObject, "CloseComboReveal").transform;
+		ComboRevealDialog purchase = ComboDialog(scene, dialogs, "comboCompletePurchaseMessage", dialogue.gameObject, "YesToMessage");
+		dialogue.comboCompletePurchaseMessage = purchase.transform;
+		purchase.costTxt = purchase.button.GetComponent<UILabel>();
+	}
+
+	static ComboRevealDialog ComboDialog(SceneContent scene, GameObject holder, string name, GameObject dialogue, string function)
+	{
+		ComboRevealDialog dialog = Hidden(scene.Child(holder, name)).AddComponent<ComboRevealDialog>();
+		dialog.button = MatchButton(scene, dialog.gameObject, "button", "OK", dialogue, function);
+		return dialog;
 	}
 
 	static GameObject Button(SceneContent scene, GameObject parent, string name, GameObject target, string function)
@@ -245,5 +261,20 @@ public static partial class Scenes
 	{
 		go.SetActive(false);
 		return go;
+	}
+}
+
+// A research slot's touch: the lock lying over a locked slot takes it (NGUI's camera hits the topmost collider), so while
+// the lock shows a click on the slot is the lock's; else it opens the slot (ComboResearchButtonHit).
+public class CoveredSlot : MonoBehaviour
+{
+	public GameObject cover;
+
+	void OnClick()
+	{
+		if (cover != null && cover.activeInHierarchy)
+			cover.SendMessage("OnClick");
+		else
+			SendMessage("ComboResearchButtonHit");
 	}
 }

@@ -6,7 +6,8 @@
 //     and X; UserAvatarSelectionPanel: one AvatarButtonControl per selectable texture (Content/Match.cs), and X;
 //     ComboPowerSelectionPanel: RED, BLUE, GREEN and X;
 //   - OptionsPanel: the toggles (music, sound, push notes, tutorial, Google Play; each shows "on" at load), support,
-//     video, X and the LanguageButton (its flag material and textures are blank placeholders);
+//     video, X and the LanguageButton, its flag a texture widget drawing the flag material (the six flags are blank
+//     placeholders named after their language);
 //   - StorePanel: its three pages under a holder (main: CARDS, BOLTS, NO ADS / owned, RESTORE; cards: two packs for
 //     nuts, two for bolts; bolts: three bolt packs and no-ads for real money), one anchor per store item, and X;
 //     lastPack stays None (set by the first purchase);
@@ -22,9 +23,7 @@ public static partial class Scenes
 		{
 			DialogueDisplayPanel splashDialogue = (DialogueDisplayPanel)scene.Add(typeof(DialogueDisplayPanel));
 			ShellDialogs(scene, splashDialogue);
-			GameObject comboDialogs = scene.Child(splashDialogue.gameObject, "comboDialogs");
-			splashDialogue.comboRevealMessage = ComboDialog(scene, comboDialogs, "comboRevealMessage", splashDialogue.gameObject);
-			splashDialogue.comboCompletePurchaseMessage = ComboDialog(scene, comboDialogs, "comboCompletePurchaseMessage", splashDialogue.gameObject);
+			ComboDialogs(scene, splashDialogue);
 			Engine.AfterWiring(() =>
 			{
 				for (int i = 0; i < splashDialogue.transform.childCount; i++)
@@ -104,7 +103,15 @@ public static partial class Scenes
 		MatchButton(scene, o, "supportButton", "SUPPORT", o, "SupportClicked");
 		MatchButton(scene, o, "videoButton", "VIDEO", o, "VideoClicked");
 		MatchButton(scene, o, "closeButton", "X", o, "CloseOptions");
-		MatchButton(scene, o, "languageButton", "LANGUAGE", null, "Click").gameObject.AddComponent<LanguageButton>();
+		LanguageButton language = MatchButton(scene, o, "languageButton", "LANGUAGE", null, "Click").gameObject.AddComponent<LanguageButton>();
+		UITexture flag = scene.Child(language.gameObject, "flag").AddComponent<UITexture>();
+		Engine.AfterWiring(() => flag.material = language.flagMat);
+		language.englishTexture = MetaFlag("English");
+		language.frenchTexture = MetaFlag("French");
+		language.germanTexture = MetaFlag("German");
+		language.russianTexture = MetaFlag("Russian");
+		language.spanishTexture = MetaFlag("Spanish");
+		language.chineseTexture = MetaFlag("Chinese");
 
 		MetaStore(scene, scene.Get<StorePanel>());
 	}
@@ -160,6 +167,11 @@ public static partial class Scenes
 	}
 
 	// A toggle's two looks, on or off at load.
+	static Texture2D MetaFlag(string language)
+	{
+		return new Texture2D(2, 2) { name = language };
+	}
+
 	static ToggleButton MetaToggle(SceneContent scene, GameObject parent, bool on)
 	{
 		ToggleButton toggle = parent.AddComponent<ToggleButton>();

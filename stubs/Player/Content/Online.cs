@@ -1,7 +1,8 @@
 // Stand-in for what the MainGame scene file holds for online play: the VS server's app name (VSManager) and the
 // Funderdome's screen (ArenaModePanel): X, the Enerjuice counter and the daily reward as buttons; under a holder (so
 // the panel's Show leaves them as the panel last set them) SEARCH, NEW OPPONENT with its price, the no-connection and
-// searching labels and the three opponent displays, a click on one battling it.
+// searching labels and the three opponent displays, a click on one battling it, its power's icon the one the profile
+// shows for it.
 using UnityEngine;
 
 public static partial class Scenes
@@ -28,8 +29,11 @@ public static partial class Scenes
 		arena.opponentDisplays = new ArenaOpponentDisplay[3];
 		for (int i = 0; i < 3; i++)
 		{
-			arena.opponentDisplays[i] = scene.Child(arena.opponentDisplay, "Opponent" + (i + 1)).AddComponent<ArenaOpponentDisplay>();
-			arena.opponentDisplays[i].gameObject.AddComponent<MatchClick>().Set(a, "BattleOpponent", i);
+			ArenaOpponentDisplay display = arena.opponentDisplays[i] = scene.Child(arena.opponentDisplay, "Opponent" + (i + 1)).AddComponent<ArenaOpponentDisplay>();
+			display.gameObject.AddComponent<MatchClick>().Set(a, "BattleOpponent", i);
+			display.red = Sprite(scene, display.gameObject, "red", "Magenta-Energy-Symbol").gameObject;
+			display.blue = Sprite(scene, display.gameObject, "blue", "Yellow-Energy-Symbol").gameObject;
+			display.green = Sprite(scene, display.gameObject, "green", "Cyan-Energy-Symbol").gameObject;
 		}
 	}
 }

@@ -50,7 +50,16 @@ public class UISlicedSprite : UISprite { }
 
 public class UITexture : UIWidget
 {
-	public Texture mainTexture;
+	Texture mTexture;
+
+	// The material the widget draws; its texture is the widget's, unless one is set on the widget.
+	public Material material;
+
+	public Texture mainTexture
+	{
+		get { return mTexture != null || material == null ? mTexture : material.mainTexture; }
+		set { mTexture = value; }
+	}
 }
 
 public class UIPanel : MonoBehaviour
