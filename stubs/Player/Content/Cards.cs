@@ -214,9 +214,8 @@ public static partial class Scenes
 		return display;
 	}
 
-	// Under a holder, so the panel's Show (which shows its children) leaves it hidden until asked for.
-	// The combo dialogs: the reveal's button (OK) closes it, the purchase's says yes to it and shows its price (costTxt:
-	// FINISH NOW FOR n).
+	// The combo dialogs, under a holder, so the panel's Show (which shows its children) leaves them hidden until asked
+	// for: the reveal's button (OK) closes it, the purchase's says yes to it and shows its price (costTxt: FINISH NOW FOR n).
 	static void ComboDialogs(SceneContent scene, DialogueDisplayPanel dialogue)
 	{
 		GameObject dialogs = scene.Child(dialogue.gameObject, "comboDialogs");

@@ -166,12 +166,13 @@ public static partial class Scenes
 		return item;
 	}
 
-	// A toggle's two looks, on or off at load.
+	// A flag of the language button: missing art, a blank texture named after its language.
 	static Texture2D MetaFlag(string language)
 	{
 		return new Texture2D(2, 2) { name = language };
 	}
 
+	// A toggle's two looks, on or off at load.
 	static ToggleButton MetaToggle(SceneContent scene, GameObject parent, bool on)
 	{
 		ToggleButton toggle = parent.AddComponent<ToggleButton>();
