@@ -131,6 +131,7 @@ public class TweenController : MonoBehaviour
             Texture2D endTex = tweenTarget;
 
             bool shouldTween = (startTex != endTex);
+            Texture2D lerpedTex = null;
 
             // Lerp begin
             while (tweenStartTime + tweenTime > Time.time)
@@ -138,15 +139,19 @@ public class TweenController : MonoBehaviour
                 if (shouldTween)
                 {
                     float T = (Time.time - tweenStartTime) / tweenTime;
-                    tex.mainTexture = LerpTexture(startTex, endTex, T);
+                    // The previous frame's blend is released once the new one shows
+                    Destroy(lerpedTex);
+                    lerpedTex = LerpTexture(startTex, endTex, T);
+                    tex.mainTexture = lerpedTex;
                     tex.Update();
                 }
 
                 yield return null;
             }
 
-            // Finish the tween by setting the texture to the target
+            // Finish the tween by setting the texture to the target, and release the last blend
             tex.mainTexture = endTex;
+            Destroy(lerpedTex);
         }
     }
 

@@ -1,5 +1,7 @@
 // The shell: the start into the main menu or the tutorial, the tutorial's first steps and guided matches,
 // the back key's quit, the map, the free-bolt video offer and the debug buttons (wipe data, test game, unlock all).
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -58,6 +60,24 @@ public class ShellTests : GameTest
 		Assert.False(Tutorial.popupObject.activeSelf);
 		Assert.False(StorePanel.Instance.transform.GetChild(0).gameObject.activeSelf);
 		Assert.False(Dialogue.okMessage.gameObject.activeSelf);
+	}
+
+	// The splash picture over the main menu fades to black and back: each frame's blend is released when the next
+	// one shows, so of what the fade showed only the black picture is left.
+	[Fact]
+	public void StartFadeReleasesEachBlendedPicture()
+	{
+		StartFinished();
+		UITexture fade = Commands.Find("InGameSplashScreenFadeout/fadeTex").GetComponent<UITexture>();
+		var shown = new HashSet<Texture>(ReferenceEqualityComparer.Instance);
+		RunUntil(() =>
+		{
+			if (fade != null)
+				shown.Add(fade.mainTexture);
+			return fade == null;
+		}, 10f);
+		Assert.True(shown.Count > 10);
+		Assert.Equal(new[] { "Black" }, shown.Where(t => t != null).Select(t => t.name));
 	}
 
 	[Fact]
