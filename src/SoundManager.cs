@@ -352,14 +352,13 @@ public sealed class SoundManager : MonoBehaviour
 		{
 			soundPool.Remove(newAudioSource);
 			musicPool.Add(newAudioSource);
-			newAudioSource.volume = musicSoundVolume;
+			newAudioSource.volume = musicVolume;
 		}
 		else
 		{
 			loopingPool.Add(newAudioSource);
-			newAudioSource.volume = volume;
+			newAudioSource.volume = volume * GetVolumeByType(soundType);
 		}
-		newAudioSource.volume *= GetVolumeByType(soundType);
 		return newAudioSource;
     }
 	
@@ -458,7 +457,8 @@ public sealed class SoundManager : MonoBehaviour
 			returnedSourced = currentMusicSource = PlaySoundNoSource(intro, musicVolume, SoundType.Music);
 		}
 		//To control music, we reuse the list that stores music sounds, as there wont be more than 2 music clips ever playing
-		musicPool.Add(returnedSourced);
+		if (returnedSourced != null)
+			musicPool.Add(returnedSourced);
 		musicLoopClip = loop;
 		
 		yield return new WaitForSeconds(intro.length*(Time.timeScale)*0.98f);
@@ -466,12 +466,12 @@ public sealed class SoundManager : MonoBehaviour
 	
 	public void PlayMusic(AudioClip intro, AudioClip loop)
 	{
+		StopMusic();
+		
 		if(GetMusicOn())
 		{
-			StopMusic();
+			GetInstance.StartCoroutine(StartMusic(intro, loop));
 		}
-		
-		GetInstance.StartCoroutine(StartMusic(intro, loop));
 	}
 		
 	public void StopMusic()

@@ -67,6 +67,8 @@ public class MetaTests : GameTest
 	{
 		StartGame();
 		OptionsPanel options = OptionsPanel.Instance;
+		Assert.True(SoundManager.GetInstance.currentMusicSource.isPlaying);
+		Assert.Equal(0.3f, SoundManager.GetInstance.currentMusicSource.volume);
 		Send("MainMenuPanel", "Settings");
 		Click("OptionsPanel/musicToggle");
 		Click("OptionsPanel/soundFXToggle");
@@ -82,6 +84,38 @@ public class MetaTests : GameTest
 		Assert.Equal(1f, SoundManager.GetInstance.guiVolume);
 		Assert.Equal(1, KeychainPrefs.GetInt(DataKeys.OPTIONS_MUSIC_KEY));
 		Assert.True(options.musicToggle.onSprite.gameObject.activeSelf);
+	}
+
+	// Music with an intro, started while its loop already plays (the menu's), leaves that on; MUSIC then turns it off.
+	[Fact]
+	public void MusicToggleIsKeptAfterMusicStartedOverItsLoop()
+	{
+		StartGame();
+		SoundManager sound = SoundManager.GetInstance;
+		AudioClip intro = (AudioClip)Resources.Load(GameConstants.matchStartSoundPath, typeof(AudioClip));
+		AudioClip loop = (AudioClip)Resources.Load(GameConstants.mainMenuMusicPath, typeof(AudioClip));
+		sound.StartCoroutine(sound.StartMusic(intro, loop));
+		Step();
+		Assert.Equal(loop, sound.currentMusicSource.clip);
+		Send("MainMenuPanel", "Settings");
+		Click("OptionsPanel/musicToggle");
+		Assert.Equal(0, KeychainPrefs.GetInt(DataKeys.OPTIONS_MUSIC_KEY, 1));
+		Assert.Equal(0f, sound.currentMusicSource.volume);
+	}
+
+	// With music turned off, new music with an intro stops the old and does not start.
+	[Fact]
+	public void MusicWithAnIntroStaysSilentWhileMusicIsOff()
+	{
+		StartGame();
+		SoundManager sound = SoundManager.GetInstance;
+		AudioSource menuMusic = sound.currentMusicSource;
+		sound.SetMusicOn(false);
+		sound.PlayMusic((AudioClip)Resources.Load(GameConstants.matchStartSoundPath, typeof(AudioClip)),
+			(AudioClip)Resources.Load(GameConstants.inGameMusicPath, typeof(AudioClip)));
+		Step();
+		Assert.False(menuMusic.isPlaying);
+		Assert.False(sound.currentMusicSource.isPlaying);
 	}
 
 	[Fact]
