@@ -116,7 +116,8 @@ public sealed class SoundManager : MonoBehaviour
 	{
 		AudioSource newSource = GetInstance.gameObject.AddComponent<AudioSource>();
 		newSource.playOnAwake = false;
-		soundPool.Add(newSource);
+		// The caller keeps it: it follows the sound volume like the looping sources, but is not lent out for other sounds
+		loopingPool.Add(newSource);
 		newSource.volume = soundVolume;
 		return newSource;
 	}
@@ -127,7 +128,7 @@ public sealed class SoundManager : MonoBehaviour
 		{
 			AudioSource toReturn = source.AddComponent<AudioSource>();
 			toReturn.playOnAwake = false;
-			soundPool.Add(toReturn);
+			loopingPool.Add(toReturn);
 			toReturn.volume = soundVolume;
 			return toReturn;
 		}
@@ -400,7 +401,7 @@ public sealed class SoundManager : MonoBehaviour
 	private void PlayWithTmpAudioSource(AudioClip clip, float volume)
 	{
 		AudioSource source = GetAvailableAudioSource();
-		source.volume = soundVolume;
+		source.volume = volume;
 		source.clip = clip;
 		source.Play();
 		GetInstance.StartCoroutine(ReturnToPool(source, source.clip.length));

@@ -1,6 +1,6 @@
-// The meta screens: the profile (name, avatar, combo power), the options and the language, cloud save and restore,
-// achievements, the main menu's daily reward offer, bolts bought with real money; and what the game keeps between
-// two launches (KeychainPrefs, edited decks).
+// The meta screens: the profile (name, avatar, combo power), the options and the music and sounds they set, the
+// language, cloud save and restore, achievements, the main menu's daily reward offer, bolts bought with real money;
+// and what the game keeps between two launches (KeychainPrefs, edited decks).
 using System;
 using System.IO;
 using UnityEngine;
@@ -116,6 +116,21 @@ public class MetaTests : GameTest
 		Step();
 		Assert.False(menuMusic.isPlaying);
 		Assert.False(sound.currentMusicSource.isPlaying);
+	}
+
+	// A panel's own audio source is not lent out for the sounds of the profile's X.
+	[Fact]
+	public void OwnAudioSourceIsNotLentToOtherSounds()
+	{
+		StartGame();
+		AudioSource own = SoundManager.GetInstance.CreateNewAudioSource(ProfileEditPanel.Instance.gameObject);
+		for (int i = 0; i < 5; i++)
+		{
+			Send("MainMenuPanel", "ShowProfileEdit");
+			Click("ProfileEditPanel/closeButton");
+		}
+		Assert.Null(own.clip);
+		Assert.Null(ProfileEditPanel.Instance.transform.parent);
 	}
 
 	[Fact]
