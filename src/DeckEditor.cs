@@ -41,6 +41,7 @@ public static class DeckEditor
         if(loadedDeck == null)
         {
             loadedDeck = new RawDeck();
+            loadedDeck.deckName = deckName;
         }
     }
 
@@ -60,6 +61,7 @@ public static class DeckEditor
     public static bool PlayerOwns(string cardName, int quantity = 1)
     {
         int owned = 0;
+        RawDeck openDeck = loadedDeck;
         LoadDeck(GameConstants.MainUserDeckName);
 
         foreach(RawDeckCard c in loadedDeck.cardsInDeck)
@@ -80,6 +82,7 @@ public static class DeckEditor
             }
         }
 
+        loadedDeck = openDeck;
         return owned >= quantity;
     }
 
@@ -126,6 +129,12 @@ public static class DeckEditor
         {
             Debug.LogError("Failed to load deck " + deckName + ", error " + e.Message);
             deck = new RawDeck();
+        }
+
+        if(deck == null)
+        {
+            deck = new RawDeck();
+            deck.deckName = deckName;
         }
 
         _persistantDeckCache.Add(deckName, deck);
@@ -349,7 +358,7 @@ public static class DeckEditor
         StorageConstants.SerializeAndStoreObject(deck, Application.persistentDataPath + "/" + deck.deckName);
 
         //Change the keychain saying base resources load doesnt have to happen anymore.
-        KeychainPrefs.SetInt("RainbowBots_HasEdittedDeck_" + currentDeckName, 1);
+        KeychainPrefs.SetInt("RainbowBots_HasEdittedDeck_" + deck.deckName, 1);
     }
 
 }

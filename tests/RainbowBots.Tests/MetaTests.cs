@@ -273,8 +273,19 @@ public class MetaTests : GameTest
 	{
 		StartGame();
 		DeckEditor.LoadDeck(GameConstants.MainUserDeckName);
+		DeckEditor.PlayerOwns("Hipster"); // an ownership query leaves the open deck open
 		DeckEditor.AddCardToDeck("Love Bot");
 		DeckEditor.SaveDeckChanges();
+		// A deck the game doesn't ship starts empty; then decks held in memory, saved while another one is open.
+		DeckEditor.LoadDeck("Custom");
+		DeckEditor.AddCardToDeck("TV Bot");
+		DeckEditor.SaveDeckChanges();
+		RawDeck collection = DeckEditor.FetchPersistantDeck("PlayerCollection");
+		collection.cardsInDeck.Add(new RawDeckCard("Hipster", 1));
+		DeckEditor.ReplaceDeck(collection);
+		RawDeck spare = DeckEditor.FetchPersistantDeck("Spare");
+		spare.cardsInDeck.Add(new RawDeckCard("Hipster", 1));
+		DeckEditor.ReplaceDeck(spare);
 		KeychainPrefs.Save();
 
 		NewProcess();
@@ -282,6 +293,12 @@ public class MetaTests : GameTest
 		DeckEditor.LoadDeck(GameConstants.MainUserDeckName);
 		Assert.Equal(26, DeckEditor.GetCurrentlyLoadedDeckSize());
 		Assert.Equal(3, DeckEditor.GetCountOfCardInCurrentDeck("Love Bot"));
+		DeckEditor.LoadDeck("Custom");
+		Assert.Equal(1, DeckEditor.GetCountOfCardInCurrentDeck("TV Bot"));
+		DeckEditor.LoadDeck("PlayerCollection");
+		Assert.Equal(1, DeckEditor.GetCountOfCardInCurrentDeck("Hipster"));
+		DeckEditor.LoadDeck("Spare");
+		Assert.Equal(1, DeckEditor.GetCountOfCardInCurrentDeck("Hipster"));
 		DeckEditor.LoadDeck("Starter_Boost");
 		Assert.Equal(25, DeckEditor.GetCurrentlyLoadedDeckSize());
 	}
