@@ -131,7 +131,7 @@ public class DeckOptimizerPanel : BasePanel
 					break;
 				}
 			}
-			if (flag && GameConstants.VERBOSE_DEBUGGING)
+			if (flag)
 			{
 				leftoverCards.Remove(leftoverCards[index]);
 			}

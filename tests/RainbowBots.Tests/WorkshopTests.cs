@@ -85,15 +85,20 @@ public class WorkshopTests : GameTest
 		StartAtLevel(1);
 		DeckEditor.AddCardToPlayerCollection("Hipster");
 		float power = ComboManager.Instance.GetUserDeckPower(DeckEditor.FetchPersistantDeck(GameConstants.MainUserDeckName));
+		int cards = DeckEditor.FetchPersistantDeck(GameConstants.MainUserDeckName).cardsInDeck.Count + DeckEditor.FetchPersistantDeck("PlayerCollection").cardsInDeck.Count;
 		Send("MainMenuPanel", "ShowDeckEditor");
 		RunFor(1.2f);
+		// as a build without verbose debugging has it
+		GameConstants.VERBOSE_DEBUGGING = false;
 		Click("InGameDeckEditorPanel/views/optimizeButton");
 		RunFor(1.2f);
+		GameConstants.VERBOSE_DEBUGGING = true;
 		Click("DeckOptimizerPanel/applyButton");
 		RunFor(1.2f);
 
 		Assert.Contains(SavedDeck("BaseUserDeck").cardsInDeck, c => c.cardName == "Hipster");
 		Assert.DoesNotContain(SavedDeck("PlayerCollection").cardsInDeck, c => c.cardName == "Hipster");
+		Assert.Equal(cards, SavedDeck("BaseUserDeck").cardsInDeck.Count + SavedDeck("PlayerCollection").cardsInDeck.Count);
 		Assert.True(ComboManager.Instance.GetUserDeckPower(SavedDeck("BaseUserDeck")) > power);
 		Assert.True(InGameDeckEditorPanel.Instance.IsShowing());
 		Assert.False(DeckOptimizerPanel.Instance.IsShowing());
