@@ -56,11 +56,11 @@ public class CardAddControl : MonoBehaviour {
 			targetCard.position.x > rightAnchor.position.x) { //if we're side and to the right
 			
 			//not visible
-			return true;
+			return false;
 		}
 		else {
 			//visible
-			return false;
+			return true;
 		}
 	}
 
@@ -325,7 +325,7 @@ public class CardAddControl : MonoBehaviour {
 		}
 		case CardAddControl.SortType.Atk: {
 			if(lowToHigh) {
-				retval = cardInfo.atk.ToString() + " " + cardInfo.cardName + " " + cardInfo.GetContainingDeck();
+				retval = cardInfo.atk.ToString("00") + " " + cardInfo.cardName + " " + cardInfo.GetContainingDeck();
 			}
 			else {
 				int temp = 99-cardInfo.atk;
@@ -335,7 +335,7 @@ public class CardAddControl : MonoBehaviour {
 		}
 		case CardAddControl.SortType.Def: {
 			if(lowToHigh) {
-				retval = cardInfo.def.ToString() + " " + cardInfo.cardName + " " + cardInfo.GetContainingDeck();
+				retval = cardInfo.def.ToString("00") + " " + cardInfo.cardName + " " + cardInfo.GetContainingDeck();
 			}
 			else {
 				int temp = 99-cardInfo.def;
