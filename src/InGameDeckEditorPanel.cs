@@ -398,7 +398,7 @@ public class InGameDeckEditorPanel : BasePanel
     public void ReloadPanel()
     {
         OnCloseClicked();
-        Show();
+        Show("Deck Editor", "Main Menu");
     }
 
 
