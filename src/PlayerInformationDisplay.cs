@@ -71,7 +71,7 @@ public class PlayerInformationDisplay : MonoBehaviour
 	
 	public void TakeDamage(int damage,PlayerData data)
 	{
-		if(data.currentShield>0)
+		if(data.currentShield>0 && damage>0)
 		{
 			StartCoroutine(DecrementShield(data, damage));
 		}

@@ -179,6 +179,26 @@ public class MatchTests : GameTest
 		Assert.Equal(0, CurrentGameData.Instance.userData.currentComboPoints);
 	}
 
+	// A heal under a shield restores HP and leaves the shield as it was.
+	[Fact]
+	public void HealUnderAShieldRestoresHP()
+	{
+		OpenFirstDistrict();
+		Click("LevelSelectPanel/LevelInspector1/playButton");
+		RunUntil(HandReady);
+		PlayerData user = CurrentGameData.Instance.userData;
+		PlayerInformationDisplay display = MainGameGUIPanel.Instance.userInfoDisplay;
+		int hp = user.currentHP;
+
+		display.TakeDamage(5, user);
+		display.CreateShield(3, user);
+		display.TakeDamage(-2, user);
+		RunFor(1f);
+		Assert.Equal(hp - 3, user.currentHP);
+		Assert.Equal((hp - 3).ToString(), display.hpVal.text);
+		Assert.Equal(3, user.currentShield);
+	}
+
 	[Fact]
 	public void PracticeMatchEndsTheTutorial()
 	{
