@@ -363,6 +363,7 @@ public class PlayerHandPanel : BasePanel
 				cardRemoved = card;
 				InGameCardContainer.Instance.DestroyCard(cardRemoved);
 				cards[i] = null;
+				break;
 			}
 		}
 

@@ -179,6 +179,19 @@ public class MatchTests : GameTest
 		Assert.Equal(0, CurrentGameData.Instance.userData.currentComboPoints);
 	}
 
+	// Cards taken from the hand by name go one at a time: a second card of that name stays.
+	[Fact]
+	public void CardTakenByNameLeavesItsTwin()
+	{
+		OpenFirstDistrict();
+		UseComboDeck();
+		Click("LevelSelectPanel/LevelInspector1/playButton");
+		RunUntil(HandReady);
+
+		PlayerHandPanel.Instance.RemoveCardFromHand("Build Bot");
+		Assert.Equal(4, Array.FindAll(PlayerHandPanel.Instance.cards, c => c != null).Length);
+	}
+
 	// A heal under a shield restores HP and leaves the shield as it was.
 	[Fact]
 	public void HealUnderAShieldRestoresHP()
