@@ -305,10 +305,14 @@ public class ComboInspectionPanel : BasePanel
 
 	public void DisplayInitialBestCombo(bool forced = false)
     {
-
+		//with no card chosen there is no partner to find
+		if (null == primaryCard)
+			return;
 
 		int bestCardIndex = -1;
 		int bestScore = -1;
+		//the primary card is the one its partner is found for, on either side
+		int primaryIndex = (primaryCard == rightGameCard) ? storedRightCardIndex : storedLeftCardIndex;
 		//loop through all cards, try to find one to glow
 		for (int index = 0; index < hand.Length; ++index)
 		{
@@ -316,16 +320,16 @@ public class ComboInspectionPanel : BasePanel
 			if (hand[index].GetCanCombo())
 			{
 				//check that card should not be skipped
-				if(bestCardIndex == -1 && index != storedLeftCardIndex)
+				if(bestCardIndex == -1 && index != primaryIndex)
                 {
 					bestCardIndex = index;
-					CardInfo check = new CardInfo(leftGameCard.GetCardInfo(), hand[index].GetCardInfo());
+					CardInfo check = new CardInfo(primaryCard.GetCardInfo(), hand[index].GetCardInfo());
 					bestScore = GetTotalCardValue(check);
 					continue;
 				}
-				if(index != storedLeftCardIndex)
+				if(index != primaryIndex)
                 {
-					CardInfo check = new CardInfo(leftGameCard.GetCardInfo(), hand[index].GetCardInfo());
+					CardInfo check = new CardInfo(primaryCard.GetCardInfo(), hand[index].GetCardInfo());
 					int checkScore = GetTotalCardValue(check);
 					if(checkScore > bestScore)
                     {

@@ -166,6 +166,28 @@ public class MatchTests : GameTest
 		RunUntil(() => CurrentGameData.Instance.userData.currentComboPoints == 1);
 	}
 
+	// The left-hand piece taken back, AUTO finds the right-hand card's partner and puts it on the left.
+	[Fact]
+	public void AutoComboPicksThePartnerOfTheRightHandCard()
+	{
+		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, 5);
+		OpenFirstDistrict();
+		UseComboDeck();
+		Click("LevelSelectPanel/LevelInspector1/playButton");
+		RunUntil(HandReady);
+		if (PlayerHandPanel.Instance.keepHandChoice.activeSelf)
+			Click("PlayerHandPanel/drawPhase/keepHandChoice/keepButton");
+		Array.Find(PlayerHandPanel.Instance.cards, c => c != null).GetComponent<GameCard>().cardBtn.SendMessage("OnClick");
+		Glowing().cardBtn.SendMessage("OnClick");
+		LeftPiece().cardBtn.SendMessage("OnClick");
+		Assert.Null(LeftPiece());
+
+		Click("ComboInspectionPanel/views/autoButton");
+		Assert.NotNull(LeftPiece());
+		Click("ComboInspectionPanel/playBtn");
+		RunUntil(() => CurrentGameData.Instance.userData.currentComboPoints == 1);
+	}
+
 	// The left-hand piece taken back, the right-hand one is played alone: the turn goes on.
 	[Fact]
 	public void RightHandCardPlayedAlone()
