@@ -166,6 +166,7 @@ public class Deck
         cardsInDiscard.Clear();
 
         lastPlayed.Clear();
+        lastPlayedWasDiscard.Clear();
 
         cardsInDeck.Shuffle();
     }
@@ -261,6 +262,7 @@ public class Deck
     void ReactivateDiscardedCards()
     {
         cardsInDeck.AddRange(cardsInDiscard);
+        cardsInDiscard.Clear();
         cardsInDeck.Shuffle();
     }
 

@@ -201,6 +201,24 @@ public class MatchTests : GameTest
 		Assert.Equal(0, CurrentGameData.Instance.userData.currentComboPoints);
 	}
 
+	// A deck that ran out goes back together with the hand and the discards; its record of the cards played goes
+	// with the flags of which were discarded.
+	[Fact]
+	public void RunOutDeckIsReshuffledForTheNextTurn()
+	{
+		OpenFirstDistrict();
+		UseComboDeck();
+		Click("LevelSelectPanel/LevelInspector1/playButton");
+		PlayTurn(Glowing);
+		PlayTurn(Glowing);
+
+		Deck deck = CurrentGameData.Instance.userData.deck;
+		Assert.Equal(3, CurrentGameData.Instance.gameData.currentTurn);
+		Assert.Equal(6, deck.cardsInDeck.Count + deck.cardsInHand.Count);
+		Assert.Empty(deck.lastPlayed);
+		Assert.Empty(deck.lastPlayedWasDiscard);
+	}
+
 	// Cards taken from the hand by name go one at a time: a second card of that name stays.
 	[Fact]
 	public void CardTakenByNameLeavesItsTwin()
