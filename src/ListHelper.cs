@@ -10,6 +10,9 @@ using System.Collections.Generic;
 [Serializable]
 public static class ListHelper
 {
+    //One generator for every shuffle: generators made in quick succession can share a time seed
+    static Random rng = new Random();
+
     public static void Shuffle<T>(this IList<T> list)
     {
         //Freeze the order for players with certian cards during the tutorial match
@@ -18,9 +21,6 @@ public static class ListHelper
             return;
         }
 
-        Random rng = new Random();
-        
-        
         int n = list.Count;
         while (n > 1)
         {
