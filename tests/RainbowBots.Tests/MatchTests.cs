@@ -166,6 +166,28 @@ public class MatchTests : GameTest
 		RunUntil(() => CurrentGameData.Instance.userData.currentComboPoints == 1);
 	}
 
+	// The left-hand piece taken back, AUTO finds the right-hand card's partner and puts it on the left.
+	[Fact]
+	public void AutoComboPicksThePartnerOfTheRightHandCard()
+	{
+		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, 5);
+		OpenFirstDistrict();
+		UseComboDeck();
+		Click("LevelSelectPanel/LevelInspector1/playButton");
+		RunUntil(HandReady);
+		if (PlayerHandPanel.Instance.keepHandChoice.activeSelf)
+			Click("PlayerHandPanel/drawPhase/keepHandChoice/keepButton");
+		Array.Find(PlayerHandPanel.Instance.cards, c => c != null).GetComponent<GameCard>().cardBtn.SendMessage("OnClick");
+		Glowing().cardBtn.SendMessage("OnClick");
+		LeftPiece().cardBtn.SendMessage("OnClick");
+		Assert.Null(LeftPiece());
+
+		Click("ComboInspectionPanel/views/autoButton");
+		Assert.NotNull(LeftPiece());
+		Click("ComboInspectionPanel/playBtn");
+		RunUntil(() => CurrentGameData.Instance.userData.currentComboPoints == 1);
+	}
+
 	// The left-hand piece taken back, the right-hand one is played alone: the turn goes on.
 	[Fact]
 	public void RightHandCardPlayedAlone()
@@ -177,6 +199,57 @@ public class MatchTests : GameTest
 
 		Assert.Equal(2, CurrentGameData.Instance.gameData.currentTurn);
 		Assert.Equal(0, CurrentGameData.Instance.userData.currentComboPoints);
+	}
+
+	// A deck that ran out goes back together with the hand and the discards; its record of the cards played goes
+	// with the flags of which were discarded.
+	[Fact]
+	public void RunOutDeckIsReshuffledForTheNextTurn()
+	{
+		OpenFirstDistrict();
+		UseComboDeck();
+		Click("LevelSelectPanel/LevelInspector1/playButton");
+		PlayTurn(Glowing);
+		PlayTurn(Glowing);
+
+		Deck deck = CurrentGameData.Instance.userData.deck;
+		Assert.Equal(3, CurrentGameData.Instance.gameData.currentTurn);
+		Assert.Equal(6, deck.cardsInDeck.Count + deck.cardsInHand.Count);
+		Assert.Empty(deck.lastPlayed);
+		Assert.Empty(deck.lastPlayedWasDiscard);
+	}
+
+	// Cards taken from the hand by name go one at a time: a second card of that name stays.
+	[Fact]
+	public void CardTakenByNameLeavesItsTwin()
+	{
+		OpenFirstDistrict();
+		UseComboDeck();
+		Click("LevelSelectPanel/LevelInspector1/playButton");
+		RunUntil(HandReady);
+
+		PlayerHandPanel.Instance.RemoveCardFromHand("Build Bot");
+		Assert.Equal(4, Array.FindAll(PlayerHandPanel.Instance.cards, c => c != null).Length);
+	}
+
+	// A heal under a shield restores HP and leaves the shield as it was.
+	[Fact]
+	public void HealUnderAShieldRestoresHP()
+	{
+		OpenFirstDistrict();
+		Click("LevelSelectPanel/LevelInspector1/playButton");
+		RunUntil(HandReady);
+		PlayerData user = CurrentGameData.Instance.userData;
+		PlayerInformationDisplay display = MainGameGUIPanel.Instance.userInfoDisplay;
+		int hp = user.currentHP;
+
+		display.TakeDamage(5, user);
+		display.CreateShield(3, user);
+		display.TakeDamage(-2, user);
+		RunFor(1f);
+		Assert.Equal(hp - 3, user.currentHP);
+		Assert.Equal((hp - 3).ToString(), display.hpVal.text);
+		Assert.Equal(3, user.currentShield);
 	}
 
 	[Fact]
