@@ -100,11 +100,11 @@ public abstract class VSBaseService : MonoBehaviour {
 	}
 
 	private IEnumerator WaitForRequest() {
-		while (!didTimeOut && !request.isDone) {
+		while (this.running && !didTimeOut && !request.isDone) {
 			yield return null;
 		}
 		
-		if (!this.didTimeOut) {
+		if (this.running && !this.didTimeOut) {
 			this.running = false;
 			VSError error = GetRequestError();
 			HandleOutcome(error);
@@ -266,7 +266,7 @@ public abstract class VSBaseService : MonoBehaviour {
 	private bool ResponseIsJSON(HTTP.Response response) {
 		string contentType = response.GetHeader("Content-Type");
 		
-		if (contentType != "application/json") {
+		if (contentType.Split(';')[0].Trim() != "application/json") {
 			return false;
 		}
 		

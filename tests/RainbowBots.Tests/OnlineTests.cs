@@ -1,8 +1,12 @@
 // Online play through the game's VS classes, against the VS server stand-in started in-process for each test; the
 // Funderdome's search and battle, its new opponents for nuts and the daily reward its wins earn.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -51,6 +55,72 @@ public class OnlineTests : GameTest, IDisposable
 
 		VSGameManager.Instance.gameObject.AddComponent<VSDeleteGameService>().DeleteGame(me, game);
 		Until(() => list.CurrentGames.Count == 0);
+	}
+
+	// A game submitted again once the first submission's answer has come, before a frame has handled it: the first
+	// service is cancelled, so only the second submission's game is reported, and the manager works until it comes.
+	[Fact]
+	public void ResubmittedGameReportsOnlyTheLastSubmission()
+	{
+		StartGame();
+		VSManager.Instance.Login(null, null);
+		Until(VSManager.Instance.GetIsLoggedIn);
+		VSUser me = VSUserManager.Instance.CurrentUser;
+		VSUser rival = null;
+		VSCreateUserService create = new GameObject("Rival").AddComponent<VSCreateUserService>();
+		create.OnCreateUserSuccess = (user, password) => rival = user;
+		create.CreateUser(new VSUserDetails { Name = "Rival" }, null);
+		Until(() => rival != null);
+
+		List<string> reported = new List<string>();
+		VSGameManager.CreateGameSuccessDelegate report = game => reported.Add(game.ShortData);
+		VSGameManager.OnCreateGameSuccess += report;
+		try
+		{
+			VSGameManager.Instance.SubmitGame(me, rival, null, Encoding.UTF8.GetBytes("turn 1"), "one");
+			VSCreateGameService first = VSGameManager.Instance.GetComponent<VSCreateGameService>();
+			Assert.True(SpinWait.SpinUntil(() => first.progress == 1f, 3000));
+			VSGameManager.Instance.SubmitGame(me, rival, null, Encoding.UTF8.GetBytes("turn 1"), "two");
+			Until(() => !VSGameManager.Instance.IsWorking);
+		}
+		finally
+		{
+			VSGameManager.OnCreateGameSuccess -= report;
+		}
+		Assert.Equal(new[] { "two" }, reported);
+	}
+
+	// A server that types its JSON with a charset (application/json; charset=utf-8), as most do: the reply is read.
+	[Fact]
+	public void JsonReplyWithACharsetIsRead()
+	{
+		StartGame();
+		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		string host = "127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop();
+		HttpListener server = new HttpListener();
+		server.Prefixes.Add("http://" + host + "/");
+		server.Start();
+		server.GetContextAsync().ContinueWith(request =>
+		{
+			HttpListenerResponse response = request.Result.Response;
+			byte[] body = Encoding.UTF8.GetBytes("{\"Uuid\":\"u1\",\"Name\":\"Rival\"}");
+			response.ContentType = "application/json; charset=utf-8";
+			response.ContentLength64 = body.Length;
+			response.OutputStream.Write(body, 0, body.Length);
+			response.Close();
+		});
+		Environment.SetEnvironmentVariable("RAINBOWBOTS_VS_HOST", host);
+		using (server)
+		{
+			VSUser rival = null;
+			VSCreateUserService create = new GameObject("Rival").AddComponent<VSCreateUserService>();
+			create.OnCreateUserSuccess = (user, password) => rival = user;
+			create.CreateUser(new VSUserDetails { Name = "Rival" }, null);
+			Until(() => rival != null);
+			Assert.Equal("Rival", rival.Name);
+		}
 	}
 
 	[Fact]
