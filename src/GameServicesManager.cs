@@ -7,6 +7,7 @@ using System.ComponentModel;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using UnityEngine.SocialPlatforms;
@@ -108,6 +109,10 @@ public class GameServicesManager : MonoBehaviour {
 
     void onAuthenticationSuccess(string source) {
         trace(source, "Success");
+        if (!_waitingForAuth) {
+            // the other sign-in (interactive or silent) has already opened the save
+            return;
+        }
         _waitingForAuth = false;
         OpenSavedGame();
     }
@@ -261,10 +266,9 @@ public class GameServicesManager : MonoBehaviour {
 
     // data is the Binary data saved to the cloud
     private void OnSavedGameDataRead(SavedGameRequestStatus status, byte[] data) {
-        if (status == SavedGameRequestStatus.Success) {
-            // handle processing the byte array data
-            var cloudData = GameSaveObject.fromBytes(data);
-
+        // handle processing the byte array data (null when it holds no readable save)
+        var cloudData = status == SavedGameRequestStatus.Success ? GameSaveObject.fromBytes(data) : null;
+        if (cloudData != null) {
             DeckEditor.ReplaceDeck(cloudData.mainDeck);
             DeckEditor.ReplaceDeck(cloudData.collectionDeck);
             ComboManager.Instance.OverwriteCombosList(cloudData.combos);
@@ -417,7 +421,11 @@ public class GameServicesManager : MonoBehaviour {
             using(var ms = new MemoryStream()) {
                 ms.Write(cloudData,0,cloudData.Length);
                 ms.Seek(0, SeekOrigin.Begin);
-                return (GameSaveObject)bf.Deserialize(ms);
+                try {
+                    return (GameSaveObject)bf.Deserialize(ms);
+                } catch (SerializationException) {
+                    return null;
+                }
             }
         }
 

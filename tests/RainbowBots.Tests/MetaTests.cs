@@ -146,6 +146,20 @@ public class MetaTests : GameTest
 		Assert.False(KeychainPrefs.HasKey(DataKeys.USER_NAME_KEY));
 	}
 
+	// A cloud copy that can't be read (here empty) is not restored: the start asks again, and no twice goes on.
+	[Fact]
+	public void UnreadableCloudCopyIsOfferedAgainAndDeclined()
+	{
+		SaveToCloudAndReinstall();
+		File.WriteAllBytes(Path.Combine(DataFolder, "PlayGamesSaves", "CastleWarsGameSave.bin"), new byte[0]);
+		Click("DialogueDisplayPanel/dialogs/gameSaveMessage/yesButton");
+		Assert.True(Dialogue.gameSaveMessage.gameObject.activeInHierarchy);
+		Assert.Equal("A NEWER SAVE GAME HAS BEEN FOUND", Dialogue.gameSaveBodyLabel.text);
+		Click("DialogueDisplayPanel/dialogs/gameSaveMessage/noButton");
+		Click("DialogueDisplayPanel/dialogs/gameSaveMessage/noButton");
+		RunUntil(() => MainMenuPanel.Instance != null, 20f);
+	}
+
 	// The first level of district 1 won, back on the main menu.
 	void WinFirstLevel()
 	{
