@@ -65,21 +65,31 @@ public class FetchTimeThread
         IPEndPoint ipEndPoint = new IPEndPoint(addressList[0], 123);
         
         // SNTP packet
-        Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-        socket.Connect(ipEndPoint);
+        Socket socket = new Socket(ipEndPoint.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
         byte[] ntpData = new byte[48];
-        ntpData[0] = 0x1B; // LI = 0 (no warning), VN = 3 (IPv4 only), Mode = 3 (Client Mode)
-        for (int i = 1; i < 48; i++)
+        try
         {
-            ntpData[i] = 0;
+            socket.Connect(ipEndPoint);
+            ntpData[0] = 0x1B; // LI = 0 (no warning), VN = 3 (IPv4 only), Mode = 3 (Client Mode)
+            for (int i = 1; i < 48; i++)
+            {
+                ntpData[i] = 0;
+            }
+            socket.Send(ntpData);
+            
+            // set receive timeout to avoid being block forever
+            socket.ReceiveTimeout = 1500;
+            // Receive return the total number of bytes received,
+            // copy the protion of bytes to NTP packet.
+            socket.Receive(ntpData);
         }
-        socket.Send(ntpData);
-        
-        // set receive timeout to avoid being block forever
-        socket.ReceiveTimeout = 1500;
-		// Receive return the total number of bytes received,
-		// copy the protion of bytes to NTP packet.
-        socket.Receive(ntpData);
+        catch (SocketException)
+        {
+            // no answer in time, or the send failed
+            socket.Close();
+            result = DateTime.MinValue;
+            return;
+        }
 
         // Offset to get to the "Transmit Timestamp" field (time at which the reply 
         // departed the server for the client, in 64-bit timestamp format."
