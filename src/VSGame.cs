@@ -151,7 +151,7 @@ public class VSGame {
 		}
 		if (obj.TryGetValue("OtherUserId", out outObj))
 		{
-			_OtherUserId = Convert.ToUInt64(outObj);
+			_OtherUserId = outObj != null ? Convert.ToUInt64(outObj) : (ulong?)null;
 		}
 		if (obj.TryGetValue("OtherUuid", out outObj))
 		{
