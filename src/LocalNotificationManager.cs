@@ -119,7 +119,7 @@ public class LocalNotificationManager : MonoBehaviour
             if (researchDifference.TotalSeconds > 0)
             {
                 //Only schedule research notifications if they're in the future
-                float researchUnixTime = (float)(UtilScript.CurrentUnixTime() + researchDifference.TotalSeconds);
+                double researchUnixTime = UtilScript.CurrentUnixTime() + researchDifference.TotalSeconds;
 
                 string researchMessage = DEFAULT_RESEARCH_MESSAGE;
 
@@ -136,7 +136,7 @@ public class LocalNotificationManager : MonoBehaviour
         int energyMinutes = SinglePlayerEnergyManager.Instance.MinutesToFill();
         if (energyMinutes > 0)
         {
-            float energyUnixTime = UtilScript.CurrentUnixTime() + energyMinutes * 60f;
+            double energyUnixTime = UtilScript.CurrentUnixTime() + energyMinutes * 60.0;
 
             string energyMessage = DEFAULT_ENERGY_MESSAGE;
 
@@ -148,7 +148,7 @@ public class LocalNotificationManager : MonoBehaviour
 
     private void ScheduleTestNotifcation()
     {
-        float testUnixTime = UtilScript.CurrentUnixTime() + 70;
+        double testUnixTime = UtilScript.CurrentUnixTime() + 70;
 
         string testMessage = "This is a test notification. It only shows in Test Mode.";
 
@@ -200,7 +200,7 @@ public class LocalNotificationManager : MonoBehaviour
 
         }
 
-        public void AddNotification(float fireDate, string message, int badge, int notificationID)
+        public void AddNotification(double fireDate, string message, int badge, int notificationID)
         {
 
         }
@@ -227,7 +227,7 @@ public class LocalNotificationManager : MonoBehaviour
             currentNotificationId = 0;
         }
 
-        public void AddNotification(float fireDate, string message, int badge, int notificationID = 1)
+        public void AddNotification(double fireDate, string message, int badge, int notificationID = 1)
         {
             AndroidNotificationBinding.AddNotification(
                 new AndroidNotification()
@@ -250,7 +250,7 @@ public class LocalNotificationManager : MonoBehaviour
     {
         void CancelAllNotifications();
 
-        void AddNotification(float fireDate, string message, int badge, int notificationID = 1);
+        void AddNotification(double fireDate, string message, int badge, int notificationID = 1);
 
         void FlushNotifications();
     }
