@@ -60,7 +60,7 @@ public class TutorialPanel : BasePanel
         new TutorialMessage(41, "FIND THE CARD HIPSTER AND TAP IT TO ADD IT TO THE DECK.", false, false, true, 100, TutorialSequence.Main),
         new TutorialMessage(22, "THIS IS WHERE YOU CAN RESEARCH NEW GAYBOT COMBOS.", true, false, true, 100, TutorialSequence.Main),
         new TutorialMessage(23, "RESEARCH TAKES TIME AND YOU CAN ONLY RESEARCH A FEW AT ONCE.", true, false, true, 100, TutorialSequence.Main),
-        new TutorialMessage(57, "LETS TRY RESEARCHING ONE NOW!", true, false, true, 100, TutorialSequence.Main),
+        new TutorialMessage(56, "LETS TRY RESEARCHING ONE NOW!", true, false, true, 100, TutorialSequence.Main),
         new TutorialMessage(58, string.Empty, true, true, false, 8, TutorialSequence.Main),
         new TutorialMessage(24, "FIND TWO COMPATIBLE CARDS AND YOU CAN START RESEARCHING THEIR COMBO.", true, false, true, 100, TutorialSequence.Main),
         new TutorialMessage(25, "FIRST FIND AND TAP LOVE BOT.", false, false, true, 100, TutorialSequence.Main),
@@ -254,7 +254,7 @@ public class TutorialPanel : BasePanel
         }
         else if (currentTutorialSequence == TutorialSequence.Main)
         {
-            if (currentTutorialStep < mainMessages.Length - 1)
+            if (currentTutorialStep < mainMessages.Length)
             {
                 ShowMessage(mainMessages[currentTutorialStep]);
             }
@@ -328,10 +328,10 @@ public class TutorialPanel : BasePanel
             }
             else if (currentlyShownMessage.section == TutorialSequence.Match)
             {
-                if (currentlyShownMessage.index < matchMessages.Length - 1)
+                if (currentMatchStep < matchMessages.Length - 1)
                 {
-                    ShowMessage(matchMessages[currentlyShownMessage.index + 1]);
-                    if (currentlyShownMessage.index == matchMessages.Length - 1)
+                    ShowMessage(matchMessages[currentMatchStep + 1]);
+                    if (currentMatchStep + 1 == matchMessages.Length - 1)
                     {
                         currentTutorialSequence = TutorialSequence.None;
                     }
@@ -1043,7 +1043,8 @@ public class TutorialPanel : BasePanel
     public void JumpToArena()
     {
         if (!KeychainPrefs.HasKey(DataKeys.TUTORIAL_SEQUENCE_ARENA)) return;
-        SkipToStep(0);
+        currentArenaStep = 0;
+        ArenaSequence();
     }
 
     // Update main sequence back to checkpoint

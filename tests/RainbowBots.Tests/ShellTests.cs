@@ -107,6 +107,41 @@ public class ShellTests : GameTest
 		Assert.False(InGameDeckEditorPanel.Instance.deckAddControl.gameObject.activeInHierarchy);
 	}
 
+	// The second guided match opens with message 10, the eighth of the match's list; a manual next shows the ninth.
+	[Fact]
+	public void ManualNextInTheSecondGuidedMatchShowsTheFollowingMessage()
+	{
+		StartGame();
+		Send("TutorialPanel/popupObject/okButton", "OnClick");
+		Send("TutorialPanel/popupObject/okButton", "OnClick");
+		Commands.Type("TutorialPanel/popupObject/nameInputObject/nameInput", "Robo");
+		Send("TutorialPanel", "CloseMessage");
+		Click("UserAvatarSelectionPanel/avatar1");
+		Send("UserAvatarSelectionPanel", "OnCloseClicked");
+		Send("TutorialPanel", "CloseMessage");
+		FollowTutorialMatch();
+		RunUntil(() => EndGamePanel.Instance.continueBtn.activeSelf);
+		EndGamePanel.Instance.continueBtn.SendMessage("OnClick");
+		Send("TutorialPanel", "CloseMessage");
+		Send("TutorialPanel", "CloseMessage");
+		Send("ComboPowerSelectionPanel", "BlueBtnHit");
+		Send("TutorialPanel", "CloseMessage");
+		RunUntil(() => Tutorial.IsShowing() && Tutorial.largeMessage.text == "SOME CARDS CAN BE COMBINED TO FORM A MORE POWERFUL COMBO CARD.");
+		Tutorial.NextMessage();
+		Assert.Equal("TRY COMBINING DANCE BOT WITH BUILD BOT.", Tutorial.largeMessage.text);
+	}
+
+	// The Funderdome's part of the tutorial, once begun, is jumped to at its own first message.
+	[Fact]
+	public void JumpToTheArenaTutorialShowsItsWelcome()
+	{
+		StartFinished();
+		KeychainPrefs.SetInt(DataKeys.TUTORIAL_SEQUENCE_ARENA, 0);
+		Tutorial.JumpToArena();
+		Assert.True(Tutorial.IsArenaSequence());
+		Assert.Equal("WELCOME TO THE FUNDERDOME!", Tutorial.largeMessage.text);
+	}
+
 	[Fact]
 	public void BackKeyOnTheMainMenuAsksToQuitAndYesQuits()
 	{
