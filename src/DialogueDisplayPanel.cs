@@ -117,7 +117,7 @@ public class DialogueDisplayPanel : BasePanel
 		{
 			if (ArenaEnergyManager.Instance.HasFullEnergy())
 			{
-				Hide();
+				DoneViewingMessage();
 				Instance.ShowMessage("ENERJUICE FULL!", "YOU USE ENERJUICE TO BATTLE IN THE FUNDERDOME!");
 				shouldUpdateEnergy = false;
 				return;
@@ -128,7 +128,7 @@ public class DialogueDisplayPanel : BasePanel
 		}
 		else if (SinglePlayerEnergyManager.Instance.HasFullEnergy())
 		{
-			Hide();
+			DoneViewingMessage();
 			Instance.ShowMessage("ENERGY FULL!", "YOU USE ENERGY TO BATTLE. YOU HAVE FULL ENERGY! GO SAVE THE GAY BOTS!");
 			shouldUpdateEnergy = false;
 		}
@@ -350,6 +350,7 @@ public class DialogueDisplayPanel : BasePanel
 		comboRevealMessage.gameObject.SetActive(false);
 		comboCompletePurchaseMessage.gameObject.SetActive(false);
 		quitMessage.gameObject.SetActive(false);
+		gameSaveMessage.gameObject.SetActive(false);
 		currencyCounter.Hide();
 		background.gameObject.SetActive(true);
 		comboCompletePurchaseMessage.GetComponent<ComboRevealDialog>().ReturnCards();

@@ -128,8 +128,25 @@ public class ProgressTests : GameTest
 		Assert.Equal("7", worlds.energyLabel.text);
 		Step(20f);
 		Assert.Equal("8", worlds.energyLabel.text);
+		Click("WorldSelectPanel/energyButton");
 		Step(5 * GameConstants.energyRefillRate);
 		Assert.Equal("10", worlds.energyLabel.text);
+		// the energy dialog, open meanwhile, gives way to the message that energy is full
+		Assert.Equal("ENERGY FULL!", Dialogue.msgTitle.text);
+		Assert.False(Dialogue.energyMessage.gameObject.activeInHierarchy);
+		Assert.False(Dialogue.currencyCounter.nutCount.gameObject.activeInHierarchy);
+	}
+
+	// The cloud save's question, once answered, is not shown again under the dialog's later messages.
+	[Fact]
+	public void AnsweredSaveQuestionStaysAwayFromLaterMessages()
+	{
+		StartGame();
+		Dialogue.ShowGameSaveMessage(string.Empty, "A newer save game has been found", null, null);
+		Click("DialogueDisplayPanel/dialogs/gameSaveMessage/noButton");
+		Click("WorldSelectPanel/energyButton");
+		Assert.Equal("ENERGY FULL!", Dialogue.msgTitle.text);
+		Assert.False(Dialogue.gameSaveMessage.gameObject.activeInHierarchy);
 	}
 
 	[Fact]
