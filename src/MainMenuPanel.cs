@@ -214,15 +214,21 @@ public class MainMenuPanel : BasePanel
         {
             if (zoomingIn)
             {
-                ADBMobileHelper.TrackState("Zoom In");
                 TweenController.Instance.TweenTransToScale(foregroundObjects[i], foregroundZoomView[i].localScale, 1f);
             }
             else
             {
                 TweenController.Instance.TweenTransToScale(foregroundObjects[i], foregroundNormalView[i].localScale, 1f);
-				StartCoroutine(CheckPullMessagesAfterWait(1f));
-                ADBMobileHelper.TrackState("Zoom Out");
             }             
+        }
+        if (zoomingIn)
+        {
+            ADBMobileHelper.TrackState("Zoom In");
+        }
+        else
+        {
+			StartCoroutine(CheckPullMessagesAfterWait(1f));
+            ADBMobileHelper.TrackState("Zoom Out");
         }
     }
     

@@ -142,6 +142,30 @@ public class ShellTests : GameTest
 		Assert.Equal("WELCOME TO THE FUNDERDOME!", Tutorial.largeMessage.text);
 	}
 
+	// Zooming the dashboard out, however many foreground objects it scales back, is tracked once.
+	[Fact]
+	public void DashboardZoomOutIsTrackedOnce()
+	{
+		StartFinished();
+		MainMenuPanel menu = MainMenuPanel.Instance;
+		menu.foregroundObjects = new Transform[3];
+		menu.foregroundNormalView = new Transform[3];
+		menu.foregroundZoomView = new Transform[3];
+		for (int i = 0; i < 3; i++)
+		{
+			menu.foregroundObjects[i] = new GameObject("foreground" + i).transform;
+			menu.foregroundNormalView[i] = new GameObject("normalView" + i).transform;
+			menu.foregroundZoomView[i] = new GameObject("zoomView" + i).transform;
+		}
+		System.IO.TextWriter stderr = System.Console.Error;
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		System.Console.SetError(log);
+		menu.TweenDashboard(false);
+		RunFor(1.5f);
+		System.Console.SetError(stderr);
+		Assert.Single(System.Text.RegularExpressions.Regex.Matches(log.ToString(), "trackState: Zoom Out"));
+	}
+
 	[Fact]
 	public void BackKeyOnTheMainMenuAsksToQuitAndYesQuits()
 	{
