@@ -261,6 +261,7 @@ public class EndGamePanel: BasePanel
 			smartDefeatContainer.SetDefeatMessage();
 
 			TweenController.Instance.TweenTransToPos(currencyContainer.transform, rewardContainerOffScreen.position, 0.5f);
+			TweenController.Instance.TweenTransToPos(levelupContainer.transform, rewardContainerOffScreen.position, 0.5f);
 			yield return new WaitForSeconds(0.5f);
 
 			TweenController.Instance.TweenTransToPos(winningPlayerDisplay.transform, loserOffscreenAnchor.position, 1.0f);
@@ -494,18 +495,18 @@ public class EndGamePanel: BasePanel
 
 					yield return new WaitForSeconds(sliderTweenSpeed);
 				}
-				else if (rewards[i].rewardedThing == "Avatar")
-				{
-					DialogueDisplayPanel.Instance.ShowMessage("New Avatar", "You have unlocked a new avatar for earning 6 stars!", false);
-					while (DialogueDisplayPanel.Instance.IsShowingMessage())
-						yield return null;
-				}
 				else
 				{
 					levelupContainer.expAddedAmnt.gameObject.SetActive(false);
 					yield return new WaitForSeconds(0.5f);
 				}
 				yield return new WaitForSeconds(0.5f);
+			}
+			else if (rewards[i].rewardedThing == "Avatar")
+			{
+				DialogueDisplayPanel.Instance.ShowMessage("New Avatar", "You have unlocked a new avatar for earning 6 stars!", false);
+				while (DialogueDisplayPanel.Instance.IsShowingMessage())
+					yield return null;
 			}
 		}
 		yield return new WaitForSeconds(delay * 0.5f);
