@@ -314,10 +314,10 @@ public class LevelSelectPanel : BasePanel
     public void SetupLevelInspector(int lvl)
     {
         levelInspector[lvl].SetOpponentName(levelContainers[currentInspectedWorld].levelMarkers[lvl].opponentName);
-        levelInspector[lvl].SetEnergyCost(levelContainers[currentInspectedWorld].levelMarkers[lvl].startingEnergyCost + GetInspectedOpponentDifficultyLevel() * levelContainers[currentInspectedWorld].levelMarkers[lvl].energyCostPerDifficultyLevel);
-        levelInspector[lvl].SetStarCount(KeychainPrefs.GetInt(DataKeys.SINGLEPLAYER_STARS_APPEND_WORLD + currentInspectedWorld + DataKeys.LEVELINFIX + currentInspectedLevel));
-        Debug.Log("Setup opponent info: " + lvl + " " + GetInspectedOpponentDifficultyData(lvl).coinReward);
-        levelInspector[lvl].SetNutsReward(GetInspectedOpponentDifficultyData(lvl).coinReward);
+        levelInspector[lvl].SetEnergyCost(levelContainers[currentInspectedWorld].levelMarkers[lvl].startingEnergyCost + GetInspectedOpponentDifficultyLevel(lvl) * levelContainers[currentInspectedWorld].levelMarkers[lvl].energyCostPerDifficultyLevel);
+        levelInspector[lvl].SetStarCount(KeychainPrefs.GetInt(DataKeys.SINGLEPLAYER_STARS_APPEND_WORLD + currentInspectedWorld + DataKeys.LEVELINFIX + lvl));
+        Debug.Log("Setup opponent info: " + lvl + " " + levelContainers[currentInspectedWorld].levelMarkers[lvl].difficultyLevels[GetInspectedOpponentDifficultyLevel(lvl)].coinReward);
+        levelInspector[lvl].SetNutsReward(levelContainers[currentInspectedWorld].levelMarkers[lvl].difficultyLevels[GetInspectedOpponentDifficultyLevel(lvl)].coinReward);
     }
 
     void StartLevel1()

@@ -56,7 +56,7 @@ public class MainGameMenuPanel : BasePanel
 		else if (GameSpeedController.Instance.GetInGameSpeed() == GameConstants.medSpeedTimeScale)
 		{
 			SetFastSpeed();
-			fastSpeedButton.tweenTarget.GetComponent<UISprite>().color = normalSpeedButton.disabledColor;
+			fastSpeedButton.tweenTarget.GetComponent<UISprite>().color = fastSpeedButton.disabledColor;
 
 			fastSpeedButton.gameObject.SetActive(false);
 			fastSpeedButton.gameObject.SetActive(true);

@@ -27,6 +27,7 @@ public class UserAvatarSelectionPanel : BasePanel
 			
 			SetupPanel();
 		} else {
+			previousAvatar = KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY, "HotBot");
 			unlockedAvatars = GameConstants.defaultAvatarsUnlockedString;
 			
 			ResetPlayerAvatar();
