@@ -53,7 +53,7 @@ public class ComboResearchButton : MonoBehaviour {
     public void UpdateCurrentTime(DateTime t) {
         
         TimeSpan timeRemaining = researchEndTime - t;
-        double hours = Mathf.Clamp((float) timeRemaining.TotalHours-1, 0.0f, float.MaxValue);
+        double hours = Math.Floor(timeRemaining.TotalHours);
         string hourstr = string.Format("{0:00}:{1:00}:{2:00}", hours, timeRemaining.Minutes, timeRemaining.Seconds);
         if((timeRemaining.TotalSeconds >= 0) && (hours >= 0)) {
             comboTime.text = hourstr;

@@ -44,7 +44,7 @@ public class ComboRevealDialog : MonoBehaviour {
             }
             TimeSpan timeRemaining = researchEdnTime - serverTime;
             double hours = Mathf.Clamp((float) timeRemaining.TotalHours-1, 0.0f, float.MaxValue);
-            string hourstr = string.Format("{0:00}:{1:00}:{2:00}", hours, timeRemaining.Minutes, timeRemaining.Seconds);
+            string hourstr = string.Format("{0:00}:{1:00}:{2:00}", Math.Floor(timeRemaining.TotalHours), timeRemaining.Minutes, timeRemaining.Seconds);
             if((timeRemaining.TotalSeconds > 0) && (hours >= 0)) {
                 timerTxt.text = hourstr;
                 costTxt.text = "FINISH NOW FOR " + Mathf.Clamp(Mathf.CeilToInt((float)hours), 1, int.MaxValue);

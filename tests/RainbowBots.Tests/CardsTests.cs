@@ -114,6 +114,26 @@ public class CardsTests : GameTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// 40 minutes into a 6-hour research, its slot and its finish-now dialog count down from 5:19:59.
+	[Fact]
+	public void ResearchCountdownShowsTheWholeHoursLeft()
+	{
+		StartGame();
+		OpenResearch();
+		Tap(ResearchSelectPanel.Instance.cardViewAddControl, "Build Bot");
+		Tap(ResearchSelectPanel.Instance.cardViewAddControl, "Hot Bot");
+		Send("ResearchSelectPanel", "StartResearch");
+		Step(40 * 60);
+		Assert.StartsWith("05:19:", ComboResearchPanel.Instance.comboBtns[0].comboTime.text);
+
+		Send("ComboResearchPanel/comboBtn0", "OnClick");
+		Step();
+		ComboRevealDialog dialog = DialogueDisplayPanel.Instance.comboCompletePurchaseMessage.GetComponent<ComboRevealDialog>();
+		Assert.StartsWith("05:19:", dialog.timerTxt.text);
+		Assert.Equal("FINISH NOW FOR 5", dialog.costTxt.text);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// A locked slot's tap lands on its lock, which tells the level it opens at; an open slot's card list closes by its X.
 	[Fact]
 	public void LockedResearchSlotTellsItsLevelAndTheCardListClosesByItsX()
