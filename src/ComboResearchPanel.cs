@@ -363,12 +363,12 @@ public class ComboResearchPanel : BasePanel
 
     public DateTime GetCompletionTime()
     {
-        DateTime highestCompletionTime = comboBtns[0].GetTimeLeft();
+        DateTime highestCompletionTime = DateTime.MaxValue;
 
         foreach (ComboResearchButton comboBtn in comboBtns)
         {
             DateTime nextCompleteTime = comboBtn.GetTimeLeft();
-            if (nextCompleteTime > System.DateTime.Now && nextCompleteTime < highestCompletionTime)
+            if (comboBtn.isResearching && nextCompleteTime > System.DateTime.Now && nextCompleteTime < highestCompletionTime)
             {
                 highestCompletionTime = nextCompleteTime;
             }
