@@ -499,6 +499,8 @@ public class UpgradePanel : BasePanel
 
         yield return new WaitForSeconds(0.9f);
 
+        displayedChips += chipcount - cost;
+        deckCount.text = displayedChips.ToString();
         throbChipTween.transform.localScale = Vector3.one;
 
         yield break;

@@ -79,6 +79,24 @@ public class WorkshopTests : GameTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// A quick sale counts every chip of the card on the counter, though at most ten fly to it.
+	[Fact]
+	public void QuickSaleCountsEveryChipOnTheCounter()
+	{
+		StartAtLevel(3);
+		DeckEditor.LoadDeck("PlayerCollection");
+		DeckEditor.AddCardToDeck("Art Bot", 4);
+		DeckEditor.SaveDeckChanges();
+		OpenUpgrade();
+		Click("UpgradePanel/quickSellButton");
+		Click("DialogueDisplayPanel/dialogs/okMessage/okMessageButton");
+		Tap("PlayerCollection", "Art Bot");
+		RunFor(6f);
+		Assert.Equal(15, Chips);
+		Assert.Equal("15", UpgradePanel.Instance.deckCount.text);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	[Fact]
 	public void OptimizerAppliesAStrongerDeck()
 	{
