@@ -99,6 +99,7 @@ public class CardEnchantPanel : BasePanel
         else
         {
             buttonBuy.GetComponent<UIButton>().isEnabled = true;
+            buttonBuy.GetComponent<UIButton>().enabled = true;
         }
 
         sellPrice.text = sellValue.ToString();

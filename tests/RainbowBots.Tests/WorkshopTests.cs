@@ -41,8 +41,17 @@ public class WorkshopTests : GameTest
 	public void CardIsUpgradedWithChips()
 	{
 		StartAtLevel(3);
+		DeckEditor.LoadDeck("PlayerCollection");
+		DeckEditor.AddCardToDeck("Art Bot", 5);
+		DeckEditor.SaveDeckChanges();
 		OpenUpgrade();
+		Tap("PlayerCollection", "Art Bot");
+		Assert.Equal("MAX", CardEnchantPanel.Instance.buyPrice.text);
+		Click("CardEnchantPanel/xButton");
+		RunFor(0.5f);
+
 		Tap("BaseUserDeck", "Build Bot");
+		Assert.True(CardEnchantPanel.Instance.buttonBuy.GetComponent<UIButton>().enabled);
 		int cost = int.Parse(CardEnchantPanel.Instance.buyPrice.text);
 		Click("CardEnchantPanel/controls/buttonBuy");
 		Assert.Equal("SORRY", DialogueDisplayPanel.Instance.msgTitle.text);
