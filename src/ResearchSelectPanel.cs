@@ -269,6 +269,7 @@ public class ResearchSelectPanel : BasePanel {
 				GameCard targetGameCard = obj.GetComponent<CardDeckEditContainer>().gameCard;
 				if(targetGameCard.cardType != 1){
 					//Resetting every each time.
+					targetGameCard.SetResearchingBanner(false);
 					targetGameCard.SetLearnedComboBanner(false);
 					targetGameCard.SetNoComboBanner(false);
 				}
