@@ -19,7 +19,7 @@ public class ComboPowerSelectionPanel : BasePanel
 
 	protected override void OnShow()
 	{
-		if (!KeychainPrefs.HasKey(DataKeys.USER_POWERTYPE_KEY))
+		if (!KeychainPrefs.HasKey(DataKeys.USER_POWERTYPE_KEY) || TutorialPanel.Instance.IsMainSequence())
 		{
 			ResetButtonState();
 		}
