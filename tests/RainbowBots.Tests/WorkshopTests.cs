@@ -41,8 +41,17 @@ public class WorkshopTests : GameTest
 	public void CardIsUpgradedWithChips()
 	{
 		StartAtLevel(3);
+		DeckEditor.LoadDeck("PlayerCollection");
+		DeckEditor.AddCardToDeck("Art Bot", 5);
+		DeckEditor.SaveDeckChanges();
 		OpenUpgrade();
+		Tap("PlayerCollection", "Art Bot");
+		Assert.Equal("MAX", CardEnchantPanel.Instance.buyPrice.text);
+		Click("CardEnchantPanel/xButton");
+		RunFor(0.5f);
+
 		Tap("BaseUserDeck", "Build Bot");
+		Assert.True(CardEnchantPanel.Instance.buttonBuy.GetComponent<UIButton>().enabled);
 		int cost = int.Parse(CardEnchantPanel.Instance.buyPrice.text);
 		Click("CardEnchantPanel/controls/buttonBuy");
 		Assert.Equal("SORRY", DialogueDisplayPanel.Instance.msgTitle.text);
@@ -76,6 +85,24 @@ public class WorkshopTests : GameTest
 		Assert.Equal(value, Chips);
 		Assert.Empty(SavedDeck("PlayerCollection").cardsInDeck);
 		Assert.Equal(value.ToString(), UpgradePanel.Instance.deckCount.text);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// A quick sale counts every chip of the card on the counter, though at most ten fly to it.
+	[Fact]
+	public void QuickSaleCountsEveryChipOnTheCounter()
+	{
+		StartAtLevel(3);
+		DeckEditor.LoadDeck("PlayerCollection");
+		DeckEditor.AddCardToDeck("Art Bot", 4);
+		DeckEditor.SaveDeckChanges();
+		OpenUpgrade();
+		Click("UpgradePanel/quickSellButton");
+		Click("DialogueDisplayPanel/dialogs/okMessage/okMessageButton");
+		Tap("PlayerCollection", "Art Bot");
+		RunFor(6f);
+		Assert.Equal(15, Chips);
+		Assert.Equal("15", UpgradePanel.Instance.deckCount.text);
 		Assert.Empty(Engine.Exceptions);
 	}
 
