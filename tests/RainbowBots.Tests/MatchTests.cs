@@ -57,6 +57,19 @@ public class MatchTests : GameTest
 		RunUntil(() => EndGamePanel.Instance.IsShowing() || (HandReady() && CurrentGameData.Instance.gameData.currentTurn > turn));
 	}
 
+	// A level-5 player (AUTO shows) in a match with the combo deck, the first hand's first card tapped.
+	void TapFirstCardAsALevel5Player()
+	{
+		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, 5);
+		OpenFirstDistrict();
+		UseComboDeck();
+		Click("LevelSelectPanel/LevelInspector1/playButton");
+		RunUntil(HandReady);
+		if (PlayerHandPanel.Instance.keepHandChoice.activeSelf)
+			Click("PlayerHandPanel/drawPhase/keepHandChoice/keepButton");
+		Array.Find(PlayerHandPanel.Instance.cards, c => c != null).GetComponent<GameCard>().cardBtn.SendMessage("OnClick");
+	}
+
 	[Fact]
 	public void AdventureLevelIsPlayedToVictory()
 	{
@@ -149,14 +162,7 @@ public class MatchTests : GameTest
 	[Fact]
 	public void AutoComboPicksThePartner()
 	{
-		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, 5);
-		OpenFirstDistrict();
-		UseComboDeck();
-		Click("LevelSelectPanel/LevelInspector1/playButton");
-		RunUntil(HandReady);
-		if (PlayerHandPanel.Instance.keepHandChoice.activeSelf)
-			Click("PlayerHandPanel/drawPhase/keepHandChoice/keepButton");
-		Array.Find(PlayerHandPanel.Instance.cards, c => c != null).GetComponent<GameCard>().cardBtn.SendMessage("OnClick");
+		TapFirstCardAsALevel5Player();
 		Assert.Null(ComboInspectionPanel.Instance.rightComboPieceAnchor.GetComponentInChildren<GameCard>());
 
 		Click("ComboInspectionPanel/views/autoButton");
@@ -170,14 +176,7 @@ public class MatchTests : GameTest
 	[Fact]
 	public void AutoComboPicksThePartnerOfTheRightHandCard()
 	{
-		KeychainPrefs.SetInt(DataKeys.PLAYER_LEVEL_KEY, 5);
-		OpenFirstDistrict();
-		UseComboDeck();
-		Click("LevelSelectPanel/LevelInspector1/playButton");
-		RunUntil(HandReady);
-		if (PlayerHandPanel.Instance.keepHandChoice.activeSelf)
-			Click("PlayerHandPanel/drawPhase/keepHandChoice/keepButton");
-		Array.Find(PlayerHandPanel.Instance.cards, c => c != null).GetComponent<GameCard>().cardBtn.SendMessage("OnClick");
+		TapFirstCardAsALevel5Player();
 		Glowing().cardBtn.SendMessage("OnClick");
 		LeftPiece().cardBtn.SendMessage("OnClick");
 		Assert.Null(LeftPiece());

@@ -28,20 +28,34 @@ public class OnlineTests : GameTest, IDisposable
 		server.Dispose();
 	}
 
-	[Fact]
-	public void TurnBasedGameIsListedUpdatedAndDeleted()
+	// The game started and logged in as a guest: that user.
+	VSUser StartLoggedIn()
 	{
 		StartGame();
 		VSManager.Instance.Login(null, null);
 		Until(VSManager.Instance.GetIsLoggedIn);
-		VSUser me = VSUserManager.Instance.CurrentUser;
+		return VSUserManager.Instance.CurrentUser;
+	}
+
+	// Another user, registered by the game's own service.
+	VSUser NewRival()
+	{
 		VSUser rival = null;
 		VSCreateUserService create = new GameObject("Rival").AddComponent<VSCreateUserService>();
 		create.OnCreateUserSuccess = (user, password) => rival = user;
 		create.CreateUser(new VSUserDetails { Name = "Rival" }, null);
+		Until(() => rival != null);
+		return rival;
+	}
+
+	[Fact]
+	public void TurnBasedGameIsListedUpdatedAndDeleted()
+	{
+		VSUser me = StartLoggedIn();
+		VSUser rival = NewRival();
 		VSGamesListManager list = VSGamesListManager.Instance;
 		list.GetGames();
-		Until(() => rival != null && !list.IsLoading);
+		Until(() => !list.IsLoading);
 
 		VSGameManager.Instance.SubmitGame(me, rival, null, Encoding.UTF8.GetBytes("turn 1"), "one");
 		Until(() => !VSGameManager.Instance.IsWorking);
@@ -62,15 +76,8 @@ public class OnlineTests : GameTest, IDisposable
 	[Fact]
 	public void ResubmittedGameReportsOnlyTheLastSubmission()
 	{
-		StartGame();
-		VSManager.Instance.Login(null, null);
-		Until(VSManager.Instance.GetIsLoggedIn);
-		VSUser me = VSUserManager.Instance.CurrentUser;
-		VSUser rival = null;
-		VSCreateUserService create = new GameObject("Rival").AddComponent<VSCreateUserService>();
-		create.OnCreateUserSuccess = (user, password) => rival = user;
-		create.CreateUser(new VSUserDetails { Name = "Rival" }, null);
-		Until(() => rival != null);
+		VSUser me = StartLoggedIn();
+		VSUser rival = NewRival();
 
 		List<string> reported = new List<string>();
 		VSGameManager.CreateGameSuccessDelegate report = game => reported.Add(game.ShortData);
@@ -114,12 +121,7 @@ public class OnlineTests : GameTest, IDisposable
 		Environment.SetEnvironmentVariable("RAINBOWBOTS_VS_HOST", host);
 		using (server)
 		{
-			VSUser rival = null;
-			VSCreateUserService create = new GameObject("Rival").AddComponent<VSCreateUserService>();
-			create.OnCreateUserSuccess = (user, password) => rival = user;
-			create.CreateUser(new VSUserDetails { Name = "Rival" }, null);
-			Until(() => rival != null);
-			Assert.Equal("Rival", rival.Name);
+			Assert.Equal("Rival", NewRival().Name);
 		}
 	}
 
