@@ -50,8 +50,8 @@ public class UserAvatarSelectionPanel : BasePanel
 	private void SetupPanel() {
 		for (int i = 0; i < buttonControls.Length; i++) {
 			if (i < unlockedAvatars.Length) {
-				string temp = unlockedAvatars.Substring(i);
-				if (temp.StartsWith("1")) {
+				string remainingFlags = unlockedAvatars.Substring(i);
+				if (remainingFlags.StartsWith("1")) {
 					buttonControls[i].locked = false;
 					buttonControls[i].lockedLayer.gameObject.SetActive(false);
 					buttonControls[i].avatarUITex.color = Color.white;
@@ -59,9 +59,9 @@ public class UserAvatarSelectionPanel : BasePanel
 				
 				buttonControls[i].SetAvatar(i, selectableTextures[i]);
 				
-				string a = KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY, "HotBot");
+				string currentAvatar = KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY, "HotBot");
 				if (buttonControls[i].GetComponent<UIButton>()) {
-					if (selectableTextures[i].name.Contains(a)) {
+					if (selectableTextures[i].name.Contains(currentAvatar)) {
 						selectedAvatarTex.mainTexture = selectableTextures[i];
 						buttonControls[i].GetComponent<UIButton>().isEnabled = true;
 						buttonControls[i].gameObject.SetActive(false);
@@ -77,10 +77,10 @@ public class UserAvatarSelectionPanel : BasePanel
 				unlockedAvatars = unlockedAvatars + "0";
 				buttonControls[i].SetAvatar(i, selectableTextures[i]);
 				
-				string b = KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY, "HotBot");
+				string currentAvatar = KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY, "HotBot");
 				
 				if (buttonControls[i].GetComponent<UIButton>()) {
-					if (selectableTextures[i].name.Contains(b)) {
+					if (selectableTextures[i].name.Contains(currentAvatar)) {
 						selectedAvatarTex.mainTexture = selectableTextures[i];
 						buttonControls[i].GetComponent<UIButton>().isEnabled = true;
 						buttonControls[i].gameObject.SetActive(false);
@@ -101,9 +101,9 @@ public class UserAvatarSelectionPanel : BasePanel
 		KeychainPrefs.SetString(DataKeys.USER_AVATARID_KEY, selectableTextures[btn].name);
 		
 		for (int i = 0; i < buttonControls.Length; i++) {
-			string a = KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY, "HotBot");
+			string currentAvatar = KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY, "HotBot");
 			if (buttonControls[i].GetComponent<UIButton>()) {
-				if (selectableTextures[i].name.Contains(a)) {
+				if (selectableTextures[i].name.Contains(currentAvatar)) {
 					selectedAvatarTex.mainTexture = selectableTextures[i];
 					buttonControls[i].GetComponent<UIButton>().isEnabled = true;
 					buttonControls[i].gameObject.SetActive(false);
@@ -136,13 +136,13 @@ public class UserAvatarSelectionPanel : BasePanel
 	}
 	
 	private void OnCloseClicked() {
-		string a = KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY, "HotBot");
+		string currentAvatar = KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY, "HotBot");
 		if (TutorialPanel.Instance.IsMainSequence()) {
 			Hide();
 			MainMenuPanel.Instance.Show();
 			TutorialPanel.Instance.MainSequence();
 		} else {
-			if (previousAvatar != a) {
+			if (previousAvatar != currentAvatar) {
 				GameEvents.Instance.PlayerAvatarChanged();
 			}
 			
