@@ -336,10 +336,10 @@ public class LevelSelectPanel : BasePanel
         StartInspectedLevel();
     }
 
-    public void SetInspectedWorld(int btn)
+    public void SetInspectedWorld(int world)
     {
-        KeychainPrefs.SetInt(DataKeys.CURRENT_SINGLEPLAYER_WORLD, btn);
-        currentInspectedWorld = btn;
+        KeychainPrefs.SetInt(DataKeys.CURRENT_SINGLEPLAYER_WORLD, world);
+        currentInspectedWorld = world;
     }
 
     void StartInspectedLevel()
@@ -467,12 +467,12 @@ public class LevelSelectPanel : BasePanel
 
         return difficultyLevel;
     }
-    OpponentDifficultyLevel GetInspectedOpponentDifficultyData(int level)
+    OpponentDifficultyLevel GetInspectedOpponentDifficultyData(int difficultyLevel)
     {
         OpponentDifficultyLevel data = null;
         if (currentInspectedLevel != -1)
         {
-            data = levelContainers[currentInspectedWorld].levelMarkers[currentInspectedLevel].difficultyLevels[level];
+            data = levelContainers[currentInspectedWorld].levelMarkers[currentInspectedLevel].difficultyLevels[difficultyLevel];
         }
         else
         {
@@ -537,7 +537,7 @@ public class LevelSelectPanel : BasePanel
         opponentData.startingHealth = difficultyData.startingHealth;
         opponentData.coinReward = difficultyData.coinReward;
         opponentData.expReward = difficultyData.expReward;
-        opponentData.texID = UserAvatarSelectionPanel.Instance.selectableTextures[3 + KeychainPrefs.GetInt(DataKeys.CURRENT_SINGLEPLAYER_LEVEL) + 3 * KeychainPrefs.GetInt(DataKeys.CURRENT_SINGLEPLAYER_WORLD)].name;
+        opponentData.texID = UserAvatarSelectionPanel.Instance.selectableTextures[GameConstants.startingNumberOfAvatars + KeychainPrefs.GetInt(DataKeys.CURRENT_SINGLEPLAYER_LEVEL) + 3 * KeychainPrefs.GetInt(DataKeys.CURRENT_SINGLEPLAYER_WORLD)].name;
 
         KeychainPrefs.SetInt(DataKeys.IS_SINGLEPLAYER_GAME, 1);
         KeychainPrefs.SetString(DataKeys.SINGLEPLAYER_OPPONENTNAME, opponentData.name);
@@ -599,30 +599,30 @@ public class LevelSelectPanel : BasePanel
 
         string avatarUnlocks = KeychainPrefs.GetString(DataKeys.AVATARS_UNLOCKED_KEY, GameConstants.defaultAvatarsUnlockedString );
 
-        string newString = string.Empty;
+        string newAvatarUnlocks = string.Empty;
 
         int lvlBeatenIndex = world * 3 + level + GameConstants.startingNumberOfAvatars;
 
         for (int i = 0; i < avatarUnlocks.Length; i++)
         {
-            string substring = avatarUnlocks.Substring(i);
+            string remainingFlags = avatarUnlocks.Substring(i);
 
-            if (substring.StartsWith("1"))
+            if (remainingFlags.StartsWith("1"))
             {
-                newString += "1";
+                newAvatarUnlocks += "1";
             }
             else if (lvlBeatenIndex == i && currentWinStreak >= 6)
             {
-                newString += "1";
+                newAvatarUnlocks += "1";
             }
             else
             {
-                newString += "0";
+                newAvatarUnlocks += "0";
             }
 
         }
 
-        KeychainPrefs.SetString(DataKeys.AVATARS_UNLOCKED_KEY, newString);
+        KeychainPrefs.SetString(DataKeys.AVATARS_UNLOCKED_KEY, newAvatarUnlocks);
 
     }
 

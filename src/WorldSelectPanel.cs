@@ -143,10 +143,10 @@ public class WorldSelectPanel : BasePanel
 		ZoomOutFromPlanet();
 	}
 	
-	private void LevelButtonHit(int btn) {
+	private void LevelButtonHit(int world) {
 		
 		SoundManager.GetInstance.PlaySoundFromResources(GameConstants.alienSoundPath, SoundManager.SoundType.GUISounds, 1f, 1f);
-		KeychainPrefs.SetInt(DataKeys.CURRENT_SINGLEPLAYER_WORLD, btn);
+		KeychainPrefs.SetInt(DataKeys.CURRENT_SINGLEPLAYER_WORLD, world);
 		
 		MainMenuPanel.Instance.Hide();
 		
@@ -155,7 +155,7 @@ public class WorldSelectPanel : BasePanel
 		}
 		
 		Hide();
-		LevelSelectPanel.Instance.SetInspectedWorld(btn);
+		LevelSelectPanel.Instance.SetInspectedWorld(world);
 		LevelSelectPanel.Instance.Show();
 	}
 }
