@@ -25,7 +25,7 @@ public class MapPanel : BasePanel {
 	
 	
 	public void CheckUnlockedWorlds() {
-		for(int i = 0; i < 5; i++) {
+		for(int i = 0; i < GameConstants.numberOfSinglePlayerWorlds; i++) {
 			int starAmnt = KeychainPrefs.GetInt(DataKeys.SINGLEPLAYER_STARS_APPEND_WORLD + i + DataKeys.LEVELINFIX + "2", 0);
 			if(i == 0) {
 				if(starAmnt > 0) {
@@ -85,7 +85,7 @@ public class MapPanel : BasePanel {
 	
     public void DebugUnlockWorlds()
     {
-        for(int i = 0; i < 5; i++)
+        for(int i = 0; i < GameConstants.numberOfSinglePlayerWorlds; i++)
         {
             KeychainPrefs.SetInt(DataKeys.SINGLEPLAYER_STARS_APPEND_WORLD + i + DataKeys.LEVELINFIX + "2", 1);
         }
