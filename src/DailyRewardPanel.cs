@@ -65,9 +65,9 @@ public class DailyRewardPanel : BasePanel
     private void SetupRewards()
     {
         int dailyRewardCount = KeychainPrefs.GetInt(DataKeys.DAILYREWARD_CURRENTREWARD_KEY, 0);
-        TimeSpan timeLeft = DateTime.Now - lastRewardTime;
-        float hoursRemaining = hoursInDay - (float)(timeLeft.TotalHours);
-        if(hoursRemaining < -24f)
+        TimeSpan timeSinceReward = DateTime.Now - lastRewardTime;
+        float hoursRemaining = hoursInDay - (float)(timeSinceReward.TotalHours);
+        if(hoursRemaining < -hoursInDay)
         {
             dailyRewardCount = 0;
             KeychainPrefs.SetInt(DataKeys.DAILYREWARD_CURRENTREWARD_KEY, 0);
@@ -127,8 +127,8 @@ public class DailyRewardPanel : BasePanel
     {
         if (showing)
         {
-            TimeSpan timeLeft = DateTime.Now - lastRewardTime;
-            float hoursRemaining = hoursInDay - (float)(timeLeft.TotalHours);
+            TimeSpan timeSinceReward = DateTime.Now - lastRewardTime;
+            float hoursRemaining = hoursInDay - (float)(timeSinceReward.TotalHours);
             if (hoursRemaining > 0)
             {
                 timeLeftLabel.text = hoursRemaining.ToString("0.") + " HOURS UNTIL NEXT REWARD ";
@@ -142,15 +142,15 @@ public class DailyRewardPanel : BasePanel
 
     public bool IsRewardAvailable()
     {
-        TimeSpan timeLeft = DateTime.Now - lastRewardTime;
-        float hoursRemaining = hoursInDay - (float)(timeLeft.TotalHours);
-        TimeSpan shownTimeLeft = DateTime.Now - shownOnMainToday;
-        float hoursRemainingsShown = 10f - (float)(shownTimeLeft.TotalHours);
+        TimeSpan timeSinceReward = DateTime.Now - lastRewardTime;
+        float hoursRemaining = hoursInDay - (float)(timeSinceReward.TotalHours);
+        TimeSpan timeSinceShown = DateTime.Now - shownOnMainToday;
+        float hoursUntilShownAgain = 10f - (float)(timeSinceShown.TotalHours);
         if(hoursRemaining > 0)
         {
             return false;
         }
-        if(hoursRemainingsShown > 0)
+        if(hoursUntilShownAgain > 0)
         {
             return false;
         }
@@ -161,9 +161,9 @@ public class DailyRewardPanel : BasePanel
     public void CheckIfEarnedDailyReward()
     {
         int dailyRewardCount = KeychainPrefs.GetInt(DataKeys.DAILYREWARD_CURRENTREWARD_KEY, 0);
-        TimeSpan timeLeft = DateTime.Now - lastRewardTime;
-        Debug.Log("Check for DailyReward "+timeLeft.TotalHours);
-        if((float)(timeLeft.TotalHours) > 48f)
+        TimeSpan timeSinceReward = DateTime.Now - lastRewardTime;
+        Debug.Log("Check for DailyReward "+timeSinceReward.TotalHours);
+        if((float)(timeSinceReward.TotalHours) > 48f)
         {
             lastRewardTime = DateTime.Now;
             KeychainPrefs.SetString(DataKeys.DAILYREWARD_LASTTIMECOLLECTED_KEY, lastRewardTime.ToString());
@@ -180,7 +180,7 @@ public class DailyRewardPanel : BasePanel
                 EarnDailyReward();
             }
         }
-        else if ((float)(timeLeft.TotalHours) >= hoursInDay)
+        else if ((float)(timeSinceReward.TotalHours) >= hoursInDay)
         {
             lastRewardTime = DateTime.Now;
             KeychainPrefs.SetString(DataKeys.DAILYREWARD_LASTTIMECOLLECTED_KEY, lastRewardTime.ToString());
