@@ -13,10 +13,6 @@ public class LanguageButton : MonoBehaviour
 	private int m_updatesCount;
 	private LocalizationManager.EvvoRoSystemLanguage m_currentLanguage;
 	
-	public LanguageButton()
-	{
-	}
-	
 	private void Awake()
 	{
 		// if no language is saved yet we select the system language.
@@ -109,7 +105,7 @@ public class LanguageButton : MonoBehaviour
 		
 		// and then we just increment, and wrap
 		m_currentLanguage = m_languages[nextLanguageIndex];
-		KeychainPrefs.SetString("Language", m_currentLanguage.ToString());
+		KeychainPrefs.SetString(DataKeys.LANGUAGE, m_currentLanguage.ToString());
 		KeychainPrefs.Save(false);
 
 		LocalizationManager.Instance.CurrentLanguage = m_currentLanguage;

@@ -8,10 +8,6 @@ public class ToggleButton : MonoBehaviour
 	[SerializeField]
 	public UISprite offSprite;
 	
-	public ToggleButton()
-	{
-	}
-	
 	public bool Toggle()
 	{
 		if (onSprite.gameObject.activeSelf)
