@@ -105,10 +105,10 @@ namespace GooglePlayGames.BasicApi.SavedGame
 				return;
 			}
 			LocalSavedGame game = new LocalSavedGame { IsOpen = true, Filename = filename, Description = "" };
-			string meta = PathOf(filename, ".meta");
-			if (File.Exists(meta))
+			string metaPath = PathOf(filename, ".meta");
+			if (File.Exists(metaPath))
 			{
-				string[] lines = File.ReadAllLines(meta);
+				string[] lines = File.ReadAllLines(metaPath);
 				game.TotalTimePlayed = TimeSpan.FromMilliseconds(long.Parse(lines[0]));
 				game.Description = lines.Length > 1 ? lines[1] : "";
 			}
@@ -123,8 +123,8 @@ namespace GooglePlayGames.BasicApi.SavedGame
 				completedCallback(status, null);
 				return;
 			}
-			string data = PathOf(metadata.Filename, ".bin");
-			completedCallback(status, File.Exists(data) ? File.ReadAllBytes(data) : new byte[0]);
+			string dataPath = PathOf(metadata.Filename, ".bin");
+			completedCallback(status, File.Exists(dataPath) ? File.ReadAllBytes(dataPath) : new byte[0]);
 		}
 
 		// Writes the data and metadata; as in Play Games, the opened metadata is closed by the commit.

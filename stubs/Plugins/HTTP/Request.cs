@@ -15,7 +15,7 @@ namespace HTTP
 
 		readonly List<KeyValuePair<string, string>> mHeaders = new List<KeyValuePair<string, string>>();
 		volatile bool mDone;
-		int mSend;
+		int mSendCount;
 
 		public string method;
 		public Uri uri;
@@ -53,7 +53,7 @@ namespace HTTP
 
 		public void Send()
 		{
-			int send = ++mSend;
+			int sendNumber = ++mSendCount;
 			mDone = false;
 			exception = null;
 			response = null;
@@ -78,7 +78,7 @@ namespace HTTP
 				{
 					err = e;
 				}
-				if (send != mSend) return; // sent again meanwhile
+				if (sendNumber != mSendCount) return; // sent again meanwhile
 				response = res;
 				exception = err;
 				mDone = true;
