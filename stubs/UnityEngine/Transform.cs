@@ -131,8 +131,8 @@ namespace UnityEngine
 			{
 				position = pos;
 				rotation = rot;
-				Vector3 ps = parentTransform != null ? parentTransform.lossyScale : Vector3.one;
-				localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+				Vector3 parentScale = parentTransform != null ? parentTransform.lossyScale : Vector3.one;
+				localScale = new Vector3(Div(scale.x, parentScale.x), Div(scale.y, parentScale.y), Div(scale.z, parentScale.z));
 			}
 			bool nowActive = go.activeInHierarchy;
 			if (wasLive && go.Live && nowActive != wasActive)
