@@ -194,7 +194,7 @@ public class Deck
         //Draw
         if (cardsInDeck.Count > 0)
         {
-            while (cardsInHand.Count < 5)
+            while (cardsInHand.Count < maxCardsInHand)
             {
                 //Draw a card from the deck and put it in the hand
                 if (DrawRandomCard() == null)

@@ -306,7 +306,7 @@ public class EndGamePanel: BasePanel
 
 		for (int i = 0; i < rewards.Count; i ++)
 		{
-			if (rewards[i].rewardedThing == "GOLD")
+			if (rewards[i].rewardedThing == GameConstants.coinRewardLabel)
 			{
 				addedCoins = new CurrencyInformation();
 				addedCoins.type = CurrencyType.Nuts;
@@ -314,7 +314,7 @@ public class EndGamePanel: BasePanel
 				addedCoins.currencyAdded = rewards[i].numberOfRewardedThings;
 				InventoryManager.Instance.AwardCurrency(CurrencyType.Nuts, CurrencyAwardType.Earned,rewards[i].numberOfRewardedThings);
 			}
-			else if (rewards[i].rewardedThing == "EXP")
+			else if (rewards[i].rewardedThing == GameConstants.expRewardLabel)
 			{
 				addedExp = new ExpInformation();
 				addedExp.baseLevel = PlayerLevelManager.Instance.GetCurrentLevel();
@@ -330,7 +330,7 @@ public class EndGamePanel: BasePanel
 
 				if(card != null)
 				{
-					DeckEditor.LoadDeck("PlayerCollection");
+					DeckEditor.LoadDeck(GameConstants.MainUserCollectionName);
 					DeckEditor.AddCardToDeck(card.card.name, 1, 0,false);
 					DeckEditor.SaveDeckChanges();
 					addedCard = card.card.name;
@@ -361,7 +361,7 @@ public class EndGamePanel: BasePanel
 
 			
 
-			if (rewards[i].rewardedThing == "GOLD")
+			if (rewards[i].rewardedThing == GameConstants.coinRewardLabel)
 			{
 				lastShowedContainer = currencyContainer.transform;
 
@@ -377,7 +377,7 @@ public class EndGamePanel: BasePanel
 				currencyContainer.currencyAddedAmnt.gameObject.SetActive(true);
 				currencyContainer.currencyAddedAmnt.text = "+" + addedCoins.currencyAdded.ToString();
 
-				float sliderTweenSpeed = (float)addedCoins.currencyAdded / 20.0f;
+				float sliderTweenSpeed = addedCoins.currencyAdded / GameConstants.currencyTweenSpeed;
 				
 				TweenController.Instance.TweenLabelToValue(currencyContainer.totalCurrencyAmnt, addedCoins.baseCurrency, addedCoins.currencyAdded + addedCoins.baseCurrency, sliderTweenSpeed, string.Empty);
 				yield return new WaitForSeconds(sliderTweenSpeed);
@@ -385,7 +385,7 @@ public class EndGamePanel: BasePanel
 
 				yield return new WaitForSeconds(0.5f);
 			}
-			else if (rewards[i].rewardedThing == "EXP")
+			else if (rewards[i].rewardedThing == GameConstants.expRewardLabel)
 			{
 				lastShowedContainer = levelupContainer.transform;
 
@@ -416,7 +416,7 @@ public class EndGamePanel: BasePanel
 				AudioSource audSrc = null;
 				SoundManager.GetInstance.PlaySoundFromResources(GameConstants.expBarFillPath, SoundManager.SoundType.GUISounds, out audSrc, 1.0f, 1.0f);
 
-				float sliderTweenSpeed = (sliderVal - levelupContainer.expSlider.sliderValue) / 0.75f;
+				float sliderTweenSpeed = (sliderVal - levelupContainer.expSlider.sliderValue) / GameConstants.expBarTweenSpeed;
 				sliderTweenSpeed = System.Math.Abs(sliderTweenSpeed);
 
 				TweenController.Instance.TweenLabelToValue(levelupContainer.totalExpAmnt, addedExp.baseXP, finalValue, sliderTweenSpeed, "/" + addedExp.baseExpToLevel);
@@ -432,7 +432,7 @@ public class EndGamePanel: BasePanel
 					OnLevelUpReward();
 
 					GameEffectController.Instance.PlayEffect(levelupContainer.levelUpEffectAnchor.transform.position, EffectId.PlayerLevelUpEffect);
-					SoundManager.GetInstance.PlaySoundWithDelay( GameConstants.fireworksSoundPath, SoundManager.SoundType.GUISounds, 0.7f);
+					SoundManager.GetInstance.PlaySoundWithDelay( GameConstants.fireworksSoundPath, SoundManager.SoundType.GUISounds, GameConstants.fireworksSoundDelay);
 					SoundManager.GetInstance.PlaySoundFromResources( GameConstants.levelUpSoundPath, SoundManager.SoundType.GUISounds, 1.0f, 1.0f);
 					
 					levelupContainer.expSlider.sliderValue = 0f;
@@ -446,7 +446,7 @@ public class EndGamePanel: BasePanel
 
 					sliderVal = (float)(addedExp.baseXP + expToGain) / (float)addedExp.baseExpToLevel;
 
-					sliderTweenSpeed = (sliderVal - levelupContainer.expSlider.sliderValue) / 0.75f;
+					sliderTweenSpeed = (sliderVal - levelupContainer.expSlider.sliderValue) / GameConstants.expBarTweenSpeed;
 					sliderTweenSpeed = System.Math.Abs(sliderTweenSpeed);
 
 					TweenController.Instance.TweenLabelToValue(levelupContainer.totalExpAmnt, addedExp.baseXP, addedExp.baseXP + expToGain, sliderTweenSpeed, "/" + addedExp.baseExpToLevel);
@@ -456,12 +456,12 @@ public class EndGamePanel: BasePanel
 
 					int currLevel = PlayerLevelManager.Instance.GetCurrentLevel();
 
-					if ( currLevel == 4 || currLevel == 6 || currLevel == 8 || currLevel == 5)
+					if ( currLevel == 4 || currLevel == 6 || currLevel == 8 || currLevel == GameConstants.arenaUnlockLevel)
 					{	
 						string title = "FABULOUS!";
 						string body = string.Empty;
 						
-						if (PlayerLevelManager.Instance.GetCurrentLevel() == 3)
+						if (PlayerLevelManager.Instance.GetCurrentLevel() == GameConstants.upgradeUnlockLevel)
 						{
 							body = "FOR REACHING LEVEL 3 YOU HAVE UNLOCKED CARD UPGRADES!";
 						}
@@ -481,7 +481,7 @@ public class EndGamePanel: BasePanel
 							body = "FOR REACHING LEVEL 8 YOU HAVE UNLOCKED A NEW RESEARCH SLOT!";
 						}
 						
-						else if (PlayerLevelManager.Instance.GetCurrentLevel() == 5)
+						else if (PlayerLevelManager.Instance.GetCurrentLevel() == GameConstants.arenaUnlockLevel)
 						{
 							body = "FOR REACHING LEVEL 5 YOU HAVE UNLOCKED THE FUNDERDOME!";
 						}

@@ -12,7 +12,7 @@ public class PlayerHandPanel : BasePanel
 	
 	public Transform offScreenCardPos;
 	public Transform[] cardHandPositionAnchors;
-	public Transform[] cards = new Transform[5];
+	public Transform[] cards = new Transform[GameConstants.maxCardsInHand];
 
 	public Transform handContainer;
 	public GameObject blocker;
@@ -210,7 +210,7 @@ public class PlayerHandPanel : BasePanel
 			//set name to real card name for comparison
 			c.name = newC.card.name;
 			
-			if (card.cardType == 1)
+			if (card.cardType == (int)CardType.FinalForm)
 			{
 				card.SetComboColor(CurrentGameData.Instance.userData.activatorType);
 			}
@@ -228,7 +228,7 @@ public class PlayerHandPanel : BasePanel
 
 	IEnumerator FlipCardDelay(GameCard gameCard, float delay)
 	{
-		yield return new WaitForSeconds(0.5f);
+		yield return new WaitForSeconds(delay);
 		gameCard.FlipCard(true, 0.35f);
 		yield return new WaitForSeconds(0.1f);
 		gameCard.gameObject.SetActive(true);
@@ -310,7 +310,7 @@ public class PlayerHandPanel : BasePanel
 		
 		int realIndex = num;
 		
-		if (cardCount == 5)
+		if (cardCount == GameConstants.maxCardsInHand)
 		{
 			//set real index to be the opposite of the (5 - current register real index)
 			realIndex = (cardCount - 1) - realIndex;
