@@ -185,11 +185,11 @@ public class PlayerHandPanel : BasePanel
 	{
 		if (CurrentGameData.Instance.userData.deck.cardsInHand.Count < GameConstants.maxCardsInHand && CurrentGameData.Instance.userData.deck.cardsInDeck.Count > 0)
 		{						
-			GameObject c = InGameCardContainer.Instance.GetCard();
+			GameObject cardObject = InGameCardContainer.Instance.GetCard();
 			
 			int nextOpen = GetOpenIndex(); 
 			
-			cards[nextOpen] = c.transform;		   
+			cards[nextOpen] = cardObject.transform;		   
 			
 			cards[nextOpen].transform.parent = cardHandPositionAnchors[nextOpen];	   
 			
@@ -198,17 +198,17 @@ public class PlayerHandPanel : BasePanel
 
 			cards[nextOpen].transform.parent = cardHandPositionAnchors[nextOpen].parent;	  	 
 			
-			CardInfo newC = CurrentGameData.Instance.userData.deck.DrawRandomCard();
+			CardInfo drawnCard = CurrentGameData.Instance.userData.deck.DrawRandomCard();
 			
-			GameCard card = c.GetComponent<GameCard>();
-			card.SetupCard(newC);			
+			GameCard card = cardObject.GetComponent<GameCard>();
+			card.SetupCard(drawnCard);			
 			card.SetSelected(false);		   	   
 			card.SetNoComboBlockerActive(false);
 			card.SetBtn(cardBtnsActive, this.gameObject, nextOpen);
 			card.FlipCard(false, 0f);							   
 			
 			//set name to real card name for comparison
-			c.name = newC.card.name;
+			cardObject.name = drawnCard.card.name;
 			
 			if (card.cardType == (int)CardType.FinalForm)
 			{
@@ -216,7 +216,7 @@ public class PlayerHandPanel : BasePanel
 			}
 			
 			//broadcast event
-			GameEvents.Instance.CardDrawn(newC.card.name);
+			GameEvents.Instance.CardDrawn(drawnCard.card.name);
 			
 			SlideCardToNewPosition(nextOpen);
 			
@@ -281,34 +281,34 @@ public class PlayerHandPanel : BasePanel
 		return indx;
 	}
 
-	public GameObject RemoveCardFromHand(int num)
+	public GameObject RemoveCardFromHand(int index)
 	{
 		GameObject cardRemoved = null;
 
-		if (num < cards.Length && num >= 0 && cards[num] != null)
+		if (index < cards.Length && index >= 0 && cards[index] != null)
 		{		
-			Debug.Log("Card Real Index: " + num);
-			Debug.Log("Removing Card: " + GetRealCardIndex(num));
+			Debug.Log("Card Real Index: " + index);
+			Debug.Log("Removing Card: " + GetRealCardIndex(index));
 			
-			CurrentGameData.Instance.userData.deck.PlayCard(CurrentGameData.Instance.userData.deck.cardsInHand[GetRealCardIndex(num)]);   
+			CurrentGameData.Instance.userData.deck.PlayCard(CurrentGameData.Instance.userData.deck.cardsInHand[GetRealCardIndex(index)]);   
 			
-			cardRemoved = cards[num].gameObject;
+			cardRemoved = cards[index].gameObject;
 
 			InGameCardContainer.Instance.DestroyCard(cardRemoved);
 			
-			cards[num] = null;
+			cards[index] = null;
 		}
 
-		lastRemovedIndex = num;
+		lastRemovedIndex = index;
 
 		return cardRemoved;
 	}
 
-	int GetRealCardIndex(int num)
+	int GetRealCardIndex(int index)
 	{
 		int cardCount = CurrentGameData.Instance.userData.deck.cardsInHand.Count;
 		
-		int realIndex = num;
+		int realIndex = index;
 		
 		if (cardCount == GameConstants.maxCardsInHand)
 		{
@@ -325,7 +325,7 @@ public class PlayerHandPanel : BasePanel
 			}
 			else
 			{
-				//set realindex to (count - num pressed)
+				//set realindex to (count - index pressed)
 				realIndex = cardCount - realIndex;
 			}
 		}
@@ -402,7 +402,6 @@ public class PlayerHandPanel : BasePanel
 	{
 		if (card != null)
 		{
-			float timeStarted = Time.time;
 			Vector3 curPos = card.position;
 			float duration = 0f;
 			float dist = Vector3.Distance(curPos, pos);

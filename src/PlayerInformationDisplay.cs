@@ -123,8 +123,8 @@ public class PlayerInformationDisplay : MonoBehaviour
 	private IEnumerator DecrementShield(PlayerData data, int dmg)
 	{
 		
-		int damageDone = 0;
-		for(damageDone=1;damageDone<=dmg;damageDone++)
+		int absorbed = 0;
+		for(absorbed=1;absorbed<=dmg;absorbed++)
 		{
 			data.currentShield--;
 			shieldVal.text = data.currentShield.ToString();
@@ -136,7 +136,7 @@ public class PlayerInformationDisplay : MonoBehaviour
 		if(data.currentShield<=0)
 			RemoveShield(data);
 		
-		TakeRemainingDamage(Mathf.Clamp(dmg-damageDone,0,100),data);
+		TakeRemainingDamage(Mathf.Clamp(dmg-absorbed,0,100),data);
 		
 	}
 	
