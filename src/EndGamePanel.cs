@@ -109,7 +109,7 @@ public class EndGamePanel: BasePanel
 		addedCoins.baseCurrency += amount;
 	}
 
-	public void SetupPanel(Color col, string titleTex, List<Reward> rewards)
+	public void SetupPanel(Color col, string titleText, List<Reward> rewards)
 	{
 		SetupBackground(CurrentGameData.Instance.gameData.currentMatchType);
 		
@@ -135,7 +135,7 @@ public class EndGamePanel: BasePanel
 		}
 
 		bg.color = col;
-		title.text = titleTex;
+		title.text = titleText;
 		endGameText.text = string.Empty;
 
 		StartCoroutine(EndGameDisplayProcedure(rewards));
