@@ -12,7 +12,7 @@ public class PlayerHandPanel : BasePanel
 	
 	public Transform offScreenCardPos;
 	public Transform[] cardHandPositionAnchors;
-	public Transform[] cards = new Transform[5];
+	public Transform[] cards = new Transform[GameConstants.maxCardsInHand];
 
 	public Transform handContainer;
 	public GameObject blocker;
@@ -185,11 +185,11 @@ public class PlayerHandPanel : BasePanel
 	{
 		if (CurrentGameData.Instance.userData.deck.cardsInHand.Count < GameConstants.maxCardsInHand && CurrentGameData.Instance.userData.deck.cardsInDeck.Count > 0)
 		{						
-			GameObject c = InGameCardContainer.Instance.GetCard();
+			GameObject cardObject = InGameCardContainer.Instance.GetCard();
 			
 			int nextOpen = GetOpenIndex(); 
 			
-			cards[nextOpen] = c.transform;		   
+			cards[nextOpen] = cardObject.transform;		   
 			
 			cards[nextOpen].transform.parent = cardHandPositionAnchors[nextOpen];	   
 			
@@ -198,25 +198,25 @@ public class PlayerHandPanel : BasePanel
 
 			cards[nextOpen].transform.parent = cardHandPositionAnchors[nextOpen].parent;	  	 
 			
-			CardInfo newC = CurrentGameData.Instance.userData.deck.DrawRandomCard();
+			CardInfo drawnCard = CurrentGameData.Instance.userData.deck.DrawRandomCard();
 			
-			GameCard card = c.GetComponent<GameCard>();
-			card.SetupCard(newC);			
+			GameCard card = cardObject.GetComponent<GameCard>();
+			card.SetupCard(drawnCard);			
 			card.SetSelected(false);		   	   
 			card.SetNoComboBlockerActive(false);
 			card.SetBtn(cardBtnsActive, this.gameObject, nextOpen);
 			card.FlipCard(false, 0f);							   
 			
 			//set name to real card name for comparison
-			c.name = newC.card.name;
+			cardObject.name = drawnCard.card.name;
 			
-			if (card.cardType == 1)
+			if (card.cardType == (int)CardType.FinalForm)
 			{
 				card.SetComboColor(CurrentGameData.Instance.userData.activatorType);
 			}
 			
 			//broadcast event
-			GameEvents.Instance.CardDrawn(newC.card.name);
+			GameEvents.Instance.CardDrawn(drawnCard.card.name);
 			
 			SlideCardToNewPosition(nextOpen);
 			
@@ -228,7 +228,7 @@ public class PlayerHandPanel : BasePanel
 
 	IEnumerator FlipCardDelay(GameCard gameCard, float delay)
 	{
-		yield return new WaitForSeconds(0.5f);
+		yield return new WaitForSeconds(delay);
 		gameCard.FlipCard(true, 0.35f);
 		yield return new WaitForSeconds(0.1f);
 		gameCard.gameObject.SetActive(true);
@@ -281,36 +281,36 @@ public class PlayerHandPanel : BasePanel
 		return indx;
 	}
 
-	public GameObject RemoveCardFromHand(int num)
+	public GameObject RemoveCardFromHand(int index)
 	{
 		GameObject cardRemoved = null;
 
-		if (num < cards.Length && num >= 0 && cards[num] != null)
+		if (index < cards.Length && index >= 0 && cards[index] != null)
 		{		
-			Debug.Log("Card Real Index: " + num);
-			Debug.Log("Removing Card: " + GetRealCardIndex(num));
+			Debug.Log("Card Real Index: " + index);
+			Debug.Log("Removing Card: " + GetRealCardIndex(index));
 			
-			CurrentGameData.Instance.userData.deck.PlayCard(CurrentGameData.Instance.userData.deck.cardsInHand[GetRealCardIndex(num)]);   
+			CurrentGameData.Instance.userData.deck.PlayCard(CurrentGameData.Instance.userData.deck.cardsInHand[GetRealCardIndex(index)]);   
 			
-			cardRemoved = cards[num].gameObject;
+			cardRemoved = cards[index].gameObject;
 
 			InGameCardContainer.Instance.DestroyCard(cardRemoved);
 			
-			cards[num] = null;
+			cards[index] = null;
 		}
 
-		lastRemovedIndex = num;
+		lastRemovedIndex = index;
 
 		return cardRemoved;
 	}
 
-	int GetRealCardIndex(int num)
+	int GetRealCardIndex(int index)
 	{
 		int cardCount = CurrentGameData.Instance.userData.deck.cardsInHand.Count;
 		
-		int realIndex = num;
+		int realIndex = index;
 		
-		if (cardCount == 5)
+		if (cardCount == GameConstants.maxCardsInHand)
 		{
 			//set real index to be the opposite of the (5 - current register real index)
 			realIndex = (cardCount - 1) - realIndex;
@@ -325,7 +325,7 @@ public class PlayerHandPanel : BasePanel
 			}
 			else
 			{
-				//set realindex to (count - num pressed)
+				//set realindex to (count - index pressed)
 				realIndex = cardCount - realIndex;
 			}
 		}
@@ -402,7 +402,6 @@ public class PlayerHandPanel : BasePanel
 	{
 		if (card != null)
 		{
-			float timeStarted = Time.time;
 			Vector3 curPos = card.position;
 			float duration = 0f;
 			float dist = Vector3.Distance(curPos, pos);
