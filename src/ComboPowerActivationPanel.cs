@@ -84,11 +84,11 @@ public class ComboPowerActivationPanel : BasePanel
 		int type = gameCard.cardType;
 
 		float activatorTravelTime = 0.5f;
-		if ((type == 0
+		if ((type == GlobalDefines.CardType.ComboPiece
 		   && data.userLeftCombo != null && data.userRightCombo != null)
-			|| type == 1)
+			|| type == GlobalDefines.CardType.Base)
 		{
-			if (type == 0)
+			if (type == GlobalDefines.CardType.ComboPiece)
 			{
 				Transform comboPointParent = infoDisplay.GetAvailableComboSlot();
 				bool destroyOnLand = (comboPointParent.childCount > 1);
@@ -174,16 +174,14 @@ public class ComboPowerActivationPanel : BasePanel
 		}
 		else
 		{
-			GameCard gameCardLink = card.GetComponent<GameCard>();
-
 			for (int i = 0; i < data.currentComboPoints; i++)
 			{
 				GameEffectController.Instance.PlayEffect(infoDisplay.comboPointHolders[i].transform.position + Vector3.forward * -0.5f,
 					EffectId.PlayerComboPointsLost_Bar, infoDisplay.comboPointHolders[i].transform);
 			}
 
-			GameEffectController.Instance.PlayEffect(gameCardLink.cardObj.activeObj.transform.position + Vector3.forward * -0.5f,
-				EffectId.PlayerComboPointsLost_CardIcon, gameCardLink.cardObj.activeObj.transform);
+			GameEffectController.Instance.PlayEffect(gameCard.cardObj.activeObj.transform.position + Vector3.forward * -0.5f,
+				EffectId.PlayerComboPointsLost_CardIcon, gameCard.cardObj.activeObj.transform);
 
 			gameCard.cardObj.activeObj.gameObject.SetActive(false);
 

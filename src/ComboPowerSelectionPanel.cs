@@ -77,7 +77,7 @@ public class ComboPowerSelectionPanel : BasePanel
 		SoundManager.GetInstance.PlaySoundFromResources(GameConstants.checkSoundPath, SoundManager.SoundType.GUISounds, 1f, 1f);
 		if (TutorialPanel.Instance.IsMainSequence())
 		{
-			Debug.LogError((object)("Starter deck set to " + text + " with index " + (int)userActivatorType));
+			Debug.LogError("Starter deck set to " + text + " with index " + (int)userActivatorType);
 			KeychainPrefs.SetInt(DataKeys.TUTORIAL_TYPE_CHOSEN_KEY, (int)userActivatorType);
 			KeychainPrefs.SetString(DataKeys.TUTORIAL_DECK_CHOSEN_KEY, text);
 			TutorialPanel.Instance.MainSequence();

@@ -102,8 +102,7 @@ public class ComboRevealPanel : BasePanel
 			}
 		}
 		
-		GameCard userCard = null;
-		userCard = CreateAndSetupCard(cardFinalPosition, CurrentGameData.Instance.userData.userFinalCombo);
+		GameCard userCard = CreateAndSetupCard(cardFinalPosition, CurrentGameData.Instance.userData.userFinalCombo);
 
 		if (leftCard != null && rightCard != null)
 		{
@@ -145,8 +144,7 @@ public class ComboRevealPanel : BasePanel
 
 		//setup opponents card
 		
-		CardInfo opponentFinalCombo = new CardInfo();
-		opponentFinalCombo = CurrentGameData.Instance.opponentData.userFinalCombo;
+		CardInfo opponentFinalCombo = CurrentGameData.Instance.opponentData.userFinalCombo;
 
 		Transform opponentCardTrans = CreateAndSetupCard(opponentCardStartPosition, opponentFinalCombo, true).transform;
 

@@ -123,7 +123,7 @@ public class ResearchSelectPanel : BasePanel {
 	
 	public void CardSelected(GameCard card, GameObject cardObj) {
 
-		if(card.cardType == 1) {
+		if(card.cardType == GlobalDefines.CardType.Base) {
 			DialogueDisplayPanel.Instance.ShowMessage("No Combo".ToUpper(), "Prism Bots cannot be used in combos!".ToUpper(), false);
 			return;
 		}
@@ -239,7 +239,7 @@ public class ResearchSelectPanel : BasePanel {
 			foreach(Transform obj in containers) {
 				GameCard targetGameCard = obj.GetComponent<CardDeckEditContainer>().gameCard;
 
-				if(targetGameCard.cardType != 1){
+				if(targetGameCard.cardType != GlobalDefines.CardType.Base){
 					bool comboExists = ComboManager.Instance.ComboExists(currentPrimaryCard.cardName, targetGameCard.cardName);
 					bool comboSearching = ComboManager.Instance.ComboResearching(currentPrimaryCard.cardName, targetGameCard.cardName);
 					bool comboKnown = ComboManager.Instance.ComboKnown(currentPrimaryCard.cardName, targetGameCard.cardName);
@@ -267,7 +267,7 @@ public class ResearchSelectPanel : BasePanel {
 			Transform[] containers = cardViewAddControl.GetCardContainerList();
 			foreach(Transform obj in containers) {
 				GameCard targetGameCard = obj.GetComponent<CardDeckEditContainer>().gameCard;
-				if(targetGameCard.cardType != 1){
+				if(targetGameCard.cardType != GlobalDefines.CardType.Base){
 					//Resetting every each time.
 					targetGameCard.SetResearchingBanner(false);
 					targetGameCard.SetLearnedComboBanner(false);
