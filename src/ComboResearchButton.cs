@@ -46,7 +46,7 @@ public class ComboResearchButton : MonoBehaviour {
         researchEndTime = t;
     }
 
-    public DateTime GetTimeLeft() {
+    public DateTime GetResearchEndTime() {
         return researchEndTime;
     }
 

@@ -100,9 +100,9 @@ public class ComboResearchPanel : BasePanel
         }
     }
 
-    private void SetupResearchBtn(int num)
+    private void SetupResearchBtn(int btn)
     {
-        comboBtns[num].SetIsResearching(KeychainPrefs.HasKey("RAINBOWBOTS_Research_EndTime_Slot_" + num));
+        comboBtns[btn].SetIsResearching(KeychainPrefs.HasKey("RAINBOWBOTS_Research_EndTime_Slot_" + btn));
 
         int playerLevel = PlayerLevelManager.Instance.GetCurrentLevel();
 
@@ -131,17 +131,17 @@ public class ComboResearchPanel : BasePanel
             flashObject[1].SetActive(false);
         }
 
-        if (comboBtns[num].isResearching)
+        if (comboBtns[btn].isResearching)
         {
-            flashObject[num].SetActive(false);
-            string dateStr = KeychainPrefs.GetString("RAINBOWBOTS_Research_EndTime_Slot_" + num);
-            int colorType = KeychainPrefs.GetInt(researchTypeKey + num);
-            comboBtns[num].SetResearchRarity((CardRarity)colorType);
+            flashObject[btn].SetActive(false);
+            string dateStr = KeychainPrefs.GetString("RAINBOWBOTS_Research_EndTime_Slot_" + btn);
+            int rarity = KeychainPrefs.GetInt(researchTypeKey + btn);
+            comboBtns[btn].SetResearchRarity((CardRarity)rarity);
 
             DateTime parsedTime = DateTime.MinValue;
             if (DateTime.TryParse(dateStr, out parsedTime))
             {
-                comboBtns[num].SetResearchEndTime(parsedTime);
+                comboBtns[btn].SetResearchEndTime(parsedTime);
             }
             else
             {
@@ -213,16 +213,16 @@ public class ComboResearchPanel : BasePanel
     public void StartResearch(int btn, string leftCard, string rightCard, string resultCard)
     {
 
-        DateTime currentTime = this.currentTime;
-        CardRarity type = CardContainer.Instance.GetCard(resultCard).card.cardRarity;
-        currentTime = currentTime.AddHours(GameConstants.rarityResearchOffsets[((int)type)]);
+        DateTime endTime = currentTime;
+        CardRarity rarity = CardContainer.Instance.GetCard(resultCard).card.cardRarity;
+        endTime = endTime.AddHours(GameConstants.rarityResearchOffsets[((int)rarity)]);
 
         KeychainPrefs.SetString(researchLeftSlotKey + btn, leftCard);
         KeychainPrefs.SetString(researchRightSlotKey + btn, rightCard);
         KeychainPrefs.SetString(researchResultSlotKey + btn, resultCard);
 
-        KeychainPrefs.SetString("RAINBOWBOTS_Research_EndTime_Slot_" + btn, currentTime.ToString());
-        KeychainPrefs.SetInt(researchTypeKey + btn, ((int)type));
+        KeychainPrefs.SetString("RAINBOWBOTS_Research_EndTime_Slot_" + btn, endTime.ToString());
+        KeychainPrefs.SetInt(researchTypeKey + btn, ((int)rarity));
 
         ComboManager.Instance.SetComboResearching(leftCard, rightCard);
 
@@ -363,18 +363,18 @@ public class ComboResearchPanel : BasePanel
 
     public DateTime GetCompletionTime()
     {
-        DateTime highestCompletionTime = DateTime.MaxValue;
+        DateTime soonestCompletionTime = DateTime.MaxValue;
 
         foreach (ComboResearchButton comboBtn in comboBtns)
         {
-            DateTime nextCompleteTime = comboBtn.GetTimeLeft();
-            if (comboBtn.isResearching && nextCompleteTime > System.DateTime.Now && nextCompleteTime < highestCompletionTime)
+            DateTime nextCompleteTime = comboBtn.GetResearchEndTime();
+            if (comboBtn.isResearching && nextCompleteTime > System.DateTime.Now && nextCompleteTime < soonestCompletionTime)
             {
-                highestCompletionTime = nextCompleteTime;
+                soonestCompletionTime = nextCompleteTime;
             }
         }
 
-        return highestCompletionTime;
+        return soonestCompletionTime;
     }
 
     public List<DateTime> GetCompletionTimes()
@@ -386,7 +386,7 @@ public class ComboResearchPanel : BasePanel
             {
                 if (comboBtn.isResearching)
                 {
-                    timesList.Add(comboBtn.GetTimeLeft());
+                    timesList.Add(comboBtn.GetResearchEndTime());
                 }
             }
         }
