@@ -717,11 +717,11 @@ public class ComboInspectionPanel : BasePanel
     /// <returns></returns>
     public GameObject AddCardToTransform(Transform trans)
     {
-        GameObject m_obj = InGameCardContainer.Instance.GetCard();
-        m_obj.transform.parent = trans;
-        m_obj.transform.position = trans.transform.position;
-        m_obj.transform.localScale = new Vector3(1, 1, 1);
-        return m_obj;
+        GameObject card = InGameCardContainer.Instance.GetCard();
+        card.transform.parent = trans;
+        card.transform.position = trans.transform.position;
+        card.transform.localScale = new Vector3(1, 1, 1);
+        return card;
     }
 
     /// <summary>
@@ -773,13 +773,13 @@ public class ComboInspectionPanel : BasePanel
     //animscontroller just needs to control the card stuff
     public void HighlightCard(string card)
     {
-        int finder = 0;
+        int cardIndex = 0;
         for (int i = 0; i < hand.Length; i++)
         {
             if (hand[i].cardName == card)
-                finder = i;
+                cardIndex = i;
         }
-        HighlightController.Instance.HighlightCard(handCardPlaces[finder], card);
+        HighlightController.Instance.HighlightCard(handCardPlaces[cardIndex], card);
     }
 
     public void HighlightCard(GameObject card)

@@ -8,11 +8,11 @@ public class ComboPowerCharacterController : MonoBehaviour
 	public Transform collectComboTarget;
 	public UITexture tex;
 
-	public void SetShowCharacter(bool show,float T){
+	public void SetShowCharacter(bool show,float tweenTime){
 		if(show){
-		TweenController.Instance.TweenTransToPos(characterTrans,shownAnchor.position,T);
+		TweenController.Instance.TweenTransToPos(characterTrans,shownAnchor.position,tweenTime);
 		}else{
-		TweenController.Instance.TweenTransToPos(characterTrans,hiddenAnchor.position,T);
+		TweenController.Instance.TweenTransToPos(characterTrans,hiddenAnchor.position,tweenTime);
 		}
 	}
 

@@ -46,11 +46,11 @@ public class ComboPowerSelectionPanel : BasePanel
 
 	private void UpdateCurrentButtonState(PlayerActivatorType userActivatorType)
 	{
-		string text = string.Empty;
+		string starterDeck = string.Empty;
 		switch (userActivatorType)
 		{
 		case PlayerActivatorType.Red:
-			text = "Starter_Damage";
+			starterDeck = "Starter_Damage";
 			redBtn.isEnabled = false;
 			redBtn.gameObject.SetActive(false);
 			redBtn.gameObject.SetActive(true);
@@ -58,7 +58,7 @@ public class ComboPowerSelectionPanel : BasePanel
 			greenBtn.isEnabled = true;
 			break;
 		case PlayerActivatorType.Blue:
-			text = "Starter_Healing";
+			starterDeck = "Starter_Healing";
 			redBtn.isEnabled = true;
 			blueBtn.isEnabled = false;
 			blueBtn.gameObject.SetActive(false);
@@ -66,7 +66,7 @@ public class ComboPowerSelectionPanel : BasePanel
 			greenBtn.isEnabled = true;
 			break;
 		case PlayerActivatorType.Green:
-			text = "Starter_Boost";
+			starterDeck = "Starter_Boost";
 			redBtn.isEnabled = true;
 			blueBtn.isEnabled = true;
 			greenBtn.isEnabled = false;
@@ -77,9 +77,9 @@ public class ComboPowerSelectionPanel : BasePanel
 		SoundManager.GetInstance.PlaySoundFromResources(GameConstants.checkSoundPath, SoundManager.SoundType.GUISounds, 1f, 1f);
 		if (TutorialPanel.Instance.IsMainSequence())
 		{
-			Debug.LogError("Starter deck set to " + text + " with index " + (int)userActivatorType);
+			Debug.LogError("Starter deck set to " + starterDeck + " with index " + (int)userActivatorType);
 			KeychainPrefs.SetInt(DataKeys.TUTORIAL_TYPE_CHOSEN_KEY, (int)userActivatorType);
-			KeychainPrefs.SetString(DataKeys.TUTORIAL_DECK_CHOSEN_KEY, text);
+			KeychainPrefs.SetString(DataKeys.TUTORIAL_DECK_CHOSEN_KEY, starterDeck);
 			TutorialPanel.Instance.MainSequence();
 		}
 	}

@@ -115,9 +115,9 @@ public class ComboRevealPanel : BasePanel
 			GameEffectController.Instance.PlayEffect(cardFinalPosition.position + (Vector3.forward * -1.5f), EffectId.ComboMade, cardFinalPosition.transform);
 		}
 
-		bool showMerg = leftCard != null && rightCard != null;
+		bool showMerge = leftCard != null && rightCard != null;
 
-		if (showMerg)
+		if (showMerge)
 		{
 			userCard.cardObj.activLetter2.gameObject.SetActive(true);
 			userCard.cardObj.activLetter2.enabled = true;
@@ -137,7 +137,7 @@ public class ComboRevealPanel : BasePanel
 		
 		yield return new WaitForSeconds(cardTweenTime);
 		
-		if (showMerg)
+		if (showMerge)
 		{
 			yield return StartCoroutine(PlayPrismMerge(userCard, CurrentGameData.Instance.userData));
 		}

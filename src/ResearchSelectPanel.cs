@@ -236,8 +236,8 @@ public class ResearchSelectPanel : BasePanel {
 		if(currentPrimaryCard != null) {
 			Transform[] containers = cardViewAddControl.GetCardContainerList();
 
-			foreach(Transform obj in containers) {
-				GameCard targetGameCard = obj.GetComponent<CardDeckEditContainer>().gameCard;
+			foreach(Transform container in containers) {
+				GameCard targetGameCard = container.GetComponent<CardDeckEditContainer>().gameCard;
 
 				if(targetGameCard.cardType != GlobalDefines.CardType.Base){
 					bool comboExists = ComboManager.Instance.ComboExists(currentPrimaryCard.cardName, targetGameCard.cardName);
@@ -265,8 +265,8 @@ public class ResearchSelectPanel : BasePanel {
 			
 		} else {
 			Transform[] containers = cardViewAddControl.GetCardContainerList();
-			foreach(Transform obj in containers) {
-				GameCard targetGameCard = obj.GetComponent<CardDeckEditContainer>().gameCard;
+			foreach(Transform container in containers) {
+				GameCard targetGameCard = container.GetComponent<CardDeckEditContainer>().gameCard;
 				if(targetGameCard.cardType != GlobalDefines.CardType.Base){
 					//Resetting every each time.
 					targetGameCard.SetResearchingBanner(false);
