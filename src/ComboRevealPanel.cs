@@ -102,8 +102,7 @@ public class ComboRevealPanel : BasePanel
 			}
 		}
 		
-		GameCard userCard = null;
-		userCard = CreateAndSetupCard(cardFinalPosition, CurrentGameData.Instance.userData.userFinalCombo);
+		GameCard userCard = CreateAndSetupCard(cardFinalPosition, CurrentGameData.Instance.userData.userFinalCombo);
 
 		if (leftCard != null && rightCard != null)
 		{
@@ -116,9 +115,9 @@ public class ComboRevealPanel : BasePanel
 			GameEffectController.Instance.PlayEffect(cardFinalPosition.position + (Vector3.forward * -1.5f), EffectId.ComboMade, cardFinalPosition.transform);
 		}
 
-		bool showMerg = leftCard != null && rightCard != null;
+		bool showMerge = leftCard != null && rightCard != null;
 
-		if (showMerg)
+		if (showMerge)
 		{
 			userCard.cardObj.activLetter2.gameObject.SetActive(true);
 			userCard.cardObj.activLetter2.enabled = true;
@@ -138,15 +137,14 @@ public class ComboRevealPanel : BasePanel
 		
 		yield return new WaitForSeconds(cardTweenTime);
 		
-		if (showMerg)
+		if (showMerge)
 		{
 			yield return StartCoroutine(PlayPrismMerge(userCard, CurrentGameData.Instance.userData));
 		}
 
 		//setup opponents card
 		
-		CardInfo opponentFinalCombo = new CardInfo();
-		opponentFinalCombo = CurrentGameData.Instance.opponentData.userFinalCombo;
+		CardInfo opponentFinalCombo = CurrentGameData.Instance.opponentData.userFinalCombo;
 
 		Transform opponentCardTrans = CreateAndSetupCard(opponentCardStartPosition, opponentFinalCombo, true).transform;
 

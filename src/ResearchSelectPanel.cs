@@ -123,7 +123,7 @@ public class ResearchSelectPanel : BasePanel {
 	
 	public void CardSelected(GameCard card, GameObject cardObj) {
 
-		if(card.cardType == 1) {
+		if(card.cardType == GlobalDefines.CardType.Base) {
 			DialogueDisplayPanel.Instance.ShowMessage("No Combo".ToUpper(), "Prism Bots cannot be used in combos!".ToUpper(), false);
 			return;
 		}
@@ -236,10 +236,10 @@ public class ResearchSelectPanel : BasePanel {
 		if(currentPrimaryCard != null) {
 			Transform[] containers = cardViewAddControl.GetCardContainerList();
 
-			foreach(Transform obj in containers) {
-				GameCard targetGameCard = obj.GetComponent<CardDeckEditContainer>().gameCard;
+			foreach(Transform container in containers) {
+				GameCard targetGameCard = container.GetComponent<CardDeckEditContainer>().gameCard;
 
-				if(targetGameCard.cardType != 1){
+				if(targetGameCard.cardType != GlobalDefines.CardType.Base){
 					bool comboExists = ComboManager.Instance.ComboExists(currentPrimaryCard.cardName, targetGameCard.cardName);
 					bool comboSearching = ComboManager.Instance.ComboResearching(currentPrimaryCard.cardName, targetGameCard.cardName);
 					bool comboKnown = ComboManager.Instance.ComboKnown(currentPrimaryCard.cardName, targetGameCard.cardName);
@@ -265,9 +265,9 @@ public class ResearchSelectPanel : BasePanel {
 			
 		} else {
 			Transform[] containers = cardViewAddControl.GetCardContainerList();
-			foreach(Transform obj in containers) {
-				GameCard targetGameCard = obj.GetComponent<CardDeckEditContainer>().gameCard;
-				if(targetGameCard.cardType != 1){
+			foreach(Transform container in containers) {
+				GameCard targetGameCard = container.GetComponent<CardDeckEditContainer>().gameCard;
+				if(targetGameCard.cardType != GlobalDefines.CardType.Base){
 					//Resetting every each time.
 					targetGameCard.SetResearchingBanner(false);
 					targetGameCard.SetLearnedComboBanner(false);
