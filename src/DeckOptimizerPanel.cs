@@ -95,15 +95,14 @@ public class DeckOptimizerPanel : BasePanel
 	{
 		deckCards = new List<CardInfo>();
 		leftoverCards = new List<CardInfo>();
-		List<CardInfo> list = new List<CardInfo>();
-		list = GetOptimizedDeck();
-		foreach (CardInfo item in list)
+		List<CardInfo> optimizedDeck = GetOptimizedDeck();
+		foreach (CardInfo item in optimizedDeck)
 		{
 			deckContainer.AddCard(item, null, false);
 		}
-		deckCards = list;
+		deckCards = optimizedDeck;
 		Deck deck = new Deck(GameConstants.MainUserDeckName);
-		Deck deck2 = new Deck("PlayerCollection");
+		Deck collection = new Deck("PlayerCollection");
 		if (deck != null)
 		{
 			for (int i = 0; i < deck.cardsInDeck.Count; i++)
@@ -111,27 +110,27 @@ public class DeckOptimizerPanel : BasePanel
 				leftoverCards.Add(deck.cardsInDeck[i]);
 			}
 		}
-		if (deck2 != null)
+		if (collection != null)
 		{
-			for (int j = 0; j < deck2.cardsInDeck.Count; j++)
+			for (int j = 0; j < collection.cardsInDeck.Count; j++)
 			{
-				leftoverCards.Add(deck2.cardsInDeck[j]);
+				leftoverCards.Add(collection.cardsInDeck[j]);
 			}
 		}
 		foreach (CardInfo deckCard in deckCards)
 		{
 			int index = 0;
-			bool flag = false;
+			bool found = false;
 			for (int k = 0; k < leftoverCards.Count; k++)
 			{
 				if (leftoverCards[k].cardId.Equals(deckCard.cardId) && leftoverCards[k].cardLevel.Equals(deckCard.cardLevel))
 				{
 					index = k;
-					flag = true;
+					found = true;
 					break;
 				}
 			}
-			if (flag)
+			if (found)
 			{
 				leftoverCards.Remove(leftoverCards[index]);
 			}
@@ -160,176 +159,175 @@ public class DeckOptimizerPanel : BasePanel
 
 	private List<CardInfo> GetOptimizedDeck()
 	{
-		List<CardInfo> list = new List<CardInfo>();
-		List<CardInfo> list2 = new List<CardInfo>();
-		List<CardInfo> list3 = new List<CardInfo>();
-		List<CardCombo> list4 = new List<CardCombo>();
-		list4 = ComboManager.Instance.GetDiscoveredComboList();
+		List<CardInfo> optimizedDeck = new List<CardInfo>();
+		List<CardInfo> pieces = new List<CardInfo>();
+		List<CardInfo> finalForms = new List<CardInfo>();
+		List<CardCombo> combos = ComboManager.Instance.GetDiscoveredComboList();
 		Deck deck = new Deck(GameConstants.MainUserDeckName);
-		Deck deck2 = new Deck("PlayerCollection");
+		Deck collection = new Deck("PlayerCollection");
 		if (deck != null)
 		{
 			for (int i = 0; i < deck.cardsInDeck.Count; i++)
 			{
 				if (deck.cardsInDeck[i].cardType == CardType.Normal)
 				{
-					list2.Add(deck.cardsInDeck[i]);
+					pieces.Add(deck.cardsInDeck[i]);
 				}
 				else if (deck.cardsInDeck[i].cardType == CardType.FinalForm)
 				{
-					list3.Add(deck.cardsInDeck[i]);
+					finalForms.Add(deck.cardsInDeck[i]);
 				}
 			}
 		}
-		if (deck2 != null)
+		if (collection != null)
 		{
-			for (int j = 0; j < deck2.cardsInDeck.Count; j++)
+			for (int j = 0; j < collection.cardsInDeck.Count; j++)
 			{
-				if (deck2.cardsInDeck[j].cardType == CardType.Normal)
+				if (collection.cardsInDeck[j].cardType == CardType.Normal)
 				{
-					list2.Add(deck2.cardsInDeck[j]);
+					pieces.Add(collection.cardsInDeck[j]);
 				}
-				else if (deck2.cardsInDeck[j].cardType == CardType.FinalForm)
+				else if (collection.cardsInDeck[j].cardType == CardType.FinalForm)
 				{
-					list3.Add(deck2.cardsInDeck[j]);
+					finalForms.Add(collection.cardsInDeck[j]);
 				}
 			}
 		}
-		for (int k = 1; k < list3.Count; k++)
+		for (int k = 1; k < finalForms.Count; k++)
 		{
-			for (int l = 0; l < list3.Count - k; l++)
+			for (int l = 0; l < finalForms.Count - k; l++)
 			{
-				if (list3[l].getValue() < list3[l + 1].getValue())
+				if (finalForms[l].getValue() < finalForms[l + 1].getValue())
 				{
-					CardInfo value = list3[l];
-					list3[l] = list3[l + 1];
-					list3[l + 1] = value;
+					CardInfo value = finalForms[l];
+					finalForms[l] = finalForms[l + 1];
+					finalForms[l + 1] = value;
 				}
 			}
 		}
-		for (int m = 1; m < list2.Count; m++)
+		for (int m = 1; m < pieces.Count; m++)
 		{
-			for (int n = 0; n < list2.Count - m; n++)
+			for (int n = 0; n < pieces.Count - m; n++)
 			{
-				if (list2[n].cardLevel < list2[n + 1].cardLevel)
+				if (pieces[n].cardLevel < pieces[n + 1].cardLevel)
 				{
-					CardInfo value2 = list2[n];
-					list2[n] = list2[n + 1];
-					list2[n + 1] = value2;
+					CardInfo value = pieces[n];
+					pieces[n] = pieces[n + 1];
+					pieces[n + 1] = value;
 				}
 			}
 		}
-		for (int num = 1; num < list4.Count; num++)
+		for (int i = 1; i < combos.Count; i++)
 		{
-			for (int num2 = 0; num2 < list4.Count - num; num2++)
+			for (int j = 0; j < combos.Count - i; j++)
 			{
-				if (CardContainer.Instance.GetCard(1, list4[num2].cardF).getValue() < CardContainer.Instance.GetCard(1, list4[num2 + 1].cardF).getValue())
+				if (CardContainer.Instance.GetCard(1, combos[j].cardF).getValue() < CardContainer.Instance.GetCard(1, combos[j + 1].cardF).getValue())
 				{
-					CardCombo value3 = list4[num2];
-					list4[num2] = list4[num2 + 1];
-					list4[num2 + 1] = value3;
+					CardCombo value = combos[j];
+					combos[j] = combos[j + 1];
+					combos[j + 1] = value;
 				}
 			}
 		}
-		List<int> list5 = new List<int>();
-		foreach (CardInfo item in list2)
+		List<int> pieceIds = new List<int>();
+		foreach (CardInfo item in pieces)
 		{
-			list5.Add(item.cardId);
+			pieceIds.Add(item.cardId);
 		}
-		foreach (CardCombo item2 in list4)
+		foreach (CardCombo combo in combos)
 		{
-			CardInfo card = CardContainer.Instance.GetCard(1, item2.cardF);
-			CardInfo card2 = CardContainer.Instance.GetCard(0, item2.cardL);
-			CardInfo card3 = CardContainer.Instance.GetCard(0, item2.cardR);
-			if (!list5.Contains(card2.cardId) || !list5.Contains(card3.cardId))
+			CardInfo finalForm = CardContainer.Instance.GetCard(1, combo.cardF);
+			CardInfo leftPiece = CardContainer.Instance.GetCard(0, combo.cardL);
+			CardInfo rightPiece = CardContainer.Instance.GetCard(0, combo.cardR);
+			if (!pieceIds.Contains(leftPiece.cardId) || !pieceIds.Contains(rightPiece.cardId))
 			{
 				continue;
 			}
-			CardInfo cardInfo = null;
-			CardInfo cardInfo2 = null;
-			for (int num3 = 0; num3 < list2.Count; num3++)
+			CardInfo leftCard = null;
+			CardInfo rightCard = null;
+			for (int i = 0; i < pieces.Count; i++)
 			{
-				if (list2[num3].cardId == card2.cardId && cardInfo == null)
+				if (pieces[i].cardId == leftPiece.cardId && leftCard == null)
 				{
-					cardInfo = list2[num3];
+					leftCard = pieces[i];
 				}
-				if (list2[num3].cardId == card3.cardId && cardInfo2 == null && cardInfo != list2[num3])
+				if (pieces[i].cardId == rightPiece.cardId && rightCard == null && leftCard != pieces[i])
 				{
-					cardInfo2 = list2[num3];
+					rightCard = pieces[i];
 				}
 			}
-			if (!(cardInfo2 != null) || !(cardInfo != null) || list.Count >= GameConstants.minDeckSize - 1)
+			if (rightCard == null || leftCard == null || optimizedDeck.Count >= GameConstants.minDeckSize - 1)
 			{
 				continue;
 			}
-			int num4 = 0;
-			for (int num5 = 0; num5 < list.Count; num5++)
+			int copies = 0;
+			for (int i = 0; i < optimizedDeck.Count; i++)
 			{
-				if (list[num5].cardId == cardInfo.cardId)
+				if (optimizedDeck[i].cardId == leftCard.cardId)
 				{
-					num4++;
+					copies++;
 				}
 			}
-			if (num4 < 3)
+			if (copies < GameConstants.maxOfSingleCardInDeck)
 			{
-				list.Add(cardInfo);
-				list2.Remove(cardInfo);
+				optimizedDeck.Add(leftCard);
+				pieces.Remove(leftCard);
 			}
-			num4 = 0;
-			for (int num6 = 0; num6 < list.Count; num6++)
+			copies = 0;
+			for (int i = 0; i < optimizedDeck.Count; i++)
 			{
-				if (list[num6].cardId == cardInfo2.cardId)
+				if (optimizedDeck[i].cardId == rightCard.cardId)
 				{
-					num4++;
+					copies++;
 				}
 			}
-			if (num4 < 3)
+			if (copies < GameConstants.maxOfSingleCardInDeck)
 			{
-				list.Add(cardInfo2);
-				list2.Remove(cardInfo2);
+				optimizedDeck.Add(rightCard);
+				pieces.Remove(rightCard);
 			}
 		}
-		int num7 = 0;
-		int num8 = 0;
-		while (num8 < list3.Count && num7 < 6)
+		int finalFormsAdded = 0;
+		int f = 0;
+		while (f < finalForms.Count && finalFormsAdded < 6)
 		{
-			if (list.Count < GameConstants.maxDeckSize + 1)
+			if (optimizedDeck.Count < GameConstants.maxDeckSize + 1)
 			{
-				int num9 = 0;
-				for (int num10 = 0; num10 < list.Count; num10++)
+				int copies = 0;
+				for (int i = 0; i < optimizedDeck.Count; i++)
 				{
-					if (list[num10].card.name == list3[num8].card.name)
+					if (optimizedDeck[i].card.name == finalForms[f].card.name)
 					{
-						num9++;
+						copies++;
 					}
 				}
-				if (num9 < 3)
+				if (copies < GameConstants.maxOfSingleCardInDeck)
 				{
-					list.Add(list3[num8]);
-					num7++;
+					optimizedDeck.Add(finalForms[f]);
+					finalFormsAdded++;
 				}
 			}
-			num8++;
+			f++;
 		}
-		for (int num11 = 0; num11 < list2.Count; num11++)
+		for (int p = 0; p < pieces.Count; p++)
 		{
-			if (list.Count < GameConstants.minDeckSize + 1)
+			if (optimizedDeck.Count < GameConstants.minDeckSize + 1)
 			{
-				int num12 = 0;
-				for (int num13 = 0; num13 < list.Count; num13++)
+				int copies = 0;
+				for (int i = 0; i < optimizedDeck.Count; i++)
 				{
-					if (list[num13].card.name == list2[num11].card.name)
+					if (optimizedDeck[i].card.name == pieces[p].card.name)
 					{
-						num12++;
+						copies++;
 					}
 				}
-				if (num12 < 3)
+				if (copies < GameConstants.maxOfSingleCardInDeck)
 				{
-					list.Add(list2[num11]);
+					optimizedDeck.Add(pieces[p]);
 				}
 			}
 		}
-		return list;
+		return optimizedDeck;
 	}
 
 	public void SelectCard(GameCard card, GameObject cardObj)
