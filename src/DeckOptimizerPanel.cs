@@ -342,48 +342,48 @@ public class DeckOptimizerPanel : BasePanel
 
 	private void SetupUIGridChildren(Transform grid)
 	{
-		Transform transform = null;
-		Transform transform2 = null;
+		Transform leftChild = null;
+		Transform rightChild = null;
 		if (grid.childCount != 0)
 		{
-			transform = grid.GetChild(0);
-			transform2 = grid.GetChild(0);
+			leftChild = grid.GetChild(0);
+			rightChild = grid.GetChild(0);
 		}
 		for (int i = 0; i < grid.childCount; i++)
 		{
 			Transform child = grid.GetChild(i);
-			if (child.localPosition.x < transform.localPosition.x)
+			if (child.localPosition.x < leftChild.localPosition.x)
 			{
-				CardEdgeColliderControl component = transform.gameObject.GetComponent<CardEdgeColliderControl>();
-				component.SetCollidersActive(false, false);
-				transform = child;
+				CardEdgeColliderControl leftCC = leftChild.gameObject.GetComponent<CardEdgeColliderControl>();
+				leftCC.SetCollidersActive(false, false);
+				leftChild = child;
 			}
-			else if (child.localPosition.x > transform2.localPosition.x)
+			else if (child.localPosition.x > rightChild.localPosition.x)
 			{
-				CardEdgeColliderControl component2 = transform2.gameObject.GetComponent<CardEdgeColliderControl>();
-				component2.SetCollidersActive(false, false);
-				transform2 = child;
+				CardEdgeColliderControl rightCC = rightChild.gameObject.GetComponent<CardEdgeColliderControl>();
+				rightCC.SetCollidersActive(false, false);
+				rightChild = child;
 			}
 			else
 			{
-				CardEdgeColliderControl component3 = child.gameObject.GetComponent<CardEdgeColliderControl>();
-				component3.SetCollidersActive(false, false);
+				CardEdgeColliderControl otherCC = child.gameObject.GetComponent<CardEdgeColliderControl>();
+				otherCC.SetCollidersActive(false, false);
 			}
 		}
-		if (!(transform != null) || !(transform2 != null))
+		if (leftChild == null || rightChild == null)
 		{
 			return;
 		}
-		if (transform == transform2)
+		if (leftChild == rightChild)
 		{
-			CardEdgeColliderControl component4 = transform.gameObject.GetComponent<CardEdgeColliderControl>();
-			component4.SetCollidersActive(true, true);
+			CardEdgeColliderControl cc = leftChild.gameObject.GetComponent<CardEdgeColliderControl>();
+			cc.SetCollidersActive(true, true);
 			return;
 		}
-		CardEdgeColliderControl component5 = transform.gameObject.GetComponent<CardEdgeColliderControl>();
-		component5.SetCollidersActive(true, false);
-		CardEdgeColliderControl component6 = transform2.gameObject.GetComponent<CardEdgeColliderControl>();
-		component6.SetCollidersActive(false, true);
+		CardEdgeColliderControl leftEdge = leftChild.gameObject.GetComponent<CardEdgeColliderControl>();
+		leftEdge.SetCollidersActive(true, false);
+		CardEdgeColliderControl rightEdge = rightChild.gameObject.GetComponent<CardEdgeColliderControl>();
+		rightEdge.SetCollidersActive(false, true);
 	}
 
 	private void OnCloseClicked()
