@@ -355,26 +355,26 @@ public class InGameDeckEditorPanel : BasePanel
 
         for (int i = 0; i < grid.transform.childCount; i++)
         {
-            Transform cc = grid.transform.GetChild(i);
+            Transform child = grid.transform.GetChild(i);
 
-            if (cc.localPosition.x < leftMostChild.localPosition.x)
+            if (child.localPosition.x < leftMostChild.localPosition.x)
             {
-                CardEdgeColliderControl o = leftMostChild.gameObject.GetComponent<CardEdgeColliderControl>();
-                o.SetCollidersActive(false, false);
-                leftMostChild = cc;
+                CardEdgeColliderControl leftCC = leftMostChild.gameObject.GetComponent<CardEdgeColliderControl>();
+                leftCC.SetCollidersActive(false, false);
+                leftMostChild = child;
                 continue;
             }
 
-            if (cc.localPosition.x > rightMostChild.localPosition.x)
+            if (child.localPosition.x > rightMostChild.localPosition.x)
             {
-                CardEdgeColliderControl o = rightMostChild.gameObject.GetComponent<CardEdgeColliderControl>();
-                o.SetCollidersActive(false, false);
-                rightMostChild = cc;
+                CardEdgeColliderControl rightCC = rightMostChild.gameObject.GetComponent<CardEdgeColliderControl>();
+                rightCC.SetCollidersActive(false, false);
+                rightMostChild = child;
                 continue;
             }
 
-            CardEdgeColliderControl l = cc.gameObject.GetComponent<CardEdgeColliderControl>();
-            l.SetCollidersActive(false, false);
+            CardEdgeColliderControl otherCC = child.gameObject.GetComponent<CardEdgeColliderControl>();
+            otherCC.SetCollidersActive(false, false);
 
         }
 
@@ -382,16 +382,16 @@ public class InGameDeckEditorPanel : BasePanel
         {
             if (leftMostChild == rightMostChild)
             {
-                CardEdgeColliderControl o = leftMostChild.gameObject.GetComponent<CardEdgeColliderControl>();
-                o.SetCollidersActive(true, true);
+                CardEdgeColliderControl cc = leftMostChild.gameObject.GetComponent<CardEdgeColliderControl>();
+                cc.SetCollidersActive(true, true);
                 return;
             }
 
-            CardEdgeColliderControl e = leftMostChild.gameObject.GetComponent<CardEdgeColliderControl>();
-            e.SetCollidersActive(true, false);
+            CardEdgeColliderControl leftCC = leftMostChild.gameObject.GetComponent<CardEdgeColliderControl>();
+            leftCC.SetCollidersActive(true, false);
 
-            CardEdgeColliderControl n = rightMostChild.gameObject.GetComponent<CardEdgeColliderControl>();
-            n.SetCollidersActive(false, true);
+            CardEdgeColliderControl rightCC = rightMostChild.gameObject.GetComponent<CardEdgeColliderControl>();
+            rightCC.SetCollidersActive(false, true);
         }
     }
 
