@@ -89,7 +89,7 @@ public class CardEnchantPanel : BasePanel
 
         buyPrice.text = buyValue.ToString();
 
-        if (card.level==5){
+        if (card.level==GameConstants.maxCardLevel){
             buyPrice.text = "MAX";
             buttonBuy.GetComponent<UIButton>().isEnabled = false;
             buttonBuy.GetComponent<UIButton>().enabled = true;
@@ -176,7 +176,7 @@ public class CardEnchantPanel : BasePanel
         //upgrade
         if (InventoryManager.Instance.GetCurrencyCount(CurrencyType.Chips) >= buyValue)
         {
-            if (gameCard.level < 5)
+            if (gameCard.level < GameConstants.maxCardLevel)
             {
                 GameEvents.Instance.CardUpgraded();
                 InventoryManager.Instance.SpendCurrency(CurrencyType.Chips, -buyValue);
@@ -195,7 +195,7 @@ public class CardEnchantPanel : BasePanel
                 sellPrice.text = sellValue.ToString();
                 buyPrice.text = buyValue.ToString();
 
-                if (gameCard.level == 5)
+                if (gameCard.level == GameConstants.maxCardLevel)
                 {
                     buyPrice.text = "MAX";
                     buttonBuy.GetComponent<UIButton>().isEnabled = false;
@@ -248,11 +248,11 @@ public class CardEnchantPanel : BasePanel
         LockControls(false);
     }
 
-    private void ResetNumber(int level)
+    private void ResetNumber(int numberIdx)
     {
         numberPosTween.Reset();
-        numberAlphaTween[level].Reset();
-        numbers[level].SetActive(false);
+        numberAlphaTween[numberIdx].Reset();
+        numbers[numberIdx].SetActive(false);
     }
 
     private IEnumerator DelayCloseMessage()
