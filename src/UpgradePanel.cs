@@ -469,15 +469,15 @@ public class UpgradePanel : BasePanel
     IEnumerator ChipsExplosion(Vector3 origin, int chipcount, int startChipInv)
     {
         GameObject[] particle = new GameObject[11];
-        int cost = chipcount;
+        int flyingChips = chipcount;
 
-        if (cost > 10)
+        if (flyingChips > 10)
         {
-            cost = 10;
+            flyingChips = 10;
 
         }
         
-        for(int i = 0; i < cost; i++)
+        for(int i = 0; i < flyingChips; i++)
         {
             particle[i] = Instantiate(chipParticle, origin - Vector3.forward * 1.5f, Quaternion.identity) as GameObject;
             particle[i].transform.parent = this.transform;
@@ -488,7 +488,7 @@ public class UpgradePanel : BasePanel
             yield return new WaitForSeconds(0.1f);
         }
         yield return new WaitForSeconds(0.2f);
-        for (int i = 0; i < cost; i++)
+        for (int i = 0; i < flyingChips; i++)
         {
             StartCoroutine(TweenTransformToPos(particle[i].transform, chipDestination.transform.position, 0.6f, true));
             StartCoroutine (IncrementAndThrob(startChipInv));
@@ -499,7 +499,7 @@ public class UpgradePanel : BasePanel
 
         yield return new WaitForSeconds(0.9f);
 
-        displayedChips += chipcount - cost;
+        displayedChips += chipcount - flyingChips;
         deckCount.text = displayedChips.ToString();
         throbChipTween.transform.localScale = Vector3.one;
 
