@@ -240,9 +240,9 @@ public class GameCard : MonoBehaviour
         cardObj.cardSelectedObj.SetActive(selected);
     }
 
-    public void SetNoComboBlockerActive(bool combos)
+    public void SetNoComboBlockerActive(bool active)
     {
-        cardObj.noComboCardBlocker.SetActive(combos);
+        cardObj.noComboCardBlocker.SetActive(active);
     }
 
 
