@@ -52,7 +52,7 @@ public class ArenaModePanel : BasePanel
 
 	private void Update()
 	{
-		if ((UnityEngine.Object)arenaEnergy != (UnityEngine.Object)null)
+		if (arenaEnergy != null)
 		{
 			arenaEnergy.text = GetArenaEnergyTotal().ToString();
 		}
@@ -78,7 +78,7 @@ public class ArenaModePanel : BasePanel
 
 	private void ArenaOpponentRequestSuccess(string jsonData)
 	{
-		UnityEngine.Debug.Log((object)"[ArenaModePanel] - ArenaOpponentRequestSuccess ");
+		Debug.Log("[ArenaModePanel] - ArenaOpponentRequestSuccess ");
 		ArenaOpponentInformation[] opponentData = UnpackOpponentJsonData(jsonData);
 		if (opponentData[0] == null || opponentData[1] == null || opponentData[2] == null || opponentData == null)
 		{
@@ -87,7 +87,7 @@ public class ArenaModePanel : BasePanel
 		}
 		else
 		{
-			UnityEngine.Debug.Log((object)"[ArenaModePanel] - Proper Json Data Recieved");
+			Debug.Log("[ArenaModePanel] - Proper Json Data Recieved");
 			if (viewingArena)
 			{
 				foundOpponents = true;
@@ -102,11 +102,11 @@ public class ArenaModePanel : BasePanel
 
 	private void ArenaOpponentRequestFailure(int code, string msg)
 	{
-		UnityEngine.Debug.Log((object)"[ArenaModePanel] - ArenaOpponentRequestFailure");
-		UnityEngine.Debug.Log((object)("[ERROR] - " + msg));
+		Debug.Log("[ArenaModePanel] - ArenaOpponentRequestFailure");
+		Debug.Log("[ERROR] - " + msg);
 		if (code == 401)
 		{
-			UnityEngine.Debug.Log((object)"[ArenaModePanel] - 401 WE NEED TO RELOG");
+			Debug.Log("[ArenaModePanel] - 401 WE NEED TO RELOG");
 			refreshingLogin = true;
 			VSManager.Instance.Logout();
 			SetWaiting();
@@ -127,7 +127,7 @@ public class ArenaModePanel : BasePanel
 	{
 		if (isLoggedIn)
 		{
-			UnityEngine.Debug.Log((object)"Logged In");
+			Debug.Log("Logged In");
 			if (refreshingLogin)
 			{
 				refreshingLogin = false;
@@ -141,10 +141,10 @@ public class ArenaModePanel : BasePanel
 		}
 		else
 		{
-			UnityEngine.Debug.Log((object)"Logged Out");
+			Debug.Log("Logged Out");
 			if (refreshingLogin)
 			{
-				UnityEngine.Debug.Log((object)"[ArenaModePanel] - Refreshing login");
+				Debug.Log("[ArenaModePanel] - Refreshing login");
 				VSManager.Instance.Login(null, null);
 				SetWaiting();
 			}
@@ -153,7 +153,7 @@ public class ArenaModePanel : BasePanel
 
 	private void LoginFailed(int errCode, string errMsg)
 	{
-		UnityEngine.Debug.Log((object)"[ArenaModePanel] - Login Failed");
+		Debug.Log("[ArenaModePanel] - Login Failed");
 		if (errCode == 0)
 		{
 			SetNoInternetWarningActive();
@@ -166,7 +166,7 @@ public class ArenaModePanel : BasePanel
 			KeychainPrefs.DeleteKey("VSService_Guest_HashedPassword");
 			break;
 		case 401:
-			UnityEngine.Debug.Log((object)"[ArenaModePanel] - 401 WE NEED TO RELOG");
+			Debug.Log("[ArenaModePanel] - 401 WE NEED TO RELOG");
 			refreshingLogin = true;
 			VSManager.Instance.Logout();
 			SetWaiting();
@@ -202,7 +202,7 @@ public class ArenaModePanel : BasePanel
 		opponentInfo = null;
 		if (USE_ARENASERVER)
 		{
-			UnityEngine.Debug.Log((object)"[ArenaModePanel] - Making Arena Opponent Request");
+			Debug.Log("[ArenaModePanel] - Making Arena Opponent Request");
 			VSArenaUserInfo vSArenaUserInfo = new VSArenaUserInfo();
 			DeckEditor.LoadDeck(GameConstants.MainUserDeckName);
 			vSArenaUserInfo.Data = GetPlayerJsonData();
@@ -235,7 +235,6 @@ public class ArenaModePanel : BasePanel
 		dictionary.Add("Tex", KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY, "HotBot"));
 		dictionary.Add("PowerType", KeychainPrefs.GetInt(DataKeys.USER_POWERTYPE_KEY).ToString());
 		dictionary.Add("Rank", 0.ToString());
-		VSService.Json.Serialize(dictionary);
 		return VSService.Json.Serialize(dictionary);
 	}
 
@@ -303,7 +302,7 @@ public class ArenaModePanel : BasePanel
 
 	private ArenaOpponentInformation SetupTutorialOpponent()
 	{
-		Debug.LogError((object)"Setup arena opponent");
+		Debug.LogError("Setup arena opponent");
 		ArenaOpponentInformation arenaOpponentInformation = new ArenaOpponentInformation();
 		DeckEditor.LoadDeck(GameConstants.MainUserDeckName);
 		arenaOpponentInformation.deck = DeckEditor.GetLoadedDeck();
@@ -538,7 +537,7 @@ public class ArenaModePanel : BasePanel
 
 	public void SetNoInternetWarningActive()
 	{
-		if (!((UnityEngine.Object)noInternetWarning == (UnityEngine.Object)null) && !((UnityEngine.Object)waitingOverlay == (UnityEngine.Object)null) && !((UnityEngine.Object)opponentDisplay == (UnityEngine.Object)null) && !((UnityEngine.Object)refreshSearchBtn == (UnityEngine.Object)null) && !((UnityEngine.Object)searchButton == (UnityEngine.Object)null))
+		if (noInternetWarning != null && waitingOverlay != null && opponentDisplay != null && refreshSearchBtn != null && searchButton != null)
 		{
 			noInternetWarning.SetActive(true);
 			waitingOverlay.SetActive(false);
@@ -550,7 +549,7 @@ public class ArenaModePanel : BasePanel
 
 	public void SetReadyToFindOpponent()
 	{
-		if (!((UnityEngine.Object)noInternetWarning == (UnityEngine.Object)null) && !((UnityEngine.Object)waitingOverlay == (UnityEngine.Object)null) && !((UnityEngine.Object)opponentDisplay == (UnityEngine.Object)null) && !((UnityEngine.Object)refreshSearchBtn == (UnityEngine.Object)null) && !((UnityEngine.Object)searchButton == (UnityEngine.Object)null))
+		if (noInternetWarning != null && waitingOverlay != null && opponentDisplay != null && refreshSearchBtn != null && searchButton != null)
 		{
 			noInternetWarning.SetActive(false);
 			waitingOverlay.SetActive(false);
@@ -562,7 +561,7 @@ public class ArenaModePanel : BasePanel
 
 	private void SetWaiting()
 	{
-		if (!((UnityEngine.Object)noInternetWarning == (UnityEngine.Object)null) && !((UnityEngine.Object)waitingOverlay == (UnityEngine.Object)null) && !((UnityEngine.Object)opponentDisplay == (UnityEngine.Object)null) && !((UnityEngine.Object)refreshSearchBtn == (UnityEngine.Object)null) && !((UnityEngine.Object)searchButton == (UnityEngine.Object)null))
+		if (noInternetWarning != null && waitingOverlay != null && opponentDisplay != null && refreshSearchBtn != null && searchButton != null)
 		{
 			noInternetWarning.SetActive(false);
 			waitingOverlay.SetActive(true);
