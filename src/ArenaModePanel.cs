@@ -203,15 +203,15 @@ public class ArenaModePanel : BasePanel
 		if (USE_ARENASERVER)
 		{
 			Debug.Log("[ArenaModePanel] - Making Arena Opponent Request");
-			VSArenaUserInfo vSArenaUserInfo = new VSArenaUserInfo();
+			VSArenaUserInfo arenaUserInfo = new VSArenaUserInfo();
 			DeckEditor.LoadDeck(GameConstants.MainUserDeckName);
-			vSArenaUserInfo.Data = GetPlayerJsonData();
-			vSArenaUserInfo.Name = KeychainPrefs.GetString(DataKeys.USER_NAME_KEY, "FRIEND BOT");
-			vSArenaUserInfo.Version = 1;
-			vSArenaUserInfo.Rank = 0;
-			vSArenaUserInfo.userPower = (int)ComboManager.Instance.GetUserDeckPower(DeckEditor.GetLoadedDeck());
-			vSArenaUserInfo.completed = KeychainPrefs.GetInt(DataKeys.USER_ARENAGAMES_COMPLETED, 0);
-			VSManager.Instance.FindArenaOpponent(vSArenaUserInfo);
+			arenaUserInfo.Data = GetPlayerJsonData();
+			arenaUserInfo.Name = KeychainPrefs.GetString(DataKeys.USER_NAME_KEY, "FRIEND BOT");
+			arenaUserInfo.Version = 1;
+			arenaUserInfo.Rank = 0;
+			arenaUserInfo.userPower = (int)ComboManager.Instance.GetUserDeckPower(DeckEditor.GetLoadedDeck());
+			arenaUserInfo.completed = KeychainPrefs.GetInt(DataKeys.USER_ARENAGAMES_COMPLETED, 0);
+			VSManager.Instance.FindArenaOpponent(arenaUserInfo);
 			if (TutorialPanel.Instance.IsArenaSequence())
 			{
 				TutorialPanel.Instance.CloseMessage();
@@ -227,60 +227,60 @@ public class ArenaModePanel : BasePanel
 	private string GetPlayerJsonData()
 	{
 		DeckEditor.LoadDeck(GameConstants.MainUserDeckName);
-		Dictionary<string, string> dictionary = new Dictionary<string, string>();
+		Dictionary<string, string> playerData = new Dictionary<string, string>();
 		DeckEditor.LoadDeck(GameConstants.MainUserDeckName);
-		dictionary.Add("Deck", StorageConstants.SerializeObject(DeckEditor.GetLoadedDeck()));
-		dictionary.Add("Combos", StorageConstants.SerializeObject(ComboManager.Instance.GetDiscoveredComboList()));
-		dictionary.Add("Name", KeychainPrefs.GetString(DataKeys.USER_NAME_KEY, "FRIEND BOT"));
-		dictionary.Add("Tex", KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY, "HotBot"));
-		dictionary.Add("PowerType", KeychainPrefs.GetInt(DataKeys.USER_POWERTYPE_KEY).ToString());
-		dictionary.Add("Rank", 0.ToString());
-		return VSService.Json.Serialize(dictionary);
+		playerData.Add("Deck", StorageConstants.SerializeObject(DeckEditor.GetLoadedDeck()));
+		playerData.Add("Combos", StorageConstants.SerializeObject(ComboManager.Instance.GetDiscoveredComboList()));
+		playerData.Add("Name", KeychainPrefs.GetString(DataKeys.USER_NAME_KEY, "FRIEND BOT"));
+		playerData.Add("Tex", KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY, "HotBot"));
+		playerData.Add("PowerType", KeychainPrefs.GetInt(DataKeys.USER_POWERTYPE_KEY).ToString());
+		playerData.Add("Rank", 0.ToString());
+		return VSService.Json.Serialize(playerData);
 	}
 
 	private ArenaOpponentInformation[] UnpackOpponentJsonData(string data)
 	{
-		ArenaOpponentInformation[] array = new ArenaOpponentInformation[3];
-		Dictionary<string, object> dictionary = (Dictionary<string, object>)VSService.Json.Deserialize(data);
-		array[0] = ReadOpponentData(dictionary["easy"]);
-		array[1] = ReadOpponentData(dictionary["medium"]);
-		array[2] = ReadOpponentData(dictionary["hard"]);
-		return array;
+		ArenaOpponentInformation[] opponents = new ArenaOpponentInformation[3];
+		Dictionary<string, object> response = (Dictionary<string, object>)VSService.Json.Deserialize(data);
+		opponents[0] = ReadOpponentData(response["easy"]);
+		opponents[1] = ReadOpponentData(response["medium"]);
+		opponents[2] = ReadOpponentData(response["hard"]);
+		return opponents;
 	}
 
 	private ArenaOpponentInformation ReadOpponentData(object json)
 	{
 		ArenaOpponentInformation arenaOpponentInformation = new ArenaOpponentInformation();
-		Dictionary<string, object> dictionary = (Dictionary<string, object>)json;
-		if (!dictionary.ContainsKey("Data"))
+		Dictionary<string, object> opponent = (Dictionary<string, object>)json;
+		if (!opponent.ContainsKey("Data"))
 		{
 			return arenaOpponentInformation;
 		}
-		Dictionary<string, object> dictionary2 = (Dictionary<string, object>)VSService.Json.Deserialize((string)dictionary["Data"]);
+		Dictionary<string, object> playerData = (Dictionary<string, object>)VSService.Json.Deserialize((string)opponent["Data"]);
 		RawDeck deck = new RawDeck();
-		deck = (RawDeck)StorageConstants.DeserializeObject((string)dictionary2["Deck"], deck);
+		deck = (RawDeck)StorageConstants.DeserializeObject((string)playerData["Deck"], deck);
 		List<CardCombo> combosDiscovered = null;
-		if (dictionary2.ContainsKey("Combos"))
+		if (playerData.ContainsKey("Combos"))
 		{
 			combosDiscovered = new List<CardCombo>();
-			combosDiscovered = (List<CardCombo>)StorageConstants.DeserializeObject((string)dictionary2["Combos"], combosDiscovered);
+			combosDiscovered = (List<CardCombo>)StorageConstants.DeserializeObject((string)playerData["Combos"], combosDiscovered);
 		}
-		int result = 25;
-		if (dictionary.ContainsKey("Reward"))
+		int reward = 25;
+		if (opponent.ContainsKey("Reward"))
 		{
-			result = int.Parse(dictionary["Reward"].ToString());
+			reward = int.Parse(opponent["Reward"].ToString());
 		}
-		int result2 = UnityEngine.Random.Range(0, 3);
-		if (dictionary2.ContainsKey("PowerType"))
+		int powerType = UnityEngine.Random.Range(0, 3);
+		if (playerData.ContainsKey("PowerType"))
 		{
-			result2 = int.Parse((string)dictionary2["PowerType"]);
+			powerType = int.Parse((string)playerData["PowerType"]);
 		}
 		arenaOpponentInformation.deck = deck;
 		arenaOpponentInformation.combosDiscovered = combosDiscovered;
-		arenaOpponentInformation.name = (string)dictionary2["Name"];
-		arenaOpponentInformation.texID = (string)dictionary2["Tex"];
-		arenaOpponentInformation.rewardAmnt = result;
-		arenaOpponentInformation.activatorType = (PlayerActivatorType)result2;
+		arenaOpponentInformation.name = (string)playerData["Name"];
+		arenaOpponentInformation.texID = (string)playerData["Tex"];
+		arenaOpponentInformation.rewardAmnt = reward;
+		arenaOpponentInformation.activatorType = (PlayerActivatorType)powerType;
 		return arenaOpponentInformation;
 	}
 
@@ -470,33 +470,33 @@ public class ArenaModePanel : BasePanel
 
 	private string GetTimeUntilNextEnergyRecharge()
 	{
-		float num = ArenaEnergyManager.Instance.SecondsToFill();
-		float num2 = num / 60f;
-		float num3 = num2 / 60f;
-		if (num2 > 0f)
+		float seconds = ArenaEnergyManager.Instance.SecondsToFill();
+		float minutes = seconds / 60f;
+		float hours = minutes / 60f;
+		if (minutes > 0f)
 		{
-			num2 = Mathf.Floor(num2);
-			num -= num2 * 60f;
+			minutes = Mathf.Floor(minutes);
+			seconds -= minutes * 60f;
 		}
-		if (num3 > 0f)
+		if (hours > 0f)
 		{
-			num3 = Mathf.Floor(num3);
-			num2 -= num3 * 60f;
+			hours = Mathf.Floor(hours);
+			minutes -= hours * 60f;
 		}
-		string text = string.Empty;
-		while (num2 > 10f)
+		string timeLeft = string.Empty;
+		while (minutes > 10f)
 		{
-			num2 -= 10f;
+			minutes -= 10f;
 		}
-		if (num2 > 0f)
+		if (minutes > 0f)
 		{
-			text = text + (int)num2 + " Mins ";
+			timeLeft = timeLeft + (int)minutes + " Mins ";
 		}
-		if (num > 0f)
+		if (seconds > 0f)
 		{
-			text = text + (int)num + " Sec ";
+			timeLeft = timeLeft + (int)seconds + " Sec ";
 		}
-		return text;
+		return timeLeft;
 	}
 
 	public void ShowEnergyExplanation()
