@@ -265,7 +265,7 @@ public class ArenaModePanel : BasePanel
 			combosDiscovered = new List<CardCombo>();
 			combosDiscovered = (List<CardCombo>)StorageConstants.DeserializeObject((string)playerData["Combos"], combosDiscovered);
 		}
-		int reward = 25;
+		int reward = GameConstants.baseArenaModeCoinReward;
 		if (opponent.ContainsKey("Reward"))
 		{
 			reward = int.Parse(opponent["Reward"].ToString());
@@ -310,7 +310,7 @@ public class ArenaModePanel : BasePanel
 		arenaOpponentInformation.combosDiscovered = ComboManager.Instance.GetDiscoveredComboList();
 		arenaOpponentInformation.texID = "SportBot";
 		arenaOpponentInformation.activatorType = (PlayerActivatorType)KeychainPrefs.GetInt(DataKeys.USER_POWERTYPE_KEY);
-		arenaOpponentInformation.rewardAmnt = 25;
+		arenaOpponentInformation.rewardAmnt = GameConstants.baseArenaModeCoinReward;
 		return arenaOpponentInformation;
 	}
 
@@ -460,7 +460,7 @@ public class ArenaModePanel : BasePanel
 
 	public bool EnergyIsFull()
 	{
-		return GetEnergyTotal() >= 5;
+		return GetEnergyTotal() >= GameConstants.arenaMaxEnergy;
 	}
 
 	public int GetEnergyTotal()

@@ -17,7 +17,7 @@ public class ArenaOpponentDisplay : MonoBehaviour {
         opponentNameDisplay.text = name;
         opponentRewardDisplay.text = rewardAmnt.ToString();
 
-        if(powerType == 0)
+        if(powerType == PlayerActivatorType.Red)
         {
             green.SetActive(false);
             blue.SetActive(false);
