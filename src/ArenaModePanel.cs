@@ -316,7 +316,7 @@ public class ArenaModePanel : BasePanel
 
 	private string GetRandomTestName()
 	{
-		string[] array = new string[11]
+		string[] names = new string[11]
 		{
 			"TESTER 01",
 			"TESTER 02",
@@ -330,24 +330,24 @@ public class ArenaModePanel : BasePanel
 			"TESTER 10",
 			"TESTER 11"
 		};
-		return array[UnityEngine.Random.Range(0, array.Length)];
+		return names[UnityEngine.Random.Range(0, names.Length)];
 	}
 
 	private RawDeck GetRandomTestDeck()
 	{
-		string[] array = new string[3]
+		string[] deckNames = new string[3]
 		{
 			"Arena_01",
 			"Arena_02",
 			"Arena_03"
 		};
-		DeckEditor.LoadDeck(array[UnityEngine.Random.Range(0, array.Length)]);
+		DeckEditor.LoadDeck(deckNames[UnityEngine.Random.Range(0, deckNames.Length)]);
 		return DeckEditor.GetLoadedDeck();
 	}
 
 	private string GetRandomTestImageID()
 	{
-		string[] array = new string[15]
+		string[] imageIDs = new string[15]
 		{
 			"ArtBot",
 			"BuildBot",
@@ -365,7 +365,7 @@ public class ArenaModePanel : BasePanel
 			"SportBot",
 			"TVBot"
 		};
-		return array[UnityEngine.Random.Range(0, array.Length)];
+		return imageIDs[UnityEngine.Random.Range(0, imageIDs.Length)];
 	}
 
 	private IEnumerator SendServerResponse(float waitTime)
