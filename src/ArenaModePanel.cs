@@ -52,7 +52,7 @@ public class ArenaModePanel : BasePanel
 
 	private void Update()
 	{
-		if ((UnityEngine.Object)arenaEnergy != (UnityEngine.Object)null)
+		if (arenaEnergy != null)
 		{
 			arenaEnergy.text = GetArenaEnergyTotal().ToString();
 		}
@@ -78,7 +78,7 @@ public class ArenaModePanel : BasePanel
 
 	private void ArenaOpponentRequestSuccess(string jsonData)
 	{
-		UnityEngine.Debug.Log((object)"[ArenaModePanel] - ArenaOpponentRequestSuccess ");
+		Debug.Log("[ArenaModePanel] - ArenaOpponentRequestSuccess ");
 		ArenaOpponentInformation[] opponentData = UnpackOpponentJsonData(jsonData);
 		if (opponentData[0] == null || opponentData[1] == null || opponentData[2] == null || opponentData == null)
 		{
@@ -87,7 +87,7 @@ public class ArenaModePanel : BasePanel
 		}
 		else
 		{
-			UnityEngine.Debug.Log((object)"[ArenaModePanel] - Proper Json Data Recieved");
+			Debug.Log("[ArenaModePanel] - Proper Json Data Recieved");
 			if (viewingArena)
 			{
 				foundOpponents = true;
@@ -102,11 +102,11 @@ public class ArenaModePanel : BasePanel
 
 	private void ArenaOpponentRequestFailure(int code, string msg)
 	{
-		UnityEngine.Debug.Log((object)"[ArenaModePanel] - ArenaOpponentRequestFailure");
-		UnityEngine.Debug.Log((object)("[ERROR] - " + msg));
+		Debug.Log("[ArenaModePanel] - ArenaOpponentRequestFailure");
+		Debug.Log("[ERROR] - " + msg);
 		if (code == 401)
 		{
-			UnityEngine.Debug.Log((object)"[ArenaModePanel] - 401 WE NEED TO RELOG");
+			Debug.Log("[ArenaModePanel] - 401 WE NEED TO RELOG");
 			refreshingLogin = true;
 			VSManager.Instance.Logout();
 			SetWaiting();
@@ -127,7 +127,7 @@ public class ArenaModePanel : BasePanel
 	{
 		if (isLoggedIn)
 		{
-			UnityEngine.Debug.Log((object)"Logged In");
+			Debug.Log("Logged In");
 			if (refreshingLogin)
 			{
 				refreshingLogin = false;
@@ -141,10 +141,10 @@ public class ArenaModePanel : BasePanel
 		}
 		else
 		{
-			UnityEngine.Debug.Log((object)"Logged Out");
+			Debug.Log("Logged Out");
 			if (refreshingLogin)
 			{
-				UnityEngine.Debug.Log((object)"[ArenaModePanel] - Refreshing login");
+				Debug.Log("[ArenaModePanel] - Refreshing login");
 				VSManager.Instance.Login(null, null);
 				SetWaiting();
 			}
@@ -153,7 +153,7 @@ public class ArenaModePanel : BasePanel
 
 	private void LoginFailed(int errCode, string errMsg)
 	{
-		UnityEngine.Debug.Log((object)"[ArenaModePanel] - Login Failed");
+		Debug.Log("[ArenaModePanel] - Login Failed");
 		if (errCode == 0)
 		{
 			SetNoInternetWarningActive();
@@ -166,7 +166,7 @@ public class ArenaModePanel : BasePanel
 			KeychainPrefs.DeleteKey("VSService_Guest_HashedPassword");
 			break;
 		case 401:
-			UnityEngine.Debug.Log((object)"[ArenaModePanel] - 401 WE NEED TO RELOG");
+			Debug.Log("[ArenaModePanel] - 401 WE NEED TO RELOG");
 			refreshingLogin = true;
 			VSManager.Instance.Logout();
 			SetWaiting();
@@ -202,16 +202,16 @@ public class ArenaModePanel : BasePanel
 		opponentInfo = null;
 		if (USE_ARENASERVER)
 		{
-			UnityEngine.Debug.Log((object)"[ArenaModePanel] - Making Arena Opponent Request");
-			VSArenaUserInfo vSArenaUserInfo = new VSArenaUserInfo();
+			Debug.Log("[ArenaModePanel] - Making Arena Opponent Request");
+			VSArenaUserInfo arenaUserInfo = new VSArenaUserInfo();
 			DeckEditor.LoadDeck(GameConstants.MainUserDeckName);
-			vSArenaUserInfo.Data = GetPlayerJsonData();
-			vSArenaUserInfo.Name = KeychainPrefs.GetString(DataKeys.USER_NAME_KEY, "FRIEND BOT");
-			vSArenaUserInfo.Version = 1;
-			vSArenaUserInfo.Rank = 0;
-			vSArenaUserInfo.userPower = (int)ComboManager.Instance.GetUserDeckPower(DeckEditor.GetLoadedDeck());
-			vSArenaUserInfo.completed = KeychainPrefs.GetInt(DataKeys.USER_ARENAGAMES_COMPLETED, 0);
-			VSManager.Instance.FindArenaOpponent(vSArenaUserInfo);
+			arenaUserInfo.Data = GetPlayerJsonData();
+			arenaUserInfo.Name = KeychainPrefs.GetString(DataKeys.USER_NAME_KEY, "FRIEND BOT");
+			arenaUserInfo.Version = 1;
+			arenaUserInfo.Rank = 0;
+			arenaUserInfo.userPower = (int)ComboManager.Instance.GetUserDeckPower(DeckEditor.GetLoadedDeck());
+			arenaUserInfo.completed = KeychainPrefs.GetInt(DataKeys.USER_ARENAGAMES_COMPLETED, 0);
+			VSManager.Instance.FindArenaOpponent(arenaUserInfo);
 			if (TutorialPanel.Instance.IsArenaSequence())
 			{
 				TutorialPanel.Instance.CloseMessage();
@@ -227,61 +227,60 @@ public class ArenaModePanel : BasePanel
 	private string GetPlayerJsonData()
 	{
 		DeckEditor.LoadDeck(GameConstants.MainUserDeckName);
-		Dictionary<string, string> dictionary = new Dictionary<string, string>();
+		Dictionary<string, string> playerData = new Dictionary<string, string>();
 		DeckEditor.LoadDeck(GameConstants.MainUserDeckName);
-		dictionary.Add("Deck", StorageConstants.SerializeObject(DeckEditor.GetLoadedDeck()));
-		dictionary.Add("Combos", StorageConstants.SerializeObject(ComboManager.Instance.GetDiscoveredComboList()));
-		dictionary.Add("Name", KeychainPrefs.GetString(DataKeys.USER_NAME_KEY, "FRIEND BOT"));
-		dictionary.Add("Tex", KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY, "HotBot"));
-		dictionary.Add("PowerType", KeychainPrefs.GetInt(DataKeys.USER_POWERTYPE_KEY).ToString());
-		dictionary.Add("Rank", 0.ToString());
-		VSService.Json.Serialize(dictionary);
-		return VSService.Json.Serialize(dictionary);
+		playerData.Add("Deck", StorageConstants.SerializeObject(DeckEditor.GetLoadedDeck()));
+		playerData.Add("Combos", StorageConstants.SerializeObject(ComboManager.Instance.GetDiscoveredComboList()));
+		playerData.Add("Name", KeychainPrefs.GetString(DataKeys.USER_NAME_KEY, "FRIEND BOT"));
+		playerData.Add("Tex", KeychainPrefs.GetString(DataKeys.USER_AVATARID_KEY, "HotBot"));
+		playerData.Add("PowerType", KeychainPrefs.GetInt(DataKeys.USER_POWERTYPE_KEY).ToString());
+		playerData.Add("Rank", 0.ToString());
+		return VSService.Json.Serialize(playerData);
 	}
 
 	private ArenaOpponentInformation[] UnpackOpponentJsonData(string data)
 	{
-		ArenaOpponentInformation[] array = new ArenaOpponentInformation[3];
-		Dictionary<string, object> dictionary = (Dictionary<string, object>)VSService.Json.Deserialize(data);
-		array[0] = ReadOpponentData(dictionary["easy"]);
-		array[1] = ReadOpponentData(dictionary["medium"]);
-		array[2] = ReadOpponentData(dictionary["hard"]);
-		return array;
+		ArenaOpponentInformation[] opponents = new ArenaOpponentInformation[3];
+		Dictionary<string, object> response = (Dictionary<string, object>)VSService.Json.Deserialize(data);
+		opponents[0] = ReadOpponentData(response["easy"]);
+		opponents[1] = ReadOpponentData(response["medium"]);
+		opponents[2] = ReadOpponentData(response["hard"]);
+		return opponents;
 	}
 
 	private ArenaOpponentInformation ReadOpponentData(object json)
 	{
 		ArenaOpponentInformation arenaOpponentInformation = new ArenaOpponentInformation();
-		Dictionary<string, object> dictionary = (Dictionary<string, object>)json;
-		if (!dictionary.ContainsKey("Data"))
+		Dictionary<string, object> opponent = (Dictionary<string, object>)json;
+		if (!opponent.ContainsKey("Data"))
 		{
 			return arenaOpponentInformation;
 		}
-		Dictionary<string, object> dictionary2 = (Dictionary<string, object>)VSService.Json.Deserialize((string)dictionary["Data"]);
+		Dictionary<string, object> playerData = (Dictionary<string, object>)VSService.Json.Deserialize((string)opponent["Data"]);
 		RawDeck deck = new RawDeck();
-		deck = (RawDeck)StorageConstants.DeserializeObject((string)dictionary2["Deck"], deck);
+		deck = (RawDeck)StorageConstants.DeserializeObject((string)playerData["Deck"], deck);
 		List<CardCombo> combosDiscovered = null;
-		if (dictionary2.ContainsKey("Combos"))
+		if (playerData.ContainsKey("Combos"))
 		{
 			combosDiscovered = new List<CardCombo>();
-			combosDiscovered = (List<CardCombo>)StorageConstants.DeserializeObject((string)dictionary2["Combos"], combosDiscovered);
+			combosDiscovered = (List<CardCombo>)StorageConstants.DeserializeObject((string)playerData["Combos"], combosDiscovered);
 		}
-		int result = 25;
-		if (dictionary.ContainsKey("Reward"))
+		int reward = GameConstants.baseArenaModeCoinReward;
+		if (opponent.ContainsKey("Reward"))
 		{
-			result = int.Parse(dictionary["Reward"].ToString());
+			reward = int.Parse(opponent["Reward"].ToString());
 		}
-		int result2 = UnityEngine.Random.Range(0, 3);
-		if (dictionary2.ContainsKey("PowerType"))
+		int powerType = UnityEngine.Random.Range(0, 3);
+		if (playerData.ContainsKey("PowerType"))
 		{
-			result2 = int.Parse((string)dictionary2["PowerType"]);
+			powerType = int.Parse((string)playerData["PowerType"]);
 		}
 		arenaOpponentInformation.deck = deck;
 		arenaOpponentInformation.combosDiscovered = combosDiscovered;
-		arenaOpponentInformation.name = (string)dictionary2["Name"];
-		arenaOpponentInformation.texID = (string)dictionary2["Tex"];
-		arenaOpponentInformation.rewardAmnt = result;
-		arenaOpponentInformation.activatorType = (PlayerActivatorType)result2;
+		arenaOpponentInformation.name = (string)playerData["Name"];
+		arenaOpponentInformation.texID = (string)playerData["Tex"];
+		arenaOpponentInformation.rewardAmnt = reward;
+		arenaOpponentInformation.activatorType = (PlayerActivatorType)powerType;
 		return arenaOpponentInformation;
 	}
 
@@ -303,7 +302,7 @@ public class ArenaModePanel : BasePanel
 
 	private ArenaOpponentInformation SetupTutorialOpponent()
 	{
-		Debug.LogError((object)"Setup arena opponent");
+		Debug.LogError("Setup arena opponent");
 		ArenaOpponentInformation arenaOpponentInformation = new ArenaOpponentInformation();
 		DeckEditor.LoadDeck(GameConstants.MainUserDeckName);
 		arenaOpponentInformation.deck = DeckEditor.GetLoadedDeck();
@@ -311,13 +310,13 @@ public class ArenaModePanel : BasePanel
 		arenaOpponentInformation.combosDiscovered = ComboManager.Instance.GetDiscoveredComboList();
 		arenaOpponentInformation.texID = "SportBot";
 		arenaOpponentInformation.activatorType = (PlayerActivatorType)KeychainPrefs.GetInt(DataKeys.USER_POWERTYPE_KEY);
-		arenaOpponentInformation.rewardAmnt = 25;
+		arenaOpponentInformation.rewardAmnt = GameConstants.baseArenaModeCoinReward;
 		return arenaOpponentInformation;
 	}
 
 	private string GetRandomTestName()
 	{
-		string[] array = new string[11]
+		string[] names = new string[11]
 		{
 			"TESTER 01",
 			"TESTER 02",
@@ -331,24 +330,24 @@ public class ArenaModePanel : BasePanel
 			"TESTER 10",
 			"TESTER 11"
 		};
-		return array[UnityEngine.Random.Range(0, array.Length)];
+		return names[UnityEngine.Random.Range(0, names.Length)];
 	}
 
 	private RawDeck GetRandomTestDeck()
 	{
-		string[] array = new string[3]
+		string[] deckNames = new string[3]
 		{
 			"Arena_01",
 			"Arena_02",
 			"Arena_03"
 		};
-		DeckEditor.LoadDeck(array[UnityEngine.Random.Range(0, array.Length)]);
+		DeckEditor.LoadDeck(deckNames[UnityEngine.Random.Range(0, deckNames.Length)]);
 		return DeckEditor.GetLoadedDeck();
 	}
 
 	private string GetRandomTestImageID()
 	{
-		string[] array = new string[15]
+		string[] imageIDs = new string[15]
 		{
 			"ArtBot",
 			"BuildBot",
@@ -366,7 +365,7 @@ public class ArenaModePanel : BasePanel
 			"SportBot",
 			"TVBot"
 		};
-		return array[UnityEngine.Random.Range(0, array.Length)];
+		return imageIDs[UnityEngine.Random.Range(0, imageIDs.Length)];
 	}
 
 	private IEnumerator SendServerResponse(float waitTime)
@@ -461,7 +460,7 @@ public class ArenaModePanel : BasePanel
 
 	public bool EnergyIsFull()
 	{
-		return GetEnergyTotal() >= 5;
+		return GetEnergyTotal() >= GameConstants.arenaMaxEnergy;
 	}
 
 	public int GetEnergyTotal()
@@ -471,33 +470,33 @@ public class ArenaModePanel : BasePanel
 
 	private string GetTimeUntilNextEnergyRecharge()
 	{
-		float num = ArenaEnergyManager.Instance.SecondsToFill();
-		float num2 = num / 60f;
-		float num3 = num2 / 60f;
-		if (num2 > 0f)
+		float seconds = ArenaEnergyManager.Instance.SecondsToFill();
+		float minutes = seconds / 60f;
+		float hours = minutes / 60f;
+		if (minutes > 0f)
 		{
-			num2 = Mathf.Floor(num2);
-			num -= num2 * 60f;
+			minutes = Mathf.Floor(minutes);
+			seconds -= minutes * 60f;
 		}
-		if (num3 > 0f)
+		if (hours > 0f)
 		{
-			num3 = Mathf.Floor(num3);
-			num2 -= num3 * 60f;
+			hours = Mathf.Floor(hours);
+			minutes -= hours * 60f;
 		}
-		string text = string.Empty;
-		while (num2 > 10f)
+		string timeLeft = string.Empty;
+		while (minutes > 10f)
 		{
-			num2 -= 10f;
+			minutes -= 10f;
 		}
-		if (num2 > 0f)
+		if (minutes > 0f)
 		{
-			text = text + (int)num2 + " Mins ";
+			timeLeft = timeLeft + (int)minutes + " Mins ";
 		}
-		if (num > 0f)
+		if (seconds > 0f)
 		{
-			text = text + (int)num + " Sec ";
+			timeLeft = timeLeft + (int)seconds + " Sec ";
 		}
-		return text;
+		return timeLeft;
 	}
 
 	public void ShowEnergyExplanation()
@@ -538,7 +537,7 @@ public class ArenaModePanel : BasePanel
 
 	public void SetNoInternetWarningActive()
 	{
-		if (!((UnityEngine.Object)noInternetWarning == (UnityEngine.Object)null) && !((UnityEngine.Object)waitingOverlay == (UnityEngine.Object)null) && !((UnityEngine.Object)opponentDisplay == (UnityEngine.Object)null) && !((UnityEngine.Object)refreshSearchBtn == (UnityEngine.Object)null) && !((UnityEngine.Object)searchButton == (UnityEngine.Object)null))
+		if (noInternetWarning != null && waitingOverlay != null && opponentDisplay != null && refreshSearchBtn != null && searchButton != null)
 		{
 			noInternetWarning.SetActive(true);
 			waitingOverlay.SetActive(false);
@@ -550,7 +549,7 @@ public class ArenaModePanel : BasePanel
 
 	public void SetReadyToFindOpponent()
 	{
-		if (!((UnityEngine.Object)noInternetWarning == (UnityEngine.Object)null) && !((UnityEngine.Object)waitingOverlay == (UnityEngine.Object)null) && !((UnityEngine.Object)opponentDisplay == (UnityEngine.Object)null) && !((UnityEngine.Object)refreshSearchBtn == (UnityEngine.Object)null) && !((UnityEngine.Object)searchButton == (UnityEngine.Object)null))
+		if (noInternetWarning != null && waitingOverlay != null && opponentDisplay != null && refreshSearchBtn != null && searchButton != null)
 		{
 			noInternetWarning.SetActive(false);
 			waitingOverlay.SetActive(false);
@@ -562,7 +561,7 @@ public class ArenaModePanel : BasePanel
 
 	private void SetWaiting()
 	{
-		if (!((UnityEngine.Object)noInternetWarning == (UnityEngine.Object)null) && !((UnityEngine.Object)waitingOverlay == (UnityEngine.Object)null) && !((UnityEngine.Object)opponentDisplay == (UnityEngine.Object)null) && !((UnityEngine.Object)refreshSearchBtn == (UnityEngine.Object)null) && !((UnityEngine.Object)searchButton == (UnityEngine.Object)null))
+		if (noInternetWarning != null && waitingOverlay != null && opponentDisplay != null && refreshSearchBtn != null && searchButton != null)
 		{
 			noInternetWarning.SetActive(false);
 			waitingOverlay.SetActive(true);
