@@ -159,9 +159,9 @@ public class DialogueDisplayPanel : BasePanel
 	public void ShowComboCompleteOption(string leftCard, string rightCard, string finalCard, OnYesClickedDel yesDel, int id)
 	{
 		isUpdating = true;
-		ComboRevealDialog component = comboCompletePurchaseMessage.GetComponent<ComboRevealDialog>();
-		component.SetupPanel(leftCard, rightCard, finalCard, true);
-		component.SetupTimer(id);
+		ComboRevealDialog dialog = comboCompletePurchaseMessage.GetComponent<ComboRevealDialog>();
+		dialog.SetupPanel(leftCard, rightCard, finalCard, true);
+		dialog.SetupTimer(id);
 		yesClickDelegate = yesDel;
 		Show();
 		currencyCounter.Show();
@@ -172,11 +172,11 @@ public class DialogueDisplayPanel : BasePanel
 	public void ShowComboReveal(string leftCard, string rightCard, string finalCard)
 	{
 		isUpdating = true;
-		ComboRevealDialog component = comboRevealMessage.GetComponent<ComboRevealDialog>();
-		component.SetupPanel(leftCard, rightCard, finalCard, false);
+		ComboRevealDialog dialog = comboRevealMessage.GetComponent<ComboRevealDialog>();
+		dialog.SetupPanel(leftCard, rightCard, finalCard, false);
 		Show();
 		comboRevealMessage.gameObject.SetActive(true);
-		component.ShowCombo();
+		dialog.ShowCombo();
 		BackButtonManager.Instance.OnPopupBackButtonPressed(DoneViewingMessage);
 	}
 
@@ -251,29 +251,29 @@ public class DialogueDisplayPanel : BasePanel
 		shouldUpdateEnergy = true;
 		arenaEnergyMessage = isArenaEnergy;
 		hasEnergy = !energyEmpty;
-		string text = string.Empty;
-		string text2 = string.Empty;
-		string[] src = new string[2];
+		string title = string.Empty;
+		string cost = string.Empty;
+		string[] times = new string[2];
 		if (isArenaEnergy)
 		{
 			energyIcon.spriteName = "EnerJuice";
 			energyIcon.MakePixelPerfect();
-			text2 = "BUY FULL ENERJUICE (" + ArenaEnergyManager.Instance.GetMaxEnergy() + ") RECHARGE FOR " + GameConstants.arenaEnergyRefillCost + " BOLTS?";
-			src = ArenaEnergyManager.Instance.GetTimeMessages();
-			text = "YOU HAVE " + ArenaEnergyManager.Instance.GetCurrentEnergy() + " ENERJUICE!";
+			cost = "BUY FULL ENERJUICE (" + ArenaEnergyManager.Instance.GetMaxEnergy() + ") RECHARGE FOR " + GameConstants.arenaEnergyRefillCost + " BOLTS?";
+			times = ArenaEnergyManager.Instance.GetTimeMessages();
+			title = "YOU HAVE " + ArenaEnergyManager.Instance.GetCurrentEnergy() + " ENERJUICE!";
 		}
 		else
 		{
 			energyIcon.spriteName = "Battery";
 			energyIcon.MakePixelPerfect();
-			text2 = "BUY FULL ENERGY (" + SinglePlayerEnergyManager.Instance.GetMaxEnergy() + ") RECHARGE FOR " + GameConstants.energyRefillCost + " BOLTS?";
-			src = SinglePlayerEnergyManager.Instance.GetTimeMessages();
-			text = "YOU HAVE " + SinglePlayerEnergyManager.Instance.GetCurrentEnergy() + " ENERGY!";
+			cost = "BUY FULL ENERGY (" + SinglePlayerEnergyManager.Instance.GetMaxEnergy() + ") RECHARGE FOR " + GameConstants.energyRefillCost + " BOLTS?";
+			times = SinglePlayerEnergyManager.Instance.GetTimeMessages();
+			title = "YOU HAVE " + SinglePlayerEnergyManager.Instance.GetCurrentEnergy() + " ENERGY!";
 		}
-		energyTitleLabel.text = text.ToUpper();
-		energyCostLabel.text = text2.ToUpper();
-		energyRefillTimeLabel.text = src[0].ToUpper();
-		fullEnergyRefillTimeLabel.text = src[1].ToUpper();
+		energyTitleLabel.text = title.ToUpper();
+		energyCostLabel.text = cost.ToUpper();
+		energyRefillTimeLabel.text = times[0].ToUpper();
+		fullEnergyRefillTimeLabel.text = times[1].ToUpper();
 		Show();
 		currencyCounter.Show();
 		energyMessage.gameObject.SetActive(true);
