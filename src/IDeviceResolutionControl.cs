@@ -3,10 +3,6 @@ using UnityEngine;
 public class IDeviceResolutionControl : MonoBehaviour
 {
 	
-	public IDeviceResolutionControl()
-	{
-	}
-	
 	private void Awake()
 	{
 	}

@@ -10,10 +10,6 @@ public class InGameSplashScreenFadeout : MonoBehaviour
 	public UITexture splashTex;
 	public UITexture fadeTex;
 	
-	public InGameSplashScreenFadeout()
-	{
-	}
-	
 	public void Start()
 	{
 		Input.multiTouchEnabled = false;
@@ -45,6 +41,5 @@ public class InGameSplashScreenFadeout : MonoBehaviour
 		TweenController.Instance.TweenToNewImage(fadeTex, blankTex, 1f);
 		yield return new WaitForSeconds(1f);
 		Destroy(gameObject);
-		yield break;
 	}
 }
