@@ -813,13 +813,13 @@ public class TutorialPanel : BasePanel
             {
                 cardToSelect = "Love Bot";
                 DialogueDisplayPanel.Instance.ShowSmallMessage("FIND AND TAP THE CARD NAMED " + cardToSelect.ToUpper());
-                ResearchSelectPanel.Instance.HighlightCard(cardToSelect.ToString());
+                ResearchSelectPanel.Instance.HighlightCard(cardToSelect);
             }
             else if (messageIndex == 26)
             {
                 cardToSelect = "TV Bot";
                 DialogueDisplayPanel.Instance.ShowSmallMessage("FIND AND TAP THE CARD NAMED " + cardToSelect.ToUpper());
-                ResearchSelectPanel.Instance.HighlightCard(cardToSelect.ToString());
+                ResearchSelectPanel.Instance.HighlightCard(cardToSelect);
             }
             else if (messageIndex == 30)
             {
@@ -838,14 +838,14 @@ public class TutorialPanel : BasePanel
             {
                 cardToSelect = leftComboCardName;
                 DialogueDisplayPanel.Instance.ShowSmallMessage("FIND AND TAP THE CARD NAMED " + cardToSelect.ToUpper());
-                ResearchSelectPanel.Instance.HighlightCard(cardToSelect.ToString());
+                ResearchSelectPanel.Instance.HighlightCard(cardToSelect);
             }
             else if (messageIndex == 34)
             {
                 cardToSelect = rightComboCardName;
                 HighlightController.Instance.DestroyHighlight();
                 DialogueDisplayPanel.Instance.ShowSmallMessage("FIND AND TAP THE CARD NAMED " + cardToSelect.ToUpper());
-                ResearchSelectPanel.Instance.HighlightCard(cardToSelect.ToString());
+                ResearchSelectPanel.Instance.HighlightCard(cardToSelect);
             }
             else if (messageIndex == 35)
             {
@@ -860,7 +860,7 @@ public class TutorialPanel : BasePanel
             {
                 cardToSelect = "Hipster";
                 DialogueDisplayPanel.Instance.ShowSmallMessage("FIND AND TAP THE CARD NAMED " + cardToSelect.ToUpper());
-                InGameDeckEditorPanel.Instance.HighlightCard(cardToSelect.ToString());
+                InGameDeckEditorPanel.Instance.HighlightCard(cardToSelect);
             }
             else if (messageIndex == 42)
             {
