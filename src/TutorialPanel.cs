@@ -559,7 +559,7 @@ public class TutorialPanel : BasePanel
         DeckEditor.OverwriteLoadedDeckContents(deck);
         DeckEditor.SaveDeckChanges();
         CardContainer.Instance.ResetDiscoveredCardsDict(deckName);
-        DeckEditor.LoadDeck("PlayerCollection");
+        DeckEditor.LoadDeck(GameConstants.MainUserCollectionName);
         DeckEditor.EmptyDeck();
         DeckEditor.SaveDeckChanges();
         InGameDeckEditorPanel.Instance.SetupPanel();
@@ -1059,9 +1059,9 @@ public class TutorialPanel : BasePanel
             KeychainPrefs.DeleteKey(DataKeys.USER_NAME_KEY);
             KeychainPrefs.DeleteKey(DataKeys.USER_POWERTYPE_KEY);
             KeychainPrefs.DeleteKey(DataKeys.USER_AVATARID_KEY);
-            KeychainPrefs.SetString(DataKeys.USER_NAME_KEY, "FRIEND BOT");
+            KeychainPrefs.SetString(DataKeys.USER_NAME_KEY, GameConstants.defaultPlayerName);
             KeychainPrefs.SetInt(DataKeys.USER_POWERTYPE_KEY, 0);
-            KeychainPrefs.SetString(DataKeys.USER_AVATARID_KEY, "HotBot");
+            KeychainPrefs.SetString(DataKeys.USER_AVATARID_KEY, GameConstants.defaultPlayerAvatar);
             ProfileHUDPanel.Instance.SetupProfileHUD();
             SkipToStep(0);
         }
