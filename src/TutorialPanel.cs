@@ -559,7 +559,7 @@ public class TutorialPanel : BasePanel
         DeckEditor.OverwriteLoadedDeckContents(deck);
         DeckEditor.SaveDeckChanges();
         CardContainer.Instance.ResetDiscoveredCardsDict(deckName);
-        DeckEditor.LoadDeck("PlayerCollection");
+        DeckEditor.LoadDeck(GameConstants.MainUserCollectionName);
         DeckEditor.EmptyDeck();
         DeckEditor.SaveDeckChanges();
         InGameDeckEditorPanel.Instance.SetupPanel();
@@ -813,13 +813,13 @@ public class TutorialPanel : BasePanel
             {
                 cardToSelect = "Love Bot";
                 DialogueDisplayPanel.Instance.ShowSmallMessage("FIND AND TAP THE CARD NAMED " + cardToSelect.ToUpper());
-                ResearchSelectPanel.Instance.HighlightCard(cardToSelect.ToString());
+                ResearchSelectPanel.Instance.HighlightCard(cardToSelect);
             }
             else if (messageIndex == 26)
             {
                 cardToSelect = "TV Bot";
                 DialogueDisplayPanel.Instance.ShowSmallMessage("FIND AND TAP THE CARD NAMED " + cardToSelect.ToUpper());
-                ResearchSelectPanel.Instance.HighlightCard(cardToSelect.ToString());
+                ResearchSelectPanel.Instance.HighlightCard(cardToSelect);
             }
             else if (messageIndex == 30)
             {
@@ -838,14 +838,14 @@ public class TutorialPanel : BasePanel
             {
                 cardToSelect = leftComboCardName;
                 DialogueDisplayPanel.Instance.ShowSmallMessage("FIND AND TAP THE CARD NAMED " + cardToSelect.ToUpper());
-                ResearchSelectPanel.Instance.HighlightCard(cardToSelect.ToString());
+                ResearchSelectPanel.Instance.HighlightCard(cardToSelect);
             }
             else if (messageIndex == 34)
             {
                 cardToSelect = rightComboCardName;
                 HighlightController.Instance.DestroyHighlight();
                 DialogueDisplayPanel.Instance.ShowSmallMessage("FIND AND TAP THE CARD NAMED " + cardToSelect.ToUpper());
-                ResearchSelectPanel.Instance.HighlightCard(cardToSelect.ToString());
+                ResearchSelectPanel.Instance.HighlightCard(cardToSelect);
             }
             else if (messageIndex == 35)
             {
@@ -860,7 +860,7 @@ public class TutorialPanel : BasePanel
             {
                 cardToSelect = "Hipster";
                 DialogueDisplayPanel.Instance.ShowSmallMessage("FIND AND TAP THE CARD NAMED " + cardToSelect.ToUpper());
-                InGameDeckEditorPanel.Instance.HighlightCard(cardToSelect.ToString());
+                InGameDeckEditorPanel.Instance.HighlightCard(cardToSelect);
             }
             else if (messageIndex == 42)
             {
@@ -1059,9 +1059,9 @@ public class TutorialPanel : BasePanel
             KeychainPrefs.DeleteKey(DataKeys.USER_NAME_KEY);
             KeychainPrefs.DeleteKey(DataKeys.USER_POWERTYPE_KEY);
             KeychainPrefs.DeleteKey(DataKeys.USER_AVATARID_KEY);
-            KeychainPrefs.SetString(DataKeys.USER_NAME_KEY, "FRIEND BOT");
+            KeychainPrefs.SetString(DataKeys.USER_NAME_KEY, GameConstants.defaultPlayerName);
             KeychainPrefs.SetInt(DataKeys.USER_POWERTYPE_KEY, 0);
-            KeychainPrefs.SetString(DataKeys.USER_AVATARID_KEY, "HotBot");
+            KeychainPrefs.SetString(DataKeys.USER_AVATARID_KEY, GameConstants.defaultPlayerAvatar);
             ProfileHUDPanel.Instance.SetupProfileHUD();
             SkipToStep(0);
         }
