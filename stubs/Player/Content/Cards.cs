@@ -44,11 +44,11 @@ public static partial class Scenes
 		editor.collectionCount = Label(scene, e, "collectionCount", "");
 		editor.sortDeckDisplayLabel = SortButton(scene, editor, "sortDeckButton", "SORT A-Z", "SortDeckToggle", out editor.sortDeckLabel);
 		editor.sortCollectionDisplayLabel = SortButton(scene, editor, "sortCollectionButton", "SORT A-Z", "SortCollectionToggle", out editor.sortCollectionLabel);
-		editor.backButton = MatchButton(scene, e, "xButton", "X", e, "OnCloseClicked").gameObject;
+		editor.backButton = LabelButton(scene, e, "xButton", "X", e, "OnCloseClicked").gameObject;
 		editor.deckEditDisplays = new[] { editor.deckAddControl.transform, editor.deckCount.transform, editor.sortDeckDisplayLabel.transform,
-			MatchButton(scene, e, "collectionButton", "COLLECTION", e, "SwitchViewCollection").transform, MatchButton(scene, e, "optimizeButton", "OPTIMIZE", e, "OptimizeDeck").transform };
+			LabelButton(scene, e, "collectionButton", "COLLECTION", e, "SwitchViewCollection").transform, LabelButton(scene, e, "optimizeButton", "OPTIMIZE", e, "OptimizeDeck").transform };
 		editor.collectionEditDisplays = new[] { editor.collectionAddControl.transform, editor.collectionCount.transform, editor.sortCollectionDisplayLabel.transform,
-			MatchButton(scene, e, "deckButton", "DECK", e, "SwitchViewDeck").transform };
+			LabelButton(scene, e, "deckButton", "DECK", e, "SwitchViewDeck").transform };
 		GameObject views = scene.Child(e, "views");
 		foreach (Transform side in editor.deckEditDisplays.Concat(editor.collectionEditDisplays))
 			side.SetParent(views.transform, false);
@@ -58,16 +58,16 @@ public static partial class Scenes
 		ScreenEdges(scene, archive, out archive.screenLeft, out archive.screenRight);
 		scene.None(archive, "targetTrans");
 		archive.SortDisplayLabel = SortButton(scene, archive, "sortButton", "SORT A-Z", "SortToggle", out archive.SortLabel);
-		MatchButton(scene, archive.gameObject, "xButton", "X", archive.gameObject, "OnCloseClicked");
+		LabelButton(scene, archive.gameObject, "xButton", "X", archive.gameObject, "OnCloseClicked");
 
 		ResearchSelectPanel research = scene.Get<ResearchSelectPanel>();
 		research.cardViewAddControl = CardList(scene, research, "cardViewAddControl", CardItem(scene, "ResearchCardItem", c => c.inResearch = true), out research.cardViewGrid);
 		ScreenEdges(scene, research, out research.cardLeftMax, out research.cardRightMax);
 		scene.None(research, "leftCard", "rightCard", "primaryGameCard");
-		research.startResearchBtn = MatchButton(scene, research.gameObject, "startResearchBtn", "START", research.gameObject, "StartResearch");
-		MatchButton(scene, research.gameObject, "returnLeftButton", "RETURN", research.gameObject, "ReturnLeftCard");
-		MatchButton(scene, research.gameObject, "returnRightButton", "RETURN", research.gameObject, "ReturnRightCard");
-		MatchButton(scene, research.gameObject, "xButton", "X", research.gameObject, "OnCloseClicked");
+		research.startResearchBtn = LabelButton(scene, research.gameObject, "startResearchBtn", "START", research.gameObject, "StartResearch");
+		LabelButton(scene, research.gameObject, "returnLeftButton", "RETURN", research.gameObject, "ReturnLeftCard");
+		LabelButton(scene, research.gameObject, "returnRightButton", "RETURN", research.gameObject, "ReturnRightCard");
+		LabelButton(scene, research.gameObject, "xButton", "X", research.gameObject, "OnCloseClicked");
 		// its toggle never changes the display label, so that one just says SORT
 		research.SortDisplayLabel = SortButton(scene, research, "sortButton", "SORT", "SortToggle", out research.SortLabel);
 
@@ -120,9 +120,9 @@ public static partial class Scenes
 		packView.cardAnchors = new Transform[4];
 		for (int i = 0; i < 4; i++)
 			packView.cardAnchors[i] = scene.Child(packView.gameObject, "cardAnchor" + i).transform;
-		packView.continueBtn = MatchButton(scene, packView.gameObject, "continueBtn", "CONTINUE", reward.gameObject, "DoneViewingReward");
+		packView.continueBtn = LabelButton(scene, packView.gameObject, "continueBtn", "CONTINUE", reward.gameObject, "DoneViewingReward");
 		packView.rebuyObject = scene.Child(packView.gameObject, "rebuyObject");
-		packView.rebuyButtons = new[] { MatchButton(scene, packView.rebuyObject, "rebuyButton", "REBUY", reward.gameObject, "Rebuy"), MatchButton(scene, packView.rebuyObject, "doneButton", "DONE", reward.gameObject, "DoneViewingReward") };
+		packView.rebuyButtons = new[] { LabelButton(scene, packView.rebuyObject, "rebuyButton", "REBUY", reward.gameObject, "Rebuy"), LabelButton(scene, packView.rebuyObject, "doneButton", "DONE", reward.gameObject, "DoneViewingReward") };
 	}
 
 	static GameObject CardPrefab(SceneContent scene)
@@ -209,7 +209,7 @@ public static partial class Scenes
 	// cycles from.
 	static UILabel SortButton(SceneContent scene, Component panel, string name, string text, string function, out UILabel value)
 	{
-		UILabel display = MatchButton(scene, panel.gameObject, name, text, panel.gameObject, function).GetComponent<UILabel>();
+		UILabel display = LabelButton(scene, panel.gameObject, name, text, panel.gameObject, function).GetComponent<UILabel>();
 		value = Label(scene, display.gameObject, "sortLabel", "A-Z");
 		return display;
 	}
@@ -228,7 +228,7 @@ public static partial class Scenes
 	static ComboRevealDialog ComboDialog(SceneContent scene, GameObject holder, string name, GameObject dialogue, string function)
 	{
 		ComboRevealDialog dialog = Hidden(scene.Child(holder, name)).AddComponent<ComboRevealDialog>();
-		dialog.button = MatchButton(scene, dialog.gameObject, "button", "OK", dialogue, function);
+		dialog.button = LabelButton(scene, dialog.gameObject, "button", "OK", dialogue, function);
 		return dialog;
 	}
 

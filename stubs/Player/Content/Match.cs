@@ -54,7 +54,7 @@ public static partial class Scenes
 		for (int l = 0; l < 3; l++)
 		{
 			SinglePlayerLevelInspector inspector = scene.Child(levels.gameObject, "LevelInspector" + (l + 1)).AddComponent<SinglePlayerLevelInspector>();
-			UIButton play = MatchButton(scene, inspector.gameObject, "playButton", "PLAY", null, "PressedLevelButton");
+			UIButton play = LabelButton(scene, inspector.gameObject, "playButton", "PLAY", null, "PressedLevelButton");
 			inspector.playButton = play.gameObject.AddComponent<UISprite>();
 			LevelSelectButton button = play.gameObject.AddComponent<LevelSelectButton>();
 			button.target = levels.gameObject;
@@ -94,50 +94,50 @@ public static partial class Scenes
 		for (int i = 0; i < GameConstants.maxCardsInHand; i++)
 			hand.cardHandPositionAnchors[i].localPosition = new Vector3(i * 2f - 4f, -3f, 0f);
 		GameObject drawPhase = scene.Child(hand.gameObject, "drawPhase");
-		hand.keepHandChoice = MatchHidden(scene, drawPhase, "keepHandChoice");
-		MatchButton(scene, hand.keepHandChoice, "keepButton", "KEEP", hand.gameObject, "HandKept");
-		MatchButton(scene, hand.keepHandChoice, "redrawButton", "REDRAW", hand.gameObject, "RedrawHand");
-		hand.drawPhaseClickBlocker = MatchHidden(scene, drawPhase, "drawPhaseClickBlocker");
-		hand.blocker = MatchHidden(scene, drawPhase, "blocker");
+		hand.keepHandChoice = HiddenChild(scene, drawPhase, "keepHandChoice");
+		LabelButton(scene, hand.keepHandChoice, "keepButton", "KEEP", hand.gameObject, "HandKept");
+		LabelButton(scene, hand.keepHandChoice, "redrawButton", "REDRAW", hand.gameObject, "RedrawHand");
+		hand.drawPhaseClickBlocker = HiddenChild(scene, drawPhase, "drawPhaseClickBlocker");
+		hand.blocker = HiddenChild(scene, drawPhase, "blocker");
 
 		// the combo inspector: one view at a time (combo pieces with the hand, or a final form alone)
 		ComboInspectionPanel inspection = scene.Get<ComboInspectionPanel>();
 		GameObject views = scene.Child(inspection.gameObject, "views");
-		inspection.comboInspection = MatchHidden(scene, views, "comboInspection");
+		inspection.comboInspection = HiddenChild(scene, views, "comboInspection");
 		inspection.leftComboPieceAnchor = scene.Child(inspection.comboInspection, "leftComboPieceAnchor").transform;
 		inspection.rightComboPieceAnchor = scene.Child(inspection.comboInspection, "rightComboPieceAnchor").transform;
 		inspection.finalComboResultAnchor = scene.Child(inspection.comboInspection, "finalComboResultAnchor").transform;
-		inspection.rightSelectLabel = MatchLabel(scene, inspection.comboInspection, "rightSelectLabel", "SELECT\nA\nCARD");
-		inspection.finalFormInspection = MatchHidden(scene, views, "finalFormInspection");
+		inspection.rightSelectLabel = Label(scene, inspection.comboInspection, "rightSelectLabel", "SELECT\nA\nCARD");
+		inspection.finalFormInspection = HiddenChild(scene, views, "finalFormInspection");
 		inspection.finalFormComboResultAnchor = scene.Child(inspection.finalFormInspection, "finalFormComboResultAnchor").transform;
-		inspection.inspectedHandAnchor = MatchHidden(scene, views, "inspectedHandAnchor");
+		inspection.inspectedHandAnchor = HiddenChild(scene, views, "inspectedHandAnchor");
 		inspection.handCardPlaces = MatchChildren(scene, inspection.inspectedHandAnchor, "handCardPlace", GameConstants.maxCardsInHand);
-		inspection.autoButton = Hidden(MatchButton(scene, views, "autoButton", "AUTO", inspection.gameObject, "ToggleAutoCombo").gameObject);
-		inspection.autoOn = MatchLabel(scene, inspection.autoButton, "autoOn", "ON").gameObject;
-		inspection.autoOff = MatchLabel(scene, inspection.autoButton, "autoOff", "OFF").gameObject;
-		inspection.blocker = MatchHidden(scene, views, "blocker");
-		inspection.playBtn = MatchButton(scene, inspection.gameObject, "playBtn", "PLAY", inspection.gameObject, "PlayPressed");
-		MatchButton(scene, inspection.gameObject, "cancelBtn", "CANCEL", inspection.gameObject, "CancelPressed");
+		inspection.autoButton = Hidden(LabelButton(scene, views, "autoButton", "AUTO", inspection.gameObject, "ToggleAutoCombo").gameObject);
+		inspection.autoOn = Label(scene, inspection.autoButton, "autoOn", "ON").gameObject;
+		inspection.autoOff = Label(scene, inspection.autoButton, "autoOff", "OFF").gameObject;
+		inspection.blocker = HiddenChild(scene, views, "blocker");
+		inspection.playBtn = LabelButton(scene, inspection.gameObject, "playBtn", "PLAY", inspection.gameObject, "PlayPressed");
+		LabelButton(scene, inspection.gameObject, "cancelBtn", "CANCEL", inspection.gameObject, "CancelPressed");
 
 		ComboPowerActivationPanel powers = scene.Get<ComboPowerActivationPanel>();
-		powers.powerActivationObj = MatchHidden(scene, scene.Child(powers.gameObject, "banner"), "powerActivationObj");
-		powers.powerActivationText = MatchLabel(scene, powers.powerActivationObj, "powerActivationText", "");
+		powers.powerActivationObj = HiddenChild(scene, scene.Child(powers.gameObject, "banner"), "powerActivationObj");
+		powers.powerActivationText = Label(scene, powers.powerActivationObj, "powerActivationText", "");
 
 		// the in-match menu (its speed buttons show their state on their sprite) and the way out of the end screen
 		MainGameMenuPanel menu = scene.Get<MainGameMenuPanel>();
-		menu.normalSpeedButton = MatchButton(scene, menu.gameObject, "normalSpeedButton", "1X", menu.gameObject, "SetNormalSpeed");
-		menu.fastSpeedButton = MatchButton(scene, menu.gameObject, "fastSpeedButton", "2.5X", menu.gameObject, "SetFastSpeed");
-		menu.superSpeedButton = MatchButton(scene, menu.gameObject, "superSpeedButton", "4X", menu.gameObject, "SetSuperSpeed");
+		menu.normalSpeedButton = LabelButton(scene, menu.gameObject, "normalSpeedButton", "1X", menu.gameObject, "SetNormalSpeed");
+		menu.fastSpeedButton = LabelButton(scene, menu.gameObject, "fastSpeedButton", "2.5X", menu.gameObject, "SetFastSpeed");
+		menu.superSpeedButton = LabelButton(scene, menu.gameObject, "superSpeedButton", "4X", menu.gameObject, "SetSuperSpeed");
 		foreach (UIButton speed in new[] { menu.normalSpeedButton, menu.fastSpeedButton, menu.superSpeedButton })
 			speed.gameObject.AddComponent<UISprite>();
-		MatchButton(scene, menu.gameObject, "quitButton", "QUIT", menu.gameObject, "QuitGame");
-		MatchButton(scene, menu.gameObject, "returnButton", "RETURN", menu.gameObject, "ReturnToGame");
+		LabelButton(scene, menu.gameObject, "quitButton", "QUIT", menu.gameObject, "QuitGame");
+		LabelButton(scene, menu.gameObject, "returnButton", "RETURN", menu.gameObject, "ReturnToGame");
 		MainGameGUIPanel gui = scene.Get<MainGameGUIPanel>();
-		gui.menuButton = MatchButton(scene, gui.gameObject, "menuButton", "MENU", gui.gameObject, "OpenGameMenu");
-		MatchButton(scene, gui.gameObject, "winButton", "WIN", gui.gameObject, "DebugVictory");
-		MatchButton(scene, gui.gameObject, "loseButton", "LOSE", gui.gameObject, "DebugDefeat");
+		gui.menuButton = LabelButton(scene, gui.gameObject, "menuButton", "MENU", gui.gameObject, "OpenGameMenu");
+		LabelButton(scene, gui.gameObject, "winButton", "WIN", gui.gameObject, "DebugVictory");
+		LabelButton(scene, gui.gameObject, "loseButton", "LOSE", gui.gameObject, "DebugDefeat");
 		EndGamePanel end = scene.Get<EndGamePanel>();
-		end.continueBtn = MatchButton(scene, end.gameObject, "continueBtn", "CONTINUE", end.gameObject, "DoneViewingEndGame").gameObject;
+		end.continueBtn = LabelButton(scene, end.gameObject, "continueBtn", "CONTINUE", end.gameObject, "DoneViewingEndGame").gameObject;
 
 		gui.userInfoDisplay = MatchHud(scene, gui.gameObject, "userInfoDisplay");
 		gui.opponentInfoDisplay = MatchHud(scene, gui.gameObject, "opponentInfoDisplay");
@@ -176,24 +176,17 @@ public static partial class Scenes
 		return slider;
 	}
 
-	static GameObject MatchHidden(SceneContent scene, GameObject parent, string name)
+	static GameObject HiddenChild(SceneContent scene, GameObject parent, string name)
 	{
 		GameObject child = scene.Child(parent, name);
 		child.SetActive(false);
 		return child;
 	}
 
-	static UILabel MatchLabel(SceneContent scene, GameObject parent, string name, string text)
-	{
-		UILabel label = scene.Child(parent, name).AddComponent<UILabel>();
-		label.text = text;
-		return label;
-	}
-
 	// A button as NGUI makes it: its label, and a UIButtonMessage that sends the function to the target on a click.
-	static UIButton MatchButton(SceneContent scene, GameObject parent, string name, string text, GameObject target, string function)
+	static UIButton LabelButton(SceneContent scene, GameObject parent, string name, string text, GameObject target, string function)
 	{
-		UILabel label = MatchLabel(scene, parent, name, text);
+		UILabel label = Label(scene, parent, name, text);
 		UIButtonMessage message = label.gameObject.AddComponent<UIButtonMessage>();
 		message.target = target;
 		message.functionName = function;
@@ -203,8 +196,8 @@ public static partial class Scenes
 	// A level screen arrow: its click sends the panel which side it is (left = true); no script of the game sends that bool.
 	static GameObject MatchArrow(SceneContent scene, LevelSelectPanel levels, string name, string text, string function, bool left)
 	{
-		GameObject arrow = MatchLabel(scene, levels.gameObject, name, text).gameObject;
-		arrow.AddComponent<MatchClick>().Set(levels.gameObject, function, left);
+		GameObject arrow = Label(scene, levels.gameObject, name, text).gameObject;
+		arrow.AddComponent<ClickWithValue>().Set(levels.gameObject, function, left);
 		return arrow;
 	}
 
@@ -219,7 +212,7 @@ public static partial class Scenes
 
 // A click that sends the target's handler a value (an arrow's side, an opponent's index), where NGUI's
 // UIButtonMessage would send its own GameObject.
-public class MatchClick : MonoBehaviour
+public class ClickWithValue : MonoBehaviour
 {
 	public GameObject target;
 	public string functionName;

@@ -54,16 +54,16 @@ public static partial class Scenes
 			daily.checks[i] = Hidden(Sprite(scene, box, "check", "Icon_check").gameObject);
 		}
 		GameObject dailyButtons = scene.Child(daily.gameObject, "buttons");
-		daily.okayButton = MatchButton(scene, dailyButtons, "okayButton", "OK", daily.gameObject, "DoneViewingReward").gameObject;
-		daily.goToArenaButton = Hidden(MatchButton(scene, dailyButtons, "goToArenaButton", "BATTLE", daily.gameObject, "GoToArena").gameObject);
-		daily.exitXButton = Hidden(MatchButton(scene, dailyButtons, "exitXButton", "X", daily.gameObject, "DoneViewingReward").gameObject);
+		daily.okayButton = LabelButton(scene, dailyButtons, "okayButton", "OK", daily.gameObject, "DoneViewingReward").gameObject;
+		daily.goToArenaButton = Hidden(LabelButton(scene, dailyButtons, "goToArenaButton", "BATTLE", daily.gameObject, "GoToArena").gameObject);
+		daily.exitXButton = Hidden(LabelButton(scene, dailyButtons, "exitXButton", "X", daily.gameObject, "DoneViewingReward").gameObject);
 
 		RewardPanel reward = scene.Get<RewardPanel>();
 		GameObject views = scene.Child(reward.gameObject, "views");
 		CurrencyRewardView currency = reward.currencyRewardScreen = Hidden(scene.Child(views, "currencyRewardScreen")).AddComponent<CurrencyRewardView>();
 		currency.icon = Sprite(scene, currency.gameObject, "icon", "Nut");
 		currency.label = Label(scene, currency.gameObject, "label", "");
-		MatchButton(scene, currency.gameObject, "continueBtn", "CONTINUE", reward.gameObject, "DoneViewingReward");
+		LabelButton(scene, currency.gameObject, "continueBtn", "CONTINUE", reward.gameObject, "DoneViewingReward");
 
 		ProfileEditPanel profile = scene.Get<ProfileEditPanel>();
 		profile.playerName = Label(scene, profile.gameObject, "playerName", "");
@@ -71,39 +71,39 @@ public static partial class Scenes
 		nameInput.label = profile.playerName;
 		nameInput.eventReceiver = profile.gameObject;
 		nameInput.functionName = "PlayerNameChanged";
-		MatchButton(scene, profile.gameObject, "avatarButton", "EDIT AVATAR", profile.gameObject, "EditUserImage");
-		MatchButton(scene, profile.gameObject, "powerButton", "CHANGE POWER", profile.gameObject, "EditPlayerRainbowColor");
-		MatchButton(scene, profile.gameObject, "closeButton", "X", profile.gameObject, "CloseProfile");
+		LabelButton(scene, profile.gameObject, "avatarButton", "EDIT AVATAR", profile.gameObject, "EditUserImage");
+		LabelButton(scene, profile.gameObject, "powerButton", "CHANGE POWER", profile.gameObject, "EditPlayerRainbowColor");
+		LabelButton(scene, profile.gameObject, "closeButton", "X", profile.gameObject, "CloseProfile");
 
 		UserAvatarSelectionPanel avatars = scene.Get<UserAvatarSelectionPanel>();
 		avatars.buttonControls = new AvatarButtonControl[avatars.selectableTextures.Length];
 		for (int i = 0; i < avatars.buttonControls.Length; i++)
 		{
-			UIButton button = MatchButton(scene, avatars.gameObject, "avatar" + i, "", null, "AvatarButtonHit");
+			UIButton button = LabelButton(scene, avatars.gameObject, "avatar" + i, "", null, "AvatarButtonHit");
 			AvatarButtonControl control = avatars.buttonControls[i] = button.gameObject.AddComponent<AvatarButtonControl>();
 			control.hitTarget = avatars.gameObject;
 			control.lockedLayer = Sprite(scene, button.gameObject, "lockedLayer", "Icon_lock");
 			control.equipBanner = Hidden(Label(scene, button.gameObject, "equipBanner", "EQUIPPED").gameObject);
 		}
-		MatchButton(scene, avatars.gameObject, "closeButton", "X", avatars.gameObject, "OnCloseClicked");
+		LabelButton(scene, avatars.gameObject, "closeButton", "X", avatars.gameObject, "OnCloseClicked");
 
 		ComboPowerSelectionPanel powers = scene.Get<ComboPowerSelectionPanel>();
-		powers.redBtn = MatchButton(scene, powers.gameObject, "redBtn", "RED", powers.gameObject, "RedBtnHit");
-		powers.blueBtn = MatchButton(scene, powers.gameObject, "blueBtn", "BLUE", powers.gameObject, "BlueBtnHit");
-		powers.greenBtn = MatchButton(scene, powers.gameObject, "greenBtn", "GREEN", powers.gameObject, "GreenBtnHit");
-		powers.xButton = MatchButton(scene, powers.gameObject, "xButton", "X", powers.gameObject, "ClosePowerSelection").gameObject;
+		powers.redBtn = LabelButton(scene, powers.gameObject, "redBtn", "RED", powers.gameObject, "RedBtnHit");
+		powers.blueBtn = LabelButton(scene, powers.gameObject, "blueBtn", "BLUE", powers.gameObject, "BlueBtnHit");
+		powers.greenBtn = LabelButton(scene, powers.gameObject, "greenBtn", "GREEN", powers.gameObject, "GreenBtnHit");
+		powers.xButton = LabelButton(scene, powers.gameObject, "xButton", "X", powers.gameObject, "ClosePowerSelection").gameObject;
 
 		OptionsPanel options = scene.Get<OptionsPanel>();
 		GameObject o = options.gameObject;
-		options.musicToggle = MetaToggle(scene, MatchButton(scene, o, "musicToggle", "MUSIC", o, "ToggleMusic").gameObject, true);
-		options.soundFXToggle = MetaToggle(scene, MatchButton(scene, o, "soundFXToggle", "SOUND FX", o, "ToggleSoundFX").gameObject, true);
-		options.pushNotesToggle = MetaToggle(scene, MatchButton(scene, o, "pushNotesToggle", "PUSH NOTES", o, "TogglePushNotes").gameObject, true);
-		options.tutorialToggle = MetaToggle(scene, MatchButton(scene, o, "tutorialToggle", "TUTORIAL", o, "ToggleTutorial").gameObject, true);
-		options.googlePlayToggle = MetaToggle(scene, MatchButton(scene, o, "googlePlayToggle", "GOOGLE PLAY", o, "ToggleGooglePlay").gameObject, true);
-		MatchButton(scene, o, "supportButton", "SUPPORT", o, "SupportClicked");
-		MatchButton(scene, o, "videoButton", "VIDEO", o, "VideoClicked");
-		MatchButton(scene, o, "closeButton", "X", o, "CloseOptions");
-		LanguageButton language = MatchButton(scene, o, "languageButton", "LANGUAGE", null, "Click").gameObject.AddComponent<LanguageButton>();
+		options.musicToggle = MetaToggle(scene, LabelButton(scene, o, "musicToggle", "MUSIC", o, "ToggleMusic").gameObject, true);
+		options.soundFXToggle = MetaToggle(scene, LabelButton(scene, o, "soundFXToggle", "SOUND FX", o, "ToggleSoundFX").gameObject, true);
+		options.pushNotesToggle = MetaToggle(scene, LabelButton(scene, o, "pushNotesToggle", "PUSH NOTES", o, "TogglePushNotes").gameObject, true);
+		options.tutorialToggle = MetaToggle(scene, LabelButton(scene, o, "tutorialToggle", "TUTORIAL", o, "ToggleTutorial").gameObject, true);
+		options.googlePlayToggle = MetaToggle(scene, LabelButton(scene, o, "googlePlayToggle", "GOOGLE PLAY", o, "ToggleGooglePlay").gameObject, true);
+		LabelButton(scene, o, "supportButton", "SUPPORT", o, "SupportClicked");
+		LabelButton(scene, o, "videoButton", "VIDEO", o, "VideoClicked");
+		LabelButton(scene, o, "closeButton", "X", o, "CloseOptions");
+		LanguageButton language = LabelButton(scene, o, "languageButton", "LANGUAGE", null, "Click").gameObject.AddComponent<LanguageButton>();
 		UITexture flag = scene.Child(language.gameObject, "flag").AddComponent<UITexture>();
 		Engine.AfterWiring(() => flag.material = language.flagMat);
 		language.englishTexture = MetaFlag("English");
@@ -123,12 +123,12 @@ public static partial class Scenes
 		store.mainButtons = scene.Child(pages, "mainButtons");
 		store.cardsButtons = Hidden(scene.Child(pages, "cardsButtons"));
 		store.boltsButtons = Hidden(scene.Child(pages, "boltsButtons"));
-		MatchButton(scene, store.mainButtons, "cardsButton", "CARDS", s, "CardsHit");
-		MatchButton(scene, store.mainButtons, "boltsButton", "BOLTS", s, "BoltsHit");
-		store.noAdsActive = MatchButton(scene, store.mainButtons, "noAdsButton", "NO ADS", s, "NoAdsHit").gameObject;
+		LabelButton(scene, store.mainButtons, "cardsButton", "CARDS", s, "CardsHit");
+		LabelButton(scene, store.mainButtons, "boltsButton", "BOLTS", s, "BoltsHit");
+		store.noAdsActive = LabelButton(scene, store.mainButtons, "noAdsButton", "NO ADS", s, "NoAdsHit").gameObject;
 		store.noAdsInactive = Label(scene, store.mainButtons, "noAdsOwned", "NO ADS OWNED").gameObject;
-		store.restoreButton = MatchButton(scene, store.mainButtons, "restoreButton", "RESTORE", s, "DoPurchaseRestore").gameObject;
-		MatchButton(scene, s, "backButton", "X", s, "BackHit");
+		store.restoreButton = LabelButton(scene, store.mainButtons, "restoreButton", "RESTORE", s, "DoPurchaseRestore").gameObject;
+		LabelButton(scene, s, "backButton", "X", s, "BackHit");
 
 		GameObject items = scene.Child(s, "storeItems");
 		store.storeItems = new[]

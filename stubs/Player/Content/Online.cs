@@ -16,11 +16,11 @@ public static partial class Scenes
 		if (arena == null)
 			return;
 		GameObject a = arena.gameObject;
-		MatchButton(scene, a, "closeButton", "X", a, "CloseArenaMode");
-		arena.arenaEnergy = MatchButton(scene, a, "arenaEnergy", "", a, "ShowEnergyExplanation").GetComponent<UILabel>();
-		MatchButton(scene, a, "dailyRewardButton", "DAILY REWARD", a, "ShowDailyRewards");
+		LabelButton(scene, a, "closeButton", "X", a, "CloseArenaMode");
+		arena.arenaEnergy = LabelButton(scene, a, "arenaEnergy", "", a, "ShowEnergyExplanation").GetComponent<UILabel>();
+		LabelButton(scene, a, "dailyRewardButton", "DAILY REWARD", a, "ShowDailyRewards");
 		GameObject views = scene.Child(a, "views");
-		arena.searchButton = MatchButton(scene, views, "searchButton", "SEARCH", a, "FindOpponents").gameObject;
+		arena.searchButton = LabelButton(scene, views, "searchButton", "SEARCH", a, "FindOpponents").gameObject;
 		arena.refreshSearchBtn = Button(scene, views, "refreshSearchBtn", a, "FindNewOpponents");
 		arena.newOpponentText = Label(scene, arena.refreshSearchBtn, "newOpponentText", "");
 		arena.noInternetWarning = Label(scene, views, "noInternetWarning", "NO CONNECTION").gameObject;
@@ -30,7 +30,7 @@ public static partial class Scenes
 		for (int i = 0; i < 3; i++)
 		{
 			ArenaOpponentDisplay display = arena.opponentDisplays[i] = scene.Child(arena.opponentDisplay, "Opponent" + (i + 1)).AddComponent<ArenaOpponentDisplay>();
-			display.gameObject.AddComponent<MatchClick>().Set(a, "BattleOpponent", i);
+			display.gameObject.AddComponent<ClickWithValue>().Set(a, "BattleOpponent", i);
 			display.red = Sprite(scene, display.gameObject, "red", "Magenta-Energy-Symbol").gameObject;
 			display.blue = Sprite(scene, display.gameObject, "blue", "Yellow-Energy-Symbol").gameObject;
 			display.green = Sprite(scene, display.gameObject, "green", "Cyan-Energy-Symbol").gameObject;

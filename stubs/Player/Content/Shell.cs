@@ -61,9 +61,9 @@ public static partial class Scenes
 		ShellMap(scene);
 		ShellTutorial(scene, scene.Get<TutorialPanel>());
 
-		MatchLabel(scene, scene.Get<LoadScreenPanel>().gameObject, "loadingLabel", "LOADING...");
-		MatchLabel(scene, scene.Get<WaitingPanel>().gameObject, "waitingLabel", "PLEASE WAIT...");
-		MatchLabel(scene, scene.Get<MessagePanel>().gameObject, "messageLabel", "");
+		Label(scene, scene.Get<LoadScreenPanel>().gameObject, "loadingLabel", "LOADING...");
+		Label(scene, scene.Get<WaitingPanel>().gameObject, "waitingLabel", "PLEASE WAIT...");
+		Label(scene, scene.Get<MessagePanel>().gameObject, "messageLabel", "");
 		FadePanel fade = scene.Get<FadePanel>();
 		fade.fadeTexture = scene.Child(fade.gameObject, "fadeTexture").AddComponent<UITexture>();
 		fade.fadeTexture.mainTexture = ShellBlack();
@@ -112,30 +112,30 @@ public static partial class Scenes
 	static void ShellMainMenu(SceneContent scene, MainMenuPanel menu)
 	{
 		GameObject m = menu.gameObject;
-		GameObject store = MatchButton(scene, m, "storeButton", "STORE", m, "ShowStore").gameObject;
+		GameObject store = LabelButton(scene, m, "storeButton", "STORE", m, "ShowStore").gameObject;
 		menu.storeBadge = Sprite(scene, store, "storeBadge", "Badge_new").gameObject;
-		GameObject deck = MatchButton(scene, m, "deckButton", "DECK", m, "ShowDeckEditor").gameObject;
+		GameObject deck = LabelButton(scene, m, "deckButton", "DECK", m, "ShowDeckEditor").gameObject;
 		menu.deckEditorBadge = Label(scene, deck, "deckEditorBadge", "").gameObject.AddComponent<DeckEditorBadge>();
 		menu.deckEditorBadge.label = menu.deckEditorBadge.GetComponent<UILabel>();
-		MatchButton(scene, m, "workshopButton", "WORKSHOP", m, "ShowUpgrade");
-		GameObject research = MatchButton(scene, m, "researchButton", "RESEARCH", m, "ShowComboResearch").gameObject;
+		LabelButton(scene, m, "workshopButton", "WORKSHOP", m, "ShowUpgrade");
+		GameObject research = LabelButton(scene, m, "researchButton", "RESEARCH", m, "ShowComboResearch").gameObject;
 		menu.badge = Label(scene, research, "badge", "").gameObject.AddComponent<ResearchBadge>();
 		menu.badge.label = menu.badge.GetComponent<UILabel>();
-		MatchButton(scene, m, "archiveButton", "ARCHIVE", m, "ShowArchive");
-		GameObject arena = MatchButton(scene, m, "arenaButton", "FUNDERDOME", m, "ShowArenaMode").gameObject;
+		LabelButton(scene, m, "archiveButton", "ARCHIVE", m, "ShowArchive");
+		GameObject arena = LabelButton(scene, m, "arenaButton", "FUNDERDOME", m, "ShowArenaMode").gameObject;
 		menu.arenaIcon = Hidden(Sprite(scene, arena, "arenaIcon", "Icon_arena").gameObject);
 		menu.lockIcon = Sprite(scene, arena, "lockIcon", "Icon_lock").gameObject;
-		MatchButton(scene, m, "profileButton", "PROFILE", m, "ShowProfileEdit");
-		MatchButton(scene, m, "settingsButton", "SETTINGS", m, "Settings");
-		menu.achievementsButton = MatchButton(scene, m, "achievementsButton", "ACHIEVEMENTS", m, "ShowAchievements").gameObject;
-		menu.videoAdButton = Hidden(MatchButton(scene, m, "videoAdButton", "FREE BOLT", m, "FreeBoltButton").gameObject);
-		menu.interstitialAdButton = Hidden(MatchButton(scene, m, "interstitialAdButton", "AD", m, "InterstitialButton").gameObject);
-		menu.clearDataBtn = MatchButton(scene, m, "clearDataBtn", "CLEAR DATA", m, "ResetKeychain").gameObject;
-		MatchButton(scene, m, "testGameButton", "TEST GAME", m, "StartGame");
+		LabelButton(scene, m, "profileButton", "PROFILE", m, "ShowProfileEdit");
+		LabelButton(scene, m, "settingsButton", "SETTINGS", m, "Settings");
+		menu.achievementsButton = LabelButton(scene, m, "achievementsButton", "ACHIEVEMENTS", m, "ShowAchievements").gameObject;
+		menu.videoAdButton = Hidden(LabelButton(scene, m, "videoAdButton", "FREE BOLT", m, "FreeBoltButton").gameObject);
+		menu.interstitialAdButton = Hidden(LabelButton(scene, m, "interstitialAdButton", "AD", m, "InterstitialButton").gameObject);
+		menu.clearDataBtn = LabelButton(scene, m, "clearDataBtn", "CLEAR DATA", m, "ResetKeychain").gameObject;
+		LabelButton(scene, m, "testGameButton", "TEST GAME", m, "StartGame");
 
 		WorldSelectPanel planet = scene.Get<WorldSelectPanel>();
-		planet.playButton = MatchButton(scene, planet.gameObject, "playButton", "PLAY", planet.gameObject, "ZoomInToPlanet").gameObject;
-		planet.energyButton = MatchButton(scene, planet.gameObject, "energyButton", "ENERGY", planet.gameObject, "ShowEnergyExplanation").transform;
+		planet.playButton = LabelButton(scene, planet.gameObject, "playButton", "PLAY", planet.gameObject, "ZoomInToPlanet").gameObject;
+		planet.energyButton = LabelButton(scene, planet.gameObject, "energyButton", "ENERGY", planet.gameObject, "ShowEnergyExplanation").transform;
 		planet.energyLabel = Label(scene, planet.energyButton.gameObject, "energyLabel", "");
 		foreach (UITweener tween in new UITweener[] { planet.startButtonTweenScale = scene.Child(planet.playButton, "startButtonTweenScale").AddComponent<TweenScale>(),
 			planet.planetTweenScale = scene.Child(planet.gameObject, "planetTweenScale").AddComponent<TweenScale>(),
@@ -150,7 +150,7 @@ public static partial class Scenes
 		MapPanel map = scene.Get<MapPanel>();
 		foreach (SingleplayerWorldMarker world in map.worlds)
 		{
-			MatchButton(scene, world.gameObject, "nameButton", world.worldName, world.gameObject, "WorldButtonHit");
+			LabelButton(scene, world.gameObject, "nameButton", world.worldName, world.gameObject, "WorldButtonHit");
 			world.lockState = Sprite(scene, world.gameObject, "lockState", "Icon_lock").gameObject;
 			world.openState = Label(scene, world.gameObject, "openState", "NEW!").gameObject;
 			world.beatenState = Label(scene, world.gameObject, "beatenState", "FREED!").gameObject;
@@ -159,12 +159,12 @@ public static partial class Scenes
 			world.bobTween = scene.Child(world.gameObject, "bobTween").AddComponent<TweenPosition>();
 			world.bobTween.enabled = false;
 		}
-		MatchButton(scene, map.gameObject, "backButton", "BACK", map.gameObject, "BackHit");
-		MatchButton(scene, map.gameObject, "unlockButton", "UNLOCK ALL", map.gameObject, "DebugUnlockWorlds");
+		LabelButton(scene, map.gameObject, "backButton", "BACK", map.gameObject, "BackHit");
+		LabelButton(scene, map.gameObject, "unlockButton", "UNLOCK ALL", map.gameObject, "DebugUnlockWorlds");
 
 		LevelSelectPanel levels = scene.Get<LevelSelectPanel>();
-		MatchButton(scene, levels.gameObject, "backButton", "BACK", levels.gameObject, "BackHit");
-		MatchButton(scene, levels.gameObject, "energyButton", "ENERGY", levels.gameObject, "ShowEnergyExplanation");
+		LabelButton(scene, levels.gameObject, "backButton", "BACK", levels.gameObject, "BackHit");
+		LabelButton(scene, levels.gameObject, "energyButton", "ENERGY", levels.gameObject, "ShowEnergyExplanation");
 		levels.energyTween = scene.Child(levels.gameObject, "energyTween").AddComponent<TweenPosition>();
 		levels.energyTween.enabled = false;
 	}
@@ -174,22 +174,22 @@ public static partial class Scenes
 	{
 		GameObject t = tutorial.gameObject;
 		tutorial.popupObject = scene.Child(t, "popupObject");
-		tutorial.largeMessage = MatchLabel(scene, tutorial.popupObject, "largeMessage", "");
-		tutorial.okButton = MatchButton(scene, tutorial.popupObject, "okButton", "OK", t, "CloseMessage").gameObject;
-		tutorial.nameInputObject = MatchHidden(scene, tutorial.popupObject, "nameInputObject").transform;
-		tutorial.nameInput = MatchLabel(scene, tutorial.nameInputObject.gameObject, "nameInput", "ENTER NAME").gameObject.AddComponent<UIInput>();
+		tutorial.largeMessage = Label(scene, tutorial.popupObject, "largeMessage", "");
+		tutorial.okButton = LabelButton(scene, tutorial.popupObject, "okButton", "OK", t, "CloseMessage").gameObject;
+		tutorial.nameInputObject = HiddenChild(scene, tutorial.popupObject, "nameInputObject").transform;
+		tutorial.nameInput = Label(scene, tutorial.nameInputObject.gameObject, "nameInput", "ENTER NAME").gameObject.AddComponent<UIInput>();
 		tutorial.nameInput.label = tutorial.nameInput.GetComponent<UILabel>();
 		tutorial.nameInput.eventReceiver = t;
 		tutorial.nameInput.functionName = "OnNameSubmit";
 		tutorial.nameInput.maxChars = 16;
-		tutorial.smallPopupTween = MatchLabel(scene, t, "smallPopup", "NAMES NEED AT LEAST 3 LETTERS!").gameObject.AddComponent<TweenScale>();
+		tutorial.smallPopupTween = Label(scene, t, "smallPopup", "NAMES NEED AT LEAST 3 LETTERS!").gameObject.AddComponent<TweenScale>();
 		tutorial.smallPopupTween.from = Vector3.zero;
 		tutorial.smallPopupTween.duration = 0.25f;
 		tutorial.smallPopupTween.transform.localScale = Vector3.zero;
 		tutorial.smallPopupTween.enabled = false;
 		tutorial.smallPopupTween.eventReceiver = t;
 		tutorial.smallPopupTween.callWhenFinished = "DisablePopup";
-		tutorial.arrow = MatchHidden(scene, t, "arrow").transform;
+		tutorial.arrow = HiddenChild(scene, t, "arrow").transform;
 		tutorial.arrow.gameObject.AddComponent<UISprite>().spriteName = "Tutorial_arrow";
 	}
 
@@ -249,57 +249,57 @@ public static partial class Scenes
 		GameObject dialogs = scene.Child(d.gameObject, "dialogs");
 		d.background = scene.Child(dialogs, "background").transform;
 
-		GameObject ok = MatchHidden(scene, dialogs, "okMessage");
+		GameObject ok = HiddenChild(scene, dialogs, "okMessage");
 		d.okMessage = ok.transform;
-		d.msgTitle = MatchLabel(scene, ok, "msgTitle", "");
-		d.msgBody = MatchLabel(scene, ok, "msgBody", "");
-		d.okMessageButton = MatchButton(scene, ok, "okMessageButton", "OK", d.gameObject, "DoneViewingMessage").transform;
-		d.energyButton = MatchButton(scene, ok, "energyButton", "ENERGY", d.gameObject, "EnergyClicked").gameObject;
-		d.xButton = MatchButton(scene, ok, "xButton", "X", d.gameObject, "DoneViewingMessage").gameObject;
+		d.msgTitle = Label(scene, ok, "msgTitle", "");
+		d.msgBody = Label(scene, ok, "msgBody", "");
+		d.okMessageButton = LabelButton(scene, ok, "okMessageButton", "OK", d.gameObject, "DoneViewingMessage").transform;
+		d.energyButton = LabelButton(scene, ok, "energyButton", "ENERGY", d.gameObject, "EnergyClicked").gameObject;
+		d.xButton = LabelButton(scene, ok, "xButton", "X", d.gameObject, "DoneViewingMessage").gameObject;
 
-		GameObject yesNo = MatchHidden(scene, dialogs, "yesNoMessage");
+		GameObject yesNo = HiddenChild(scene, dialogs, "yesNoMessage");
 		d.yesNoMessage = yesNo.transform;
-		d.yesNoTitle = MatchLabel(scene, yesNo, "yesNoTitle", "");
-		d.yesNoBody = MatchLabel(scene, yesNo, "yesNoBody", "");
-		MatchButton(scene, yesNo, "yesButton", "YES", d.gameObject, "YesToMessage");
-		MatchButton(scene, yesNo, "noButton", "NO", d.gameObject, "NoToMessage");
+		d.yesNoTitle = Label(scene, yesNo, "yesNoTitle", "");
+		d.yesNoBody = Label(scene, yesNo, "yesNoBody", "");
+		LabelButton(scene, yesNo, "yesButton", "YES", d.gameObject, "YesToMessage");
+		LabelButton(scene, yesNo, "noButton", "NO", d.gameObject, "NoToMessage");
 
-		GameObject small = MatchHidden(scene, dialogs, "smallMessage");
+		GameObject small = HiddenChild(scene, dialogs, "smallMessage");
 		d.smallMessage = small.transform;
-		d.smallBody = MatchLabel(scene, small, "smallBody", "");
+		d.smallBody = Label(scene, small, "smallBody", "");
 
-		GameObject energy = MatchHidden(scene, dialogs, "energyMessage");
+		GameObject energy = HiddenChild(scene, dialogs, "energyMessage");
 		d.energyMessage = energy.transform;
 		d.energyIcon = Sprite(scene, energy, "energyIcon", "Battery");
-		d.energyTitleLabel = MatchLabel(scene, energy, "energyTitleLabel", "");
-		d.energyRefillTimeLabel = MatchLabel(scene, energy, "energyRefillTimeLabel", "");
-		d.fullEnergyRefillTimeLabel = MatchLabel(scene, energy, "fullEnergyRefillTimeLabel", "");
-		d.energyCostLabel = MatchLabel(scene, energy, "energyCostLabel", "");
-		MatchButton(scene, energy, "buyButton", "BUY", d.gameObject, "BuyBolts");
-		MatchButton(scene, energy, "closeButton", "X", d.gameObject, "DoneViewingMessage");
+		d.energyTitleLabel = Label(scene, energy, "energyTitleLabel", "");
+		d.energyRefillTimeLabel = Label(scene, energy, "energyRefillTimeLabel", "");
+		d.fullEnergyRefillTimeLabel = Label(scene, energy, "fullEnergyRefillTimeLabel", "");
+		d.energyCostLabel = Label(scene, energy, "energyCostLabel", "");
+		LabelButton(scene, energy, "buyButton", "BUY", d.gameObject, "BuyBolts");
+		LabelButton(scene, energy, "closeButton", "X", d.gameObject, "DoneViewingMessage");
 
-		GameObject quit = MatchHidden(scene, dialogs, "quitMessage");
+		GameObject quit = HiddenChild(scene, dialogs, "quitMessage");
 		d.quitMessage = quit.transform;
-		MatchLabel(scene, quit, "title", "QUIT");
-		MatchLabel(scene, quit, "body", "ARE YOU SURE YOU WANT TO QUIT?");
-		MatchButton(scene, quit, "yesButton", "YES", d.gameObject, "YesToMessage");
-		MatchButton(scene, quit, "noButton", "NO", d.gameObject, "BackToMain");
+		Label(scene, quit, "title", "QUIT");
+		Label(scene, quit, "body", "ARE YOU SURE YOU WANT TO QUIT?");
+		LabelButton(scene, quit, "yesButton", "YES", d.gameObject, "YesToMessage");
+		LabelButton(scene, quit, "noButton", "NO", d.gameObject, "BackToMain");
 
-		GameObject save = MatchHidden(scene, dialogs, "gameSaveMessage");
+		GameObject save = HiddenChild(scene, dialogs, "gameSaveMessage");
 		d.gameSaveMessage = save.transform;
-		d.gameSaveTitleLabel = MatchLabel(scene, save, "gameSaveTitleLabel", "");
-		d.gameSaveBodyLabel = MatchLabel(scene, save, "gameSaveBodyLabel", "");
-		MatchButton(scene, save, "yesButton", "YES", d.gameObject, "YesToMessage");
-		MatchButton(scene, save, "noButton", "NO", d.gameObject, "NoToMessage");
+		d.gameSaveTitleLabel = Label(scene, save, "gameSaveTitleLabel", "");
+		d.gameSaveBodyLabel = Label(scene, save, "gameSaveBodyLabel", "");
+		LabelButton(scene, save, "yesButton", "YES", d.gameObject, "YesToMessage");
+		LabelButton(scene, save, "noButton", "NO", d.gameObject, "NoToMessage");
 
 		d.comboResearchXButton = scene.Child(dialogs, "comboResearchXButton");
-		d.leftHandObject = MatchHidden(scene, dialogs, "leftHandObject");
-		d.rightHandObject = MatchHidden(scene, dialogs, "rightHandObject");
+		d.leftHandObject = HiddenChild(scene, dialogs, "leftHandObject");
+		d.rightHandObject = HiddenChild(scene, dialogs, "rightHandObject");
 
 		UnlockDropDown unlock = d.unlockDropDown = scene.Child(dialogs, "unlockDropDown").AddComponent<UnlockDropDown>();
-		unlock.unlockObject = MatchHidden(scene, unlock.gameObject, "unlockObject").transform;
-		unlock.titleLabel = MatchLabel(scene, unlock.unlockObject.gameObject, "titleLabel", "");
-		unlock.unlockLabel = MatchLabel(scene, unlock.unlockObject.gameObject, "unlockLabel", "");
+		unlock.unlockObject = HiddenChild(scene, unlock.gameObject, "unlockObject").transform;
+		unlock.titleLabel = Label(scene, unlock.unlockObject.gameObject, "titleLabel", "");
+		unlock.unlockLabel = Label(scene, unlock.unlockObject.gameObject, "unlockLabel", "");
 		unlock.unlockTexture = scene.Child(unlock.unlockObject.gameObject, "unlockTexture").AddComponent<UITexture>();
 	}
 }

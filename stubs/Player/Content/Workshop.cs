@@ -19,14 +19,14 @@ public static partial class Scenes
 			return;
 
 		GaragePanel garage = scene.Get<GaragePanel>();
-		MatchButton(scene, garage.gameObject, "researchButton", "RESEARCH", garage.gameObject, "ShowResearch");
-		GameObject upgradeButton = MatchButton(scene, garage.gameObject, "upgradeButton", "UPGRADE", garage.gameObject, "ShowUpgrade").gameObject;
-		MatchButton(scene, garage.gameObject, "backButton", "BACK", garage.gameObject, "BackHit");
+		LabelButton(scene, garage.gameObject, "researchButton", "RESEARCH", garage.gameObject, "ShowResearch");
+		GameObject upgradeButton = LabelButton(scene, garage.gameObject, "upgradeButton", "UPGRADE", garage.gameObject, "ShowUpgrade").gameObject;
+		LabelButton(scene, garage.gameObject, "backButton", "BACK", garage.gameObject, "BackHit");
 		garage.upgradeIcon = Sprite(scene, upgradeButton, "upgradeIcon", "Icon_upgrade").gameObject;
 		garage.lockIcon = Sprite(scene, upgradeButton, "lockIcon", "Icon_lock").gameObject;
 
 		UpgradePanel upgrade = scene.Get<UpgradePanel>();
-		upgrade.xButton = MatchButton(scene, upgrade.gameObject, "xButton", "X", upgrade.gameObject, "OnCloseClicked").gameObject;
+		upgrade.xButton = LabelButton(scene, upgrade.gameObject, "xButton", "X", upgrade.gameObject, "OnCloseClicked").gameObject;
 		upgrade.sortButton = Button(scene, upgrade.gameObject, "sortButton", upgrade.gameObject, "SortToggle");
 		upgrade.SortDisplayLabel = Label(scene, upgrade.sortButton, "SortDisplayLabel", "");
 		upgrade.quickSellButton = Button(scene, upgrade.gameObject, "quickSellButton", upgrade.gameObject, "ToggleClicked");
@@ -37,13 +37,13 @@ public static partial class Scenes
 
 		CardEnchantPanel enchant = scene.Get<CardEnchantPanel>();
 		GameObject controls = scene.Child(enchant.gameObject, "controls");
-		enchant.buttonBuy = MatchButton(scene, controls, "buttonBuy", "UPGRADE", enchant.gameObject, "BuyCard").gameObject;
+		enchant.buttonBuy = LabelButton(scene, controls, "buttonBuy", "UPGRADE", enchant.gameObject, "BuyCard").gameObject;
 		enchant.buyPrice = Label(scene, enchant.buttonBuy, "buyPrice", "");
-		enchant.buttonSell = MatchButton(scene, controls, "buttonSell", "SALVAGE", enchant.gameObject, "SellCard").gameObject;
+		enchant.buttonSell = LabelButton(scene, controls, "buttonSell", "SALVAGE", enchant.gameObject, "SellCard").gameObject;
 		enchant.sellPrice = Label(scene, enchant.buttonSell, "sellPrice", "");
 		enchant.chipCounter = scene.Child(controls, "chipCounter");
 		enchant.deckCount = Label(scene, enchant.chipCounter, "deckCount", "");
-		MatchButton(scene, enchant.gameObject, "xButton", "X", enchant.gameObject, "DoneWithCard");
+		LabelButton(scene, enchant.gameObject, "xButton", "X", enchant.gameObject, "DoneWithCard");
 		enchant.numberPanel = scene.Child(enchant.gameObject, "numberPanel");
 		enchant.numberPosTween = enchant.numberPanel.AddComponent<TweenTransform>();
 		enchant.numbers = new GameObject[4];
@@ -55,17 +55,17 @@ public static partial class Scenes
 		}
 
 		ComboResearchPanel research = scene.Get<ComboResearchPanel>();
-		MatchButton(scene, research.gameObject, "xButton", "X", research.gameObject, "OnCloseClicked");
-		MatchButton(scene, research.gameObject, "researchAllButton", "RESEARCH ALL", research.gameObject, "ResearchAllClicked");
+		LabelButton(scene, research.gameObject, "xButton", "X", research.gameObject, "OnCloseClicked");
+		LabelButton(scene, research.gameObject, "researchAllButton", "RESEARCH ALL", research.gameObject, "ResearchAllClicked");
 
 		DeckOptimizerPanel optimizer = scene.Get<DeckOptimizerPanel>();
-		MatchButton(scene, optimizer.gameObject, "applyButton", "APPLY", optimizer.gameObject, "ApplyNewDeck");
-		MatchButton(scene, optimizer.gameObject, "xButton", "X", optimizer.gameObject, "OnCloseClicked");
+		LabelButton(scene, optimizer.gameObject, "applyButton", "APPLY", optimizer.gameObject, "ApplyNewDeck");
+		LabelButton(scene, optimizer.gameObject, "xButton", "X", optimizer.gameObject, "OnCloseClicked");
 
 		EndGamePanel end = scene.Get<EndGamePanel>();
 		SmartDefeatScreen defeat = end.smartDefeatContainer = scene.Child(end.gameObject, "smartDefeatContainer").AddComponent<SmartDefeatScreen>();
-		MatchButton(scene, defeat.gameObject, "yesButton", "YES", defeat.gameObject, "YesClicked");
-		MatchButton(scene, defeat.gameObject, "noButton", "NO", defeat.gameObject, "NoClicked");
+		LabelButton(scene, defeat.gameObject, "yesButton", "YES", defeat.gameObject, "YesClicked");
+		LabelButton(scene, defeat.gameObject, "noButton", "NO", defeat.gameObject, "NoClicked");
 		defeat.storeMessage = Hidden(scene.Child(defeat.gameObject, "storeMessage"));
 		defeat.upgradeMessage = Hidden(scene.Child(defeat.gameObject, "upgradeMessage"));
 		defeat.researchMessage = Hidden(scene.Child(defeat.gameObject, "researchMessage"));
