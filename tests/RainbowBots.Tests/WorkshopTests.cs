@@ -40,7 +40,7 @@ public class WorkshopTests : GameTest
 	[Fact]
 	public void CardIsUpgradedWithChips()
 	{
-		StartAtLevel(3);
+		StartAtLevel(GameConstants.upgradeUnlockLevel);
 		DeckEditor.LoadDeck("PlayerCollection");
 		DeckEditor.AddCardToDeck("Art Bot", 5);
 		DeckEditor.SaveDeckChanges();
@@ -68,7 +68,7 @@ public class WorkshopTests : GameTest
 	[Fact]
 	public void CardIsSalvagedForChipsButNotBelowTheDeckSize()
 	{
-		StartAtLevel(3);
+		StartAtLevel(GameConstants.upgradeUnlockLevel);
 		DeckEditor.AddCardToPlayerCollection("Art Bot");
 		OpenUpgrade();
 		Tap("BaseUserDeck", "Build Bot");
@@ -92,7 +92,7 @@ public class WorkshopTests : GameTest
 	[Fact]
 	public void QuickSaleCountsEveryChipOnTheCounter()
 	{
-		StartAtLevel(3);
+		StartAtLevel(GameConstants.upgradeUnlockLevel);
 		DeckEditor.LoadDeck("PlayerCollection");
 		DeckEditor.AddCardToDeck("Art Bot", 4);
 		DeckEditor.SaveDeckChanges();
