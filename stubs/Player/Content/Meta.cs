@@ -11,8 +11,8 @@
 //   - StorePanel: its three pages under a holder (main: CARDS, BOLTS, NO ADS / owned, RESTORE; cards: two packs for
 //     nuts, two for bolts; bolts: three bolt packs and no-ads for real money), one anchor per store item, and X;
 //     lastPack stays None (set by the first purchase);
-//   - in Splash, a DialogueDisplayPanel with the same dialogs, hidden: the cloud check at the start (GameServicesManager,
-//     J29) asks "A newer save game has been found" while the splash waits, before MainGame is loaded.
+//   - in Splash, a DialogueDisplayPanel with the same dialogs, hidden: the cloud check at the start (GameServicesManager)
+//     asks "A newer save game has been found" while the splash waits, before MainGame is loaded.
 using UnityEngine;
 
 public static partial class Scenes
